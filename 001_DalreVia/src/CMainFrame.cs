@@ -52,8 +52,8 @@ namespace DalreVia
 			_StatusStrip.RecalcLayout();
 
 			//-----
-			AddControl2ToolStripContainer(MainStatusStrip, GarraLio.enmDockSite.dsBottom, new System.Guid("0315ea28-797a-418d-abc9-b5b037dba115"));
-			AddControl2ToolStripContainer(MainMenu, GarraLio.enmDockSite.dsTop, new System.Guid("6021a9f5-6144-4fa9-b876-58260a8c00c7"));
+			AddControl2ToolStripContainer(MainStatusStrip, GarraLio.enmDockSite.Bottom, new System.Guid("0315ea28-797a-418d-abc9-b5b037dba115"));
+			AddControl2ToolStripContainer(MainMenu, GarraLio.enmDockSite.Top, new System.Guid("6021a9f5-6144-4fa9-b876-58260a8c00c7"));
 		}
 		#endregion
 		#region Доступ к панелям

@@ -8,22 +8,6 @@ using System.Windows.Forms;
 namespace DalreVia
 {
 	/// <summary>
-	/// One OS.cfg section: the name shown in the system list, and a map from each source library
-	/// path to the path it is copied to.
-	/// </summary>
-	struct DLLRename
-	{
-		internal string Name;
-		internal Dictionary<string,string> DllsDic;
-
-		internal DLLRename(string name, Dictionary<string, string> dllsDic)
-		{
-			DllsDic = dllsDic;
-			Name = name;
-		}
-	}
-
-	/// <summary>
 	/// Startup dialog. Languages are the subfolders of StartDirectory; systems are the sections of
 	/// Configuration/OS.cfg. OK copies the chosen section's libraries and closes with
 	/// DialogResult.OK.

@@ -99,7 +99,7 @@ namespace SCADATools {
                 }
 
                 // Every message flushed in this call is tagged with the same current user.
-                string user = CSCADAApp.CSCADAApp.App.DBManager.GetCurrentUserNick();
+                string user = SCADATools.CSCADAApp.App.DBManager.GetCurrentUserNick();
 
                 // Flushes everything pending, including messages added earlier through the other
                 // Add methods.
@@ -127,11 +127,11 @@ namespace SCADATools {
                 
                     // The shared buffer is locked per message while the pending list lock is still
                     // held; other code taking both locks must use the same order.
-                    lock(CSCADAApp.CSCADAApp.App._MessageBufferList)
+                    lock(SCADATools.CSCADAApp.App._MessageBufferList)
                     {
                         // TIME is read back with DateTime.FromBinary, so senders must encode it
                         // with DateTime.ToBinary.
-                        CSCADAApp.CSCADAApp.App._MessageBufferList.Add(new CSCADAApp.INTERNAL_MSG_STRUCT(user, msg_temp, (int)(_ExternalMessages[z].MSG_CODE), DateTime.FromBinary(_ExternalMessages[z].TIME)));
+                        SCADATools.CSCADAApp.App._MessageBufferList.Add(new CSCADAApp.INTERNAL_MSG_STRUCT(user, msg_temp, (int)(_ExternalMessages[z].MSG_CODE), DateTime.FromBinary(_ExternalMessages[z].TIME)));
                     }
                 }
                 // Clearing inside the lock keeps messages added by other threads from being lost

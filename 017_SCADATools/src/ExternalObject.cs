@@ -10,7 +10,7 @@ namespace SCADATools
 	/// </summary>
 	public abstract class ExternalObject
 	{
-        private string _Path = "";
+        protected string _Path = "";
         private object _Tag = null;
         public ExternalObject() {}
         public string Path { get { return _Path; } set { _Path = value; } }

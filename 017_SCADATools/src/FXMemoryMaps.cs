@@ -420,6 +420,31 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
 
         }
 
+        unsafe public ushort GetUInt16(int SectionIndex, uint RelitiveByteAddr)
+        {
+            uint IOStart = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
+            fixed (byte* pBuff = _MemStream.GetBuffer())
+                return *(ushort*)(pBuff + (int)checked(IOStart + RelitiveByteAddr));
+        }
+        unsafe public ulong GetUlong64(int SectionIndex, uint RelitiveByteAddr)
+        {
+            uint IOStart = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
+            fixed (byte* pBuff = _MemStream.GetBuffer())
+                return *(ulong*)(pBuff + (int)checked(IOStart + RelitiveByteAddr));
+        }
+        /// <summary>
+        /// Sets (val != 0) or clears a bit of the section's momentary data; IncPtr then advances the
+        /// section's write pointer, as FillSection does.
+        /// </summary>
+        unsafe public void SetBit(int SectionIndex, int bit, int val, bool IncPtr)
+        {
+            uint IOStart = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
+            fixed (byte* pBuff = _MemStream.GetBuffer())
+                SetBit(pBuff + IOStart, bit, (byte)(val != 0 ? 1 : 0));
+            if (IncPtr)
+                Inc_iPtr(MemMapIndex, SectionIndex);
+        }
+
         /// <summary>
         /// Загрузка данных межблочного интерфейса из файла
         /// </summary>

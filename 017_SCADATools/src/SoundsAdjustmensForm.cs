@@ -112,7 +112,7 @@ namespace SCADATools {
 						string sLocation = openFileDlg.FileName;
 						// The edit box shows the relative path when possible, but the player is
 						// always built from the full file name.
-						if ( CDirectoryManager.TryToMakeRelativePath(DirectoryManager.Get(_SoundManager.SoundsDirKey), openFileDlg.FileName, ref sLocation))
+						if ( CDirectoryManager.TryToMakeRelativePath(DirectoryManager.Get(_SoundManager.SoundsDirKey), openFileDlg.FileName, out sLocation))
 							SoundFilePathEdit.Text = sLocation;
 						else
 							SoundFilePathEdit.Text = openFileDlg.FileName;
@@ -183,7 +183,7 @@ namespace SCADATools {
 						FXSoundPlayer.SoundPlayer sound = (FXSoundPlayer.SoundPlayer )pair.Value;
 						///TryMakeRelativePath функция вовзвращает false если она не может сделать относительный 
 						///путь от исходного(данной просто возвращает абсолютный) 
-						if ( CDirectoryManager.TryToMakeRelativePath(DirectoryManager.Get(_SoundManager.SoundsDirKey), sound.SoundLocation, ref str))
+						if ( CDirectoryManager.TryToMakeRelativePath(DirectoryManager.Get(_SoundManager.SoundsDirKey), sound.SoundLocation, out str))
 							myStreamWriter.WriteLine("#" + (string)pair.Key +"="+ str);
 						else
 							myStreamWriter.WriteLine("#" + (string)pair.Key +"="+ sound.SoundLocation);
@@ -216,7 +216,7 @@ namespace SCADATools {
 			foreach( string file in files ) 
 			{
 				CDirectoryManager.TryToMakeRelativePath( DirectoryManager.Get(_SoundManager.SoundsSchemasDirKey),
-					file, ref location );
+					file, out location );
 				/// избавляемся от расширения
 				int i = location.LastIndexOf(".");
 				// Entries without a dot are skipped, so only names that had an extension are
@@ -267,7 +267,7 @@ namespace SCADATools {
 				if (player != null)
 				{
 					string sLocation = player.SoundLocation;
-					if ( CDirectoryManager.TryToMakeRelativePath(DirectoryManager.Get(_SoundManager.SoundsDirKey), player.SoundLocation, ref sLocation))
+					if ( CDirectoryManager.TryToMakeRelativePath(DirectoryManager.Get(_SoundManager.SoundsDirKey), player.SoundLocation, out sLocation))
 						SoundFilePathEdit.Text = sLocation;
 					else
 						SoundFilePathEdit.Text = player.SoundLocation;

@@ -699,6 +699,8 @@ namespace GarraLio
 				ctrl.MouseMove += new MouseEventHandler(ctrl_MouseMove);
 				ctrl.MouseDown += new MouseEventHandler(ctrl_MouseDown);
 				ctrl.MouseUp += new MouseEventHandler(ctrl_MouseUp);
+				// A bar that grows after docking (buttons added later) resizes the panel.
+				ctrl.SizeChanged += new EventHandler(DockPanel_DockChanged);
 			}
 			DockPanel_DockChanged(null, null);
 		}
@@ -726,6 +728,7 @@ namespace GarraLio
 				ctrl.MouseMove -= new MouseEventHandler(ctrl_MouseMove);
 				ctrl.MouseDown -= new MouseEventHandler(ctrl_MouseDown);
 				ctrl.MouseUp -= new MouseEventHandler(ctrl_MouseUp);
+				ctrl.SizeChanged -= new EventHandler(DockPanel_DockChanged);
 				ResortControls(null);
 				DockPanel_DockChanged(null, null);
             }

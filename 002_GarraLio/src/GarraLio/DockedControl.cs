@@ -293,7 +293,7 @@ namespace GarraLio
 			}
 			return new Size(w,h);
 		}
-		public virtual void Add(Control[] Array)
+		public virtual void Add(params Control[] Array)
 		{
 			for(int i=0;i<Array.Length;i++)
 			{
