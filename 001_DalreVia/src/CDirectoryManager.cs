@@ -220,8 +220,8 @@ namespace DalreVia
 
 
         /// <summary>
-        /// Removes the root from the path; if no colon remains, the first character is dropped as
-        /// the leading separator and true is returned.
+        /// Removes the root from the path; if no colon remains, a leading separator is dropped and
+        /// true is returned.
         /// </summary>
         public static bool TryToMakeRelativePath(string root, string sPath, out string sRetPath)
         {
@@ -237,7 +237,8 @@ namespace DalreVia
 
             if (!IsAbsolutePath(sRetPath))
             {
-                sRetPath = sRetPath.Remove(0, 1);
+                if (sRetPath.Length > 0 && sRetPath[0] == Path.DirectorySeparatorChar)
+                    sRetPath = sRetPath.Remove(0, 1);
                 return true;
             }
 

@@ -46,7 +46,7 @@ namespace FTP_Update
       
       _SelfToolBar.Add(new DockedControlButton[] { _FTPBtn });
       // Docks the toolbar under the same Guid that GetGuid returns.
-      App.MainWnd.AddControl2ToolStripContainer(this.FTP_Bar, enmDockSite.enmDockTop, new System.Guid("6dfd0ca2-ee14-4976-b27e-502afabb19e2"));
+      App.MainWnd.AddControl2ToolStripContainer(this.FTP_Bar, enmDockSite.Top, new System.Guid("6dfd0ca2-ee14-4976-b27e-502afabb19e2"));
     }
     FTP_Updeter_Form FTP_Updeter_Form_Copy;
     protected void FTPBtnClick(object sender, System.EventArgs e)

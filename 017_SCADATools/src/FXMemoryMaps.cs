@@ -433,12 +433,12 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
                 return *(ulong*)(pBuff + (int)checked(IOStart + RelitiveByteAddr));
         }
         /// <summary>
-        /// Sets (val != 0) or clears a bit of the section's momentary data; IncPtr then advances the
-        /// section's write pointer, as FillSection does.
+        /// Sets (val != 0) or clears a bit of the buffer being written (PreCopyLastDataBuffer fills it
+        /// with the last data first); IncPtr then publishes it, as FillSection does.
         /// </summary>
         unsafe public void SetBit(int SectionIndex, int bit, int val, bool IncPtr)
         {
-            uint IOStart = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
+            uint IOStart = GetSectionEmptyBufferAddr(MemMapIndex, SectionIndex);
             fixed (byte* pBuff = _MemStream.GetBuffer())
                 SetBit(pBuff + IOStart, bit, (byte)(val != 0 ? 1 : 0));
             if (IncPtr)

@@ -81,7 +81,7 @@ namespace ClockBar
             _toolStrip.BackColor = Color.RoyalBlue;
 
             _toolStrip.Add(_ClockItem);
-            MainFrame.AddControl2ToolStripContainer(_toolStrip, enmDockSite.BS_BOTTOM, new Guid("f92df6a8-6704-4fce-b5ca-2a8cd83ed133"));
+            MainFrame.AddControl2ToolStripContainer(_toolStrip, enmDockSite.Bottom, new Guid("f92df6a8-6704-4fce-b5ca-2a8cd83ed133"));
 
             // Shows the time once before the first tick, so the label is not blank for the first
             // second.

@@ -1,0 +1,118 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+namespace Framework.Tests
+{
+    /// <summary>
+    /// Starts a copy of the built run folder's program under the tests' X display and drives it as
+    /// a user does, through xdotool (Mono gives every control an X window named by its text).
+    /// </summary>
+    public sealed class RunningProgram : IDisposable
+    {
+        public readonly string Dir;
+        readonly Process _Process;
+
+        public static string RepoRoot
+        {
+            get
+            {
+                string d = Directory.GetCurrentDirectory();
+                while (!File.Exists(Path.Combine(d, "FXScada.slnx")))
+                    d = Path.GetDirectoryName(d);
+                return d;
+            }
+        }
+
+        public RunningProgram(string exe = "MDIArhitech.exe")
+        {
+            Dir = Path.Combine(Path.GetTempPath(), "fxrun" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(RepoRoot, "run"), Dir);
+            foreach (string f in new[] { "MemMap.wl", "log.txt" })
+                File.Delete(Path.Combine(Dir, f));
+            ProcessStartInfo psi = new ProcessStartInfo("mono", exe) { WorkingDirectory = Dir, UseShellExecute = false };
+            _Process = Process.Start(psi);
+        }
+
+        static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string f in Directory.GetFiles(from))
+                File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            foreach (string d in Directory.GetDirectories(from))
+                Copy(d, Path.Combine(to, Path.GetFileName(d)));
+        }
+
+        public static string Xdotool(string args, int seconds = 5)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("timeout", seconds + " xdotool " + args) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(psi))
+            {
+                string o = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return o.Trim();
+            }
+        }
+
+        /// <summary>
+        /// Id of a visible window whose name matches the pattern, or null after the wait (names
+        /// are matched here: xdotool's own matching misses non-Latin names).
+        /// </summary>
+        public string FindWindow(string namePattern, int seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            do
+            {
+                ProcessStartInfo psi = new ProcessStartInfo("bash", "-c 'for w in $(xdotool search --onlyvisible --name .); do echo \"$w $(xdotool getwindowname $w)\"; done'") { UseShellExecute = false, RedirectStandardOutput = true };
+                using (Process p = Process.Start(psi))
+                {
+                    foreach (string line in p.StandardOutput.ReadToEnd().Split('\n'))
+                    {
+                        int sp = line.IndexOf(' ');
+                        if (sp > 0 && Regex.IsMatch(line.Substring(sp + 1), namePattern))
+                            return line.Substring(0, sp);
+                    }
+                    p.WaitForExit();
+                }
+                Thread.Sleep(300);
+            } while (DateTime.Now < end);
+            return null;
+        }
+
+        public void Click(string window, int x = 5, int y = 5)
+        {
+            Xdotool("mousemove --window " + window + " " + x + " " + y + " click 1");
+            Thread.Sleep(300);
+        }
+
+        public bool ClickNamed(string namePattern, int seconds = 30)
+        {
+            string w = FindWindow(namePattern, seconds);
+            if (w == null) return false;
+            Click(w);
+            return true;
+        }
+
+        public void Type(string text)
+        {
+            Xdotool("type --delay 20 \"" + text + "\"");
+        }
+
+        public bool WaitForExit(int seconds)
+        {
+            return _Process.WaitForExit(seconds * 1000);
+        }
+
+        public bool HasExited { get { return _Process.HasExited; } }
+
+        public string Log { get { string f = Path.Combine(Dir, "log.txt"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
+
+        public void Dispose()
+        {
+            try { if (!_Process.HasExited) _Process.Kill(); _Process.WaitForExit(5000); } catch { }
+            try { Directory.Delete(Dir, true); } catch { }
+        }
+    }
+}
