@@ -856,6 +856,7 @@ namespace NormeVia
             else
             {
                 _bActivateDoingDiscriber = false;
+                CDoingDiscriber.Activate(null);
             }
         }
         private bool _bActivateDoingDiscriber = false;
@@ -1860,6 +1861,9 @@ namespace NormeVia
 									break;
 								case "Group":
 									go =new CGroupObject(this);
+									break;
+								case "Path":
+									go = new CGraphicPath(this);
 									break;
                                 case "DoingDiscriber":
                                     go = new CDoingDiscriber(this);

@@ -987,6 +987,10 @@ namespace NormeVia
             sw.WriteLine("#ClosedLines=" + Closed.ToString());
             sw.WriteLine("#FillMode=" + ((int)FillMode).ToString());
             sw.WriteLine("#GUID=" + ObjectNumber.ToString());
+            sw.WriteLine("#ForeColor=" + ForeColor.ToArgb().ToString());
+            sw.WriteLine("#BackColor=" + BackColor.ToArgb().ToString());
+            sw.WriteLine("#DashPatternScale=" + DashPatternScale.ToString());
+            sw.WriteLine("#DashPattern=" + string.Join(" ", Array.ConvertAll(DashPattern, f => f.ToString())));
 
             int i = 0;
             for (; i < ref2Points.Count; i++)
@@ -1113,15 +1117,15 @@ namespace NormeVia
                 // Example: "12,30" gives the point (12,30).
                 case "X,Y":
                     int j;
-                    int x, y;
+                    float x, y;
                     j = sValue.IndexOf(",");
-                    x = int.Parse(sValue.Substring(0, j));
+                    x = float.Parse(sValue.Substring(0, j));
                     sValue = sValue.Remove(0, j + 1);
                     j = sValue.IndexOf(",");
                     if (j > 0)
-                        y = int.Parse(sValue.Substring(0, j));
+                        y = float.Parse(sValue.Substring(0, j));
                     else
-                        y = int.Parse(sValue.Substring(0, sValue.Length));
+                        y = float.Parse(sValue.Substring(0, sValue.Length));
                     AddPoint(new PointF(x, y), enmDraggingDirection.ddNone);
                     break;
                 case "DraggingDirecton":

@@ -151,6 +151,40 @@ namespace NormeVia
 			
 		}
 
+		/// <summary>
+		/// The shapes (children other than the path's own brushes) are written before the path and
+		/// listed by number, as a group does, so the loader can take them back into the path.
+		/// </summary>
+		public override bool SaveTo(StreamWriter sw)
+		{
+			foreach(CGraphicObject ch in ChildsList)
+				if(!(ch is CBrush)) ch.SaveTo(sw);
+			return base.SaveTo(sw);
+		}
+
+		protected override bool SaveOwnedParameters(StreamWriter sw)
+		{
+			string objNumbers = "";
+			foreach(CGraphicObject ch in ChildsList)
+				if(!(ch is CBrush)) objNumbers = objNumbers + (objNumbers == "" ? "" : " ") + ch.ObjectNumber.ToString();
+			sw.WriteLine("#ObjectsNumbers = " + objNumbers);
+			return true;
+		}
+
+		protected override void HandleParameters(string ParamName, string sValue)
+		{
+			if(ParamName == "#ObjectsNumbers")
+			{
+				foreach(string n in sValue.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries))
+				{
+					CGraphicObject go = Manager.ObjectByItselfNumber(int.Parse(n));
+					if(go != null) AddObject(go);
+				}
+				return;
+			}
+			base.HandleParameters(ParamName, sValue);
+		}
+
 		public void AddObject(CGraphicObject obj)
 		{
 			// Objects the manager does not hold are ignored, and so are groups and other paths,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
@@ -48,7 +49,7 @@ namespace GraphicUa
             }
         }
 
-        private double K;
+        private double K = 1;
         /// <summary>
         /// The scale factor is read from SCALEVALUE and defaults to 1 in a newly written file.
         /// </summary>
@@ -73,8 +74,38 @@ namespace GraphicUa
 		}
 
 		
+		private void App_AlarmEvent(bool phase)
+		{
+			GraphicViewUa_DoUpdate(MemoryMap.GetSectionIndex(_SectionName));
+		}
+
+		/// <summary>
+		/// Reads the section as 8-byte words time, value, time, value; values are scaled by
+		/// ScaleValue and times kept from going backwards (a smaller one becomes the last + 10).
+		/// </summary>
 		private void GraphicViewUa_DoUpdate(int SectionIndex)
 		{
+			if (SectionIndex < 0) return;
+			ArrayList ar = new ArrayList();
+			lock (MemoryMap)
+			{
+				for (int j = 0; j + 1 < MemoryMap.SectionSize(SectionIndex) / 8; j += 2)
+				{
+					double t = MemoryMap.GetUlong64(SectionIndex, (uint)(j * 8));
+					if (first)
+					{
+						msFilter = t;
+						first = false;
+					}
+					if (t < msFilter) t = msFilter + 10;
+					msFilter = t;
+					ar.Add(t);
+					ar.Add(MemoryMap.GetUlong64(SectionIndex, (uint)((j + 1) * 8)) * ScaleValue);
+				}
+			}
+			ArrayList arr = new ArrayList();
+			arr.Add(ar);
+			Add2Array(arr);
 		}
 
         new protected CChildFrame ParentFrame
@@ -111,6 +142,7 @@ namespace GraphicUa
 
             //Function called on window closing
             Disposed += new EventHandler(OnDisposed);
+            App.AlarmEvent += new CSCADAApp.AlarmDelagate(App_AlarmEvent);
 
             // These defaults are set before the file is read, so AXIS_TEXT_X, AXIS_TEXT_Y and
             // TITLE from the file override them.
@@ -160,6 +192,7 @@ namespace GraphicUa
             String path = "";
             //Reading
             path = DirMan.FilePath("GeneralConfigDir", "graph7.cfg");
+            _FILE_NAME = path;
             // A missing file is only created here, filled from the control's current property
             // values, and nothing is read back. The fonts are then left as they are, and the Arial
             // sizes above are not applied.
@@ -360,6 +393,7 @@ namespace GraphicUa
         {
             // _Settings is assigned in OnCreateControl, after this handler is attached. This
             // handler relies on that method having run to the end.
+            App.AlarmEvent -= new CSCADAApp.AlarmDelagate(App_AlarmEvent);
             SoundManager.Play("CloseWindow");
             _Settings.Dispose();
         }

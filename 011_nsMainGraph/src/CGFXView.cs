@@ -15,7 +15,7 @@ namespace nsMainGraph
 		}
 		public override Type GetViewType()
 		{
-			return typeof(UserViewControl);
+			return typeof(MainGraphView);
 		}
 		public override string GetName()
 		{

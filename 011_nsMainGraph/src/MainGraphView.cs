@@ -184,6 +184,7 @@ namespace nsMainGraph
         protected override void OnCreateControl()
         {
             base.OnCreateControl();
+            Disposed += new EventHandler(OnDisposed);
             // These are set before LoadFromFile so that matching entries in the file override
             // them.
             AxisX = "t,с";
@@ -218,6 +219,7 @@ namespace nsMainGraph
             float TextSZ = 9 ;
             string sFilePath = "" ;
             sFilePath = DirMan.FilePath("GeneralConfigDir", "MainGraph.cfg");
+            _FILE_NAME = sFilePath;
 
             //проверка существует ли файл                
             if (!File.Exists(sFilePath))
@@ -416,6 +418,14 @@ namespace nsMainGraph
                             {
                                 this.TextColor = Color.FromArgb(int.Parse(R));  
                             }                              
+                            if (L == "SCALEVALUE")
+                            {
+                                // One factor for all buffers; a bad value falls back to 1.
+                                double k;
+                                try { k = double.Parse(R); }
+                                catch { k = 1; }
+                                for (int i = 0; i < ScaleValue.Length; i++) ScaleValue[i] = k;
+                            }
                             
                         }
                         // Fonts are rebuilt only after the whole file is read. A parse error

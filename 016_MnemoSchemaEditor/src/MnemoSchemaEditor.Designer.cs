@@ -6,6 +6,7 @@ namespace MnemoSchemaEditor
     using System.Drawing;
     using System.Windows.Forms;
 
+    using NormeVia;
     using NormeVia.MemMapMaker;
 
     /// <summary>
@@ -112,7 +113,7 @@ namespace MnemoSchemaEditor
             ID2x1.Elements[2][0] = 0; ID2x1.Elements[2][1] = 0; ID2x1.Elements[2][2] = 1;
             Matrix3x3 ID1x0 = ID2x0.Clone();
             ID1x0.Invert();
-            ID1x0.Multiply(ID2x1);
+            ID1x0.MultiplyTHISxM(ID2x1);
 
             InitializeComponent();
 
@@ -348,7 +349,7 @@ namespace MnemoSchemaEditor
                     this.gManager.Scale = new PointF(scaleFactor, (scaleFactor));
                     this.gManager.TranslatePoint = (PointF)new Point(((int)point.X), ((int)point.Y));
 
-                    this.Invalidate();
+                    this.grEditor.Invalidate();
                 }
             }
         }
@@ -465,7 +466,7 @@ namespace MnemoSchemaEditor
                     this.gManager.Scale = new PointF(scaleFactor, (scaleFactor));
                     this.gManager.TranslatePoint = (PointF)new Point(((int)point.X), ((int)point.Y));
 
-                    this.Invalidate();
+                    this.grEditor.Invalidate();
                 }
             }
         }
@@ -502,7 +503,7 @@ namespace MnemoSchemaEditor
             this.ModifyCaption();
             this.gManager.RemoveAllObjects();
             this.gManager.SelectedObjects = null;
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -524,7 +525,7 @@ namespace MnemoSchemaEditor
             ArrayList sel = new ArrayList();
             sel.Add(obj);
             this.gManager.SelectedObjects = sel;
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -538,7 +539,7 @@ namespace MnemoSchemaEditor
             ArrayList sel = new ArrayList();
             sel.Add(obj);
             this.gManager.SelectedObjects = sel;
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -552,7 +553,7 @@ namespace MnemoSchemaEditor
             ArrayList sel = new ArrayList();
             sel.Add(obj);
             this.gManager.SelectedObjects = sel;
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -566,7 +567,7 @@ namespace MnemoSchemaEditor
             }
 
             this.gManager.SelectedObjects.Clear();
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -588,7 +589,7 @@ namespace MnemoSchemaEditor
             this.gManager.AddObject(obj);
             this.gManager.SelectedObjects.Clear();
             this.gManager.SelectedObjects.Add(obj);
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -601,7 +602,7 @@ namespace MnemoSchemaEditor
             {
                 item.Checked = true;
                 this.GridMoveItem.Checked = false;
-                this.gManager.WorkingMode = NormeVia.WorkMode.Object;
+                this.gManager.WorkingMode = NormeVia.WorkMode.ComplexSelection;
             }
         }
 
@@ -615,7 +616,7 @@ namespace MnemoSchemaEditor
             {
                 item.Checked = true;
                 this.ObjectWorkItem.Checked = false;
-                this.gManager.WorkingMode = NormeVia.WorkMode.Grid;
+                this.gManager.WorkingMode = NormeVia.WorkMode.SingleSelection;
             }
         }
 
@@ -652,7 +653,7 @@ namespace MnemoSchemaEditor
                     this.gManager.SetNumber2Object(
                         (NormeVia.CGraphicObject)this.gManager.SelectedObjects[0],
                         this.grEditor.TextProperty.ObjectNumber);
-                    this.Invalidate();
+                    this.grEditor.Invalidate();
                 }
             }
         }
@@ -694,7 +695,7 @@ namespace MnemoSchemaEditor
                 this.gManager.BringToBack(a);
             }
 
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -712,7 +713,7 @@ namespace MnemoSchemaEditor
                 this.gManager.BringToFront(a);
             }
 
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -735,7 +736,7 @@ namespace MnemoSchemaEditor
                         a.BackColor = caForm.BackColor;
                     }
 
-                    this.Invalidate();
+                    this.grEditor.Invalidate();
                 }
             }
         }
@@ -746,7 +747,7 @@ namespace MnemoSchemaEditor
         private void ShowGridItem_Click(object sender, System.EventArgs e)
         {
             this.gManager.ShowGrid = !this.gManager.ShowGrid;
-            this.Invalidate();
+            this.grEditor.Invalidate();
         }
 
         /// <summary>
@@ -1001,7 +1002,8 @@ namespace MnemoSchemaEditor
             this.EditMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuItem2,
             this.menuItem4,
-            this.DeleteObjectItem});
+            this.DeleteObjectItem,
+            this.TextProprtyItem});
             this.EditMenu.Text = NormeVia.CLanguageSupport._G("Edit");
             // 
             // menuItem2
@@ -1019,6 +1021,12 @@ namespace MnemoSchemaEditor
             this.DeleteObjectItem.Index = 2;
             this.DeleteObjectItem.Text = NormeVia.CLanguageSupport._G("Remove");
             this.DeleteObjectItem.Click += new System.EventHandler(this.DeleteObjectItem_Click);
+            // 
+            // TextProprtyItem
+            // 
+            this.TextProprtyItem.Index = 3;
+            this.TextProprtyItem.Text = NormeVia.CLanguageSupport._G("TextProperties");
+            this.TextProprtyItem.Click += new System.EventHandler(this.TextPropertyItem);
             // 
             // menuItem9
             // 

@@ -95,6 +95,50 @@ namespace Framework.Tests
             return true;
         }
 
+        /// <summary>The language/OS dialog: the first language (English), the first system (Linux), OK.</summary>
+        public void ChooseLanguageAndSystem()
+        {
+            string dialog = FindWindow("^Выбор языка \\(language selection\\)$");
+            Click(dialog, 30, 48);
+            FindWindow("^Language and system$", 10);
+            Click(dialog, 30, 402);
+            ClickNamed("^OK$");
+        }
+
+        /// <summary>The login dialog: the nick field has the focus, Tab goes to the password.</summary>
+        public void LogIn(string nick, string password)
+        {
+            FindWindow("^Authorization$");
+            Xdotool("key ctrl+a");
+            Type(nick);
+            Xdotool("key Tab");
+            Type(password);
+            ClickNamed("^Apply$");
+        }
+
+        public void Key(string keys)
+        {
+            Xdotool("key " + keys);
+            Thread.Sleep(300);
+        }
+
+        /// <summary>Presses at (x, y) of a window and releases at (x2, y2) of the screen, in steps.</summary>
+        public void Drag(string window, int x, int y, int x2, int y2)
+        {
+            // a point left of or above the window is reached by a relative move (xdotool takes "-6" for an option)
+            Xdotool("mousemove --window " + window + " " + Math.Max(x, 0) + " " + Math.Max(y, 0));
+            if (x < 0 || y < 0)
+                Xdotool("mousemove_relative -- " + Math.Min(x, 0) + " " + Math.Min(y, 0));
+            Xdotool("mousedown 1");
+            for (int i = 1; i <= 5; i++)
+            {
+                Thread.Sleep(150);
+                Xdotool("mousemove --sync " + x2 + " " + (y2 + (5 - i) * 40));
+            }
+            Xdotool("mouseup 1");
+            Thread.Sleep(500);
+        }
+
         public void Type(string text)
         {
             Xdotool("type --delay 20 \"" + text + "\"");

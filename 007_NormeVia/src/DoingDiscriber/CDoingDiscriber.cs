@@ -76,7 +76,7 @@ namespace NormeVia.DoingDiscriber
         public static CDoingDiscriber GetDoingDiscriber(string name)
         {
             for (int i = 0; i < _GlobalDiscribersList.Count; i++)
-                if (_GlobalDiscribersList[i].Name == name) return _GlobalDiscribersList[i];
+                if (_GlobalDiscribersList[i].Text == name) return _GlobalDiscribersList[i];
             return null;
         }
         public static int GetDiscribersCount()
@@ -86,7 +86,7 @@ namespace NormeVia.DoingDiscriber
         public static bool AddDiscriber(CDoingDiscriber discr)
         {
             if (discr == null) return false;
-            // Rejects an instance already in the list, and also one whose Text matches the Name of
+            // Rejects an instance already in the list, and also one whose Text matches the Text of
             // an instance already listed.
             if (_GlobalDiscribersList.Contains(discr) || ((discr != null) && (GetDoingDiscriber(discr.Text) != null))) return false;
             else

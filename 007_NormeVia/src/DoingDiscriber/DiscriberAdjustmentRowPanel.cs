@@ -17,6 +17,7 @@ namespace NormeVia.DoingDiscriber
         {
             if (ActivateObject != null) ActivateObject(sender);
         }
+        public event ActivateDelegate RemoveRow = null;
         private Panel _DiscriberNamePanel = new Panel();
         private Label _DiscriberNameLabel = new Label();
         private DiscriberStateAnimation _AnimationPanel = new DiscriberStateAnimation();
@@ -141,7 +142,7 @@ namespace NormeVia.DoingDiscriber
                 crMaskWindow.Remove += new MaskResultsControl.RemoveDelegate(MaskControlPanel_Remove);
                 UpdateControls();
             }
-            else if (operation == "Add object")
+            else if (operation == "Add object" || operation == "Insert object")
             {
                 CGraphicObject need2Add = Need2AddObject; //получаем текущий объект, добавляемый в анимацию
                 if (need2Add == null) //если таковой отсутствует, значит требуется создать фиктивный объект (невидимый прямоугольник)
@@ -158,9 +159,18 @@ namespace NormeVia.DoingDiscriber
                     else return; }
                 // The bitmap is taken before the object leaves the manager, which is the same
                 // order used in the constructor.
+                // "Insert object" puts the frame first, "Add object" last.
+                if (operation == "Insert object")
+                {
+                    _AnimationPanel.InsertImage(0, need2Add.DrawToBitmap());
+                    _ref2DiscriberState.GraphicsObjects.Insert(0, need2Add);
+                }
+                else
+                {
                 _AnimationPanel.AddImage(need2Add.DrawToBitmap());
-                _ref2GraphManager.RemoveObject(need2Add);
                 _ref2DiscriberState.GraphicsObjects.Add(need2Add);
+                }
+                _ref2GraphManager.RemoveObject(need2Add);
                 // Recalculates bounds for the globally active element, not necessarily the one
                 // that owns this row.
                 if (CDoingDiscriber.ActiveDiscriber != null) CDoingDiscriber.ActiveDiscriber.CalcRect();
@@ -168,6 +178,18 @@ namespace NormeVia.DoingDiscriber
             else if (operation == "Activate state")
             {
                 this.FireActivateObject(_ref2DiscriberState);
+            }
+            else if (operation == "Remove object")
+            {
+                // Drops the last frame, as its own "X" in the frame strip does.
+                int last = _ref2DiscriberState.GraphicsObjects.Count - 1;
+                if (last < 0) return;
+                _AnimationPanel.RemoveImage(last);
+                _ref2DiscriberState.GraphicsObjects.RemoveAt(last);
+            }
+            else if (operation == "Remove row")
+            {
+                if (RemoveRow != null) RemoveRow(_ref2DiscriberState);
             }
         }
         public void Activate(bool bActivate)

@@ -54,6 +54,32 @@ namespace NormeVia.DoingDiscriber
             btnToDropDown.Click += new EventHandler(OnButtonClick);
             _DropDownToGraphManagerList.Add(btnToDropDown);
             this.Controls.Add(btnToDropDown);
+            UpdateControls();
+        }
+        /// <summary>
+        /// Puts a picture at index, moving the ones from there down.
+        /// </summary>
+        public void InsertImage(int index, Image img)
+        {
+            AddImage(img);
+            int last = _ImgList.Count - 1;
+            PictureBox pb = _ImgList[last]; _ImgList.RemoveAt(last); _ImgList.Insert(index, pb);
+            Button b = _RemoveBtnList[last]; _RemoveBtnList.RemoveAt(last); _RemoveBtnList.Insert(index, b);
+            b = _DropDownToGraphManagerList[last]; _DropDownToGraphManagerList.RemoveAt(last); _DropDownToGraphManagerList.Insert(index, b);
+            UpdateControls();
+        }
+        /// <summary>
+        /// Takes the picture at index away without raising an event.
+        /// </summary>
+        public void RemoveImage(int index)
+        {
+            _ImgList[index].Dispose();
+            _RemoveBtnList[index].Dispose();
+            _DropDownToGraphManagerList[index].Dispose();
+            _RemoveBtnList.RemoveAt(index);
+            _DropDownToGraphManagerList.RemoveAt(index);
+            _ImgList.RemoveAt(index);
+            UpdateControls();
         }
         /// <summary>
         /// Both kinds of button share this handler, and which list the sender belongs to decides

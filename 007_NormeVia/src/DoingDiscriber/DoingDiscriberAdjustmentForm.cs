@@ -102,8 +102,10 @@ namespace NormeVia.DoingDiscriber
             // Removing it from the manager leaves the graphic owned only by the state, so it is
             // not drawn twice.
             _ref2GraphManager.RemoveObject(_addedObject);
+            CDoingDiscriber.ActiveDiscriber.CalcRect();
             DiscriberAdjustmentRowPanel stateRow = new DiscriberAdjustmentRowPanel(_ref2GraphManager,CLanguageSupport._G("StateNumber") + (_DiscribersRows.Count + 1).ToString(), CDoingDiscriber.ActiveDiscriber.DiscribersState[CDoingDiscriber.ActiveDiscriber.DiscribersState.Count-1]);
             stateRow.ActivateObject += new DiscriberAdjustmentRowPanel.ActivateDelegate(darp_ActivateObject);
+            stateRow.RemoveRow += new DiscriberAdjustmentRowPanel.ActivateDelegate(darp_RemoveRow);
             stateRow.BorderStyle = BorderStyle.FixedSingle;
             stateRow.Visible = true;
             // Rows are stacked at a fixed 380-pixel pitch; the third row, for example, starts at 2
@@ -138,6 +140,30 @@ namespace NormeVia.DoingDiscriber
             _ref2GraphManager.Parent.Invalidate();
         }
 
+        /// <summary>
+        /// Takes the state out of the active discriber, gives its frames back to the canvas and
+        /// closes the gap in the rows, keeping row i on DiscribersState[i].
+        /// </summary>
+        void darp_RemoveRow(DiscriberState sender)
+        {
+            CDoingDiscriber discriber = CDoingDiscriber.ActiveDiscriber;
+            int index = discriber.DiscribersState.IndexOf(sender);
+            if (index < 0) return;
+            discriber.DiscribersState.RemoveAt(index);
+            foreach (CGraphicObject go in sender.GraphicsObjects) _ref2GraphManager.AddObject(go);
+            if (discriber.ActiveStateIndex == index) discriber.ActiveStateIndex = -1;
+            else if (discriber.ActiveStateIndex > index) discriber.ActiveStateIndex--;
+            discriber.CalcRect();
+            _DiscribersRows[index].Dispose();
+            _DiscribersRows.RemoveAt(index);
+            for (int i = 0; i < _DiscribersRows.Count; i++)
+            {
+                _DiscribersRows[i].Top = i * 380 + _MainControlLayer.AutoScrollPosition.Y;
+                _DiscribersRows[i].SetName(CLanguageSupport._G("StateNumber") + (i + 1).ToString());
+            }
+            _ref2GraphManager.Parent.Invalidate();
+        }
+
         private void CreateWndByDiscriber(CDoingDiscriber discriber)
         {
             // With no active discriber the dialog opens with no rows.
@@ -147,6 +173,7 @@ namespace NormeVia.DoingDiscriber
                 // The label counts rows already built, so state i is shown as number i + 1.
                 DiscriberAdjustmentRowPanel stateRow = new DiscriberAdjustmentRowPanel(_ref2GraphManager, CLanguageSupport._G("StateNumber") + (_DiscribersRows.Count + 1).ToString(), discriber.DiscribersState[i]);
                 stateRow.ActivateObject += new DiscriberAdjustmentRowPanel.ActivateDelegate(darp_ActivateObject);
+            stateRow.RemoveRow += new DiscriberAdjustmentRowPanel.ActivateDelegate(darp_RemoveRow);
                 if (discriber.ActiveStateIndex == i)
                     stateRow.Activate(true);
                 else
@@ -185,6 +212,7 @@ namespace NormeVia.DoingDiscriber
             this.OkBtn.TabIndex = 0;
             this.OkBtn.Text = CLanguageSupport._G("ApplyText");
             this.OkBtn.UseVisualStyleBackColor = true;
+            this.OkBtn.DialogResult = System.Windows.Forms.DialogResult.OK;
             // 
             // CancelBtn
             // 
@@ -194,6 +222,7 @@ namespace NormeVia.DoingDiscriber
             this.CancelBtn.TabIndex = 0;
             this.CancelBtn.Text = CLanguageSupport._G("CancelText");
             this.CancelBtn.UseVisualStyleBackColor = true;
+            this.CancelBtn.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // 
             // AddStateBtn
             // 

@@ -107,8 +107,13 @@ namespace NormeVia.MemMapMaker
             Width += 1;
         }
 
+        /// <summary>
+        /// Gives the listed sections to the project, as "LoadAtProject" does, and closes.
+        /// </summary>
         void OkBtn_Click(System.Object sender, System.EventArgs e)
         {
+            SaveToProject_Click(sender, e);
+            Close();
         }
 
         void CancelBtn_Click(System.Object sender, System.EventArgs e)
@@ -339,8 +344,7 @@ namespace NormeVia.MemMapMaker
                     string s = sr.ReadLine();
                     s = sr.ReadLine(); // строка с версией: version=...
                     GetSParams(s, out sParam, out sName);
-                    // double.Parse uses the current culture. SaveAs writes "0,26", which parses as
-                    // 0.26 only where ',' is the decimal separator.
+                    // double.Parse uses the current culture, the one SaveAs writes the version in.
                     if (double.Parse(sName) == 0.1)
                     {
                         // Format 0.1 lines are "name = bytes" with no buffer count, so every
@@ -424,9 +428,9 @@ namespace NormeVia.MemMapMaker
                 using (StreamWriter sw = new StreamWriter(fname))
                 {
                     sw.WriteLine("MEMORY MAP FILE (QUABETOR's structure), created by MemMapEditor:" + DateTime.Now.ToString());
-                    // The comma in "0,26" is read back through double.Parse in LoadMemMap, so the
-                    // current culture decides whether it is recognised.
-                    sw.WriteLine("version = 0,26 ");
+                    // Written in the current culture, as LoadMemMap reads it back through
+                    // double.Parse.
+                    sw.WriteLine("version = " + (0.26).ToString() + " ");
                     for (int i = 0; i < SectionsList.Items.Count; i++)
                     {
                         sw.WriteLine(
