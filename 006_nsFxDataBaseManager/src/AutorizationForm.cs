@@ -73,6 +73,9 @@ namespace nsFxDataBaseManager
 		#region [Database operations]
 		bool Login(string name, string psw)
 		{
+			if(_dbManager.CheckUser(name, psw) != UserError.OPERATION_IS_VALID)
+				return false;
+			_dbManager.SetCurrentUser(name);
 			return true;
 		}
 		#endregion

@@ -102,6 +102,18 @@ namespace nsFxDataBaseManager
 		{
 			return Refresh();
 		}
+		public override bool InitInstance()
+		{
+			LoadFromBase();
+			_AdminManager = new Admin(this);
+			InitToolBar();
+			UserChanged += new UserChangedDelegate(OnUserChanged);
+			return true;
+		}
+		private string DataBaseFile
+		{
+			get{ return System.IO.Path.Combine(Path, "ScadaBase.xml"); }
+		}
 		private void InitToolBar()
 		{
 			_SelfToolBar = new DockedControl();
@@ -130,7 +142,7 @@ namespace nsFxDataBaseManager
 
 			App.MainWnd.AddControl2ToolStripContainer(
 				ToolStripBar, 
-				enmDockSite.DS_TOP, 
+				enmDockSite.Top, 
 				new Guid("c2d0c74c-390f-46f7-9ac5-8c20e0dc9129"));	
 		}
 
@@ -164,22 +176,22 @@ namespace nsFxDataBaseManager
 			string pass, string fio, int AccsessLevel, object Tag)
 		{
 			if(_DataSet == null)
-				return CreateUserError.INTERNAL;
+				return CreateUserError.DATABASE_ERROR;
 			if(!IsConnected)
-				return CreateUserError.INTERNAL;
+				return CreateUserError.DATABASE_ERROR;
 			System.Data.DataRow row;
 
 			System.Data.DataTable table = _DataSet.Tables["SCADAUSERS"];
 			if(table == null)
-				return CreateUserError.INTERNAL;
+				return CreateUserError.DATABASE_ERROR;
 
 			row = table.NewRow();
 
 			if(nickname=="")
-				return CreateUserError.EMPTY_NICK;
+				return CreateUserError.NICK_IS_NOT_SET;
 			row["NICK"] = nickname;
 			if(pass=="")
-				return CreateUserError.EMPTY_PASS;
+				return CreateUserError.PASSWORD_IS_NOT_SET;
 			row["PASS"] = pass;
 			if(fio=="")
 				row["FIO"] = "unnamed";
@@ -194,17 +206,17 @@ namespace nsFxDataBaseManager
 			}
 			catch(System.Data.ConstraintException)
 			{
-				return CreateUserError.ALREADY_EXIST;
+				return CreateUserError.ALREADY_EXISTS;
 			}
 
 			bool bl = Refresh();
 			if(!bl)
 			{
 				LoadFromBase();
-				return CreateUserError.INTERNAL;
+				return CreateUserError.DATABASE_ERROR;
 			}
 
-			return CreateUserError.YES;
+			return CreateUserError.OPERATION_IS_VALID;
 		}
 
 		public override void CreateNewMessageRow(
@@ -216,7 +228,7 @@ namespace nsFxDataBaseManager
 		{
 			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
 				"DBDir",
-				DateTime.Today.ToShortDateString() + ".msg");
+				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
 			if(!File.Exists(FileSpec))
 			{
@@ -262,7 +274,7 @@ namespace nsFxDataBaseManager
 		{
 			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
 				"DBDir",
-				DateTime.Today.ToShortDateString() + ".msg");
+				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
 			if(!File.Exists(FileSpec))
 			{
@@ -323,35 +335,117 @@ namespace nsFxDataBaseManager
 
 		public override bool LoadFromBase()
 		{
-            return true;
+			try
+			{
+				XmlDocument doc = new XmlDocument();
+				doc.Load(DataBaseFile);
+				Decrypt(doc, TripleDESKey);
+				DataSet stored = new DataSet();
+				stored.ReadXml(new XmlNodeReader(doc), XmlReadMode.ReadSchema);
+				_StoredBase = stored;
+			}
+			catch
+			{
+				_OkConnection = false;
+				return false;
+			}
+			_OkConnection = true;
+			foreach(DataTable t in _StoredBase.Tables)
+				if(!FillTable(t.TableName))
+					return false;
+			return true;
 		}
 
 		public override bool Refresh()
 		{
+			if(!IsConnected)
+				return false;
+			foreach(DataTable t in _DataSet.Tables)
+				if(!UpdateTable(t.TableName))
+					return false;
+			try
+			{
+				XmlDocument doc = new XmlDocument();
+				using(StringWriter sw = new StringWriter())
+				{
+					_StoredBase.WriteXml(sw, XmlWriteMode.WriteSchema);
+					doc.LoadXml(sw.ToString());
+				}
+				Encrypt(doc, "SCADAUSERS", TripleDESKey);
+				doc.Save(DataBaseFile);
+			}
+			catch
+			{
+				return false;
+			}
 			return true;
 		}
 
+		// The base as last read from or written to the file.
+		private DataSet _StoredBase = new DataSet("ScadaBase");
+
 		private bool FillTable(string tablename)
 		{
+			DataTable src = _StoredBase.Tables[tablename];
+			if(src == null)
+				return false;
+			DataTable dst = _DataSet.Tables[tablename];
+			if(dst == null)
+			{
+				dst = src.Clone();
+				_DataSet.Tables.Add(dst);
+			}
+			dst.Clear();
+			foreach(DataRow row in src.Rows)
+				dst.ImportRow(row);
+			dst.AcceptChanges();
 			return true;
 		}
 
 		private bool UpdateTable(string tablename)
 		{
+			DataTable t = _DataSet.Tables[tablename];
+			if(t == null)
+				return false;
+			t.AcceptChanges();
+			if(_StoredBase.Tables.Contains(tablename))
+				_StoredBase.Tables.Remove(tablename);
+			_StoredBase.Tables.Add(t.Copy());
 			return true;
-		}		
+		}
 
 		public void ClearMessagesTable()
 		{
 		}
 
+		private DataRow FindUser(string user)
+		{
+			DataTable table = _DataSet.Tables["SCADAUSERS"];
+			if(table != null)
+				foreach(DataRow row in table.Rows)
+					if(row["NICK"].ToString() == user)
+						return row;
+			return null;
+		}
 		public override UserError CheckUser(string user, string pass)
 		{
-			return UserError.ERR;
+			if(_DataSet.Tables["SCADAUSERS"] == null)
+				return UserError.TABLE_NOT_FOUND;
+			DataRow row = FindUser(user);
+			if(row == null)
+				return UserError.USER_NOT_FOUND;
+			if(Convert.ToInt32(row["LOCKED"]) != 0)
+				return UserError.USER_LOCKED;
+			if(row["PASS"].ToString() != pass)
+				return UserError.INVALID_PASSWORD;
+			return UserError.OPERATION_IS_VALID;
 		}
 		public override int GetAccessLevel(string user)
 		{
-			return 0;
+			DataRow row = FindUser(user);
+			if(row == null)
+				return -1;
+			return Convert.ToInt32(row["ACCESSLEVEL"]);
 		}
 		public string GetUserName(string user)
 		{
@@ -359,26 +453,72 @@ namespace nsFxDataBaseManager
 		}
 		public override string GetCurrentUserNick()
 		{
-			return "Admin";
+			DataTable table = _DataSet.Tables["CURRENTUSER"];
+			if(table == null || table.Rows.Count == 0)
+				return "";
+			return table.Rows[0]["NICK"].ToString();
 		}
 		public override void SetCurrentUser(string user)
 		{
+			DataTable table = _DataSet.Tables["CURRENTUSER"];
+			if(table == null)
+				return;
+			table.Clear();
+			table.Rows.Add(new object[]{ user });
+			Refresh();
 		}
 		public void LockUser(string user)
 		{
+			DataRow row = FindUser(user);
+			if(row == null)
+				return;
+			row["LOCKED"] = 1;
+			Refresh();
 		}
 		public void UnLockUser(string user)
 		{
+			DataRow row = FindUser(user);
+			if(row == null)
+				return;
+			row["LOCKED"] = 0;
+			Refresh();
 		}
 		public void GetMessage(string sectionName, int nbit, int bitState, out string sMessage, out Color Clr)
 		{
 			Clr = Color.Red;
 			sMessage = "";
+			DataTable map = _DataSet.Tables["MESSAGESMAP"];
+			if(map == null)
+				return;
+			foreach(DataRow row in map.Rows)
+				if(row["SECTION"].ToString() == sectionName &&
+					Convert.ToInt32(row["BIT"]) == nbit &&
+					Convert.ToInt32(row["STATE"]) == bitState)
+				{
+					GetJournalMessage(row["CODE"].ToString(), out sMessage, out Clr);
+					return;
+				}
 		}
 		public void GetJournalMessage(string code, out string sMessage, out Color Clr)
 		{
 			Clr = Color.Red;
 			sMessage = "";
+			DataTable sources = _DataSet.Tables["SOURCES"];
+			if(sources == null)
+				return;
+			foreach(DataRow src in sources.Rows)
+			{
+				DataTable table = _DataSet.Tables[src["TABLE"].ToString()];
+				if(table == null)
+					continue;
+				foreach(DataRow row in table.Rows)
+					if(row["CODE"].ToString() == code)
+					{
+						sMessage = row["MESSAG"].ToString();
+						Clr = Color.FromArgb((int)(uint)Convert.ToDouble(row["FORECOLOR"]));
+						return;
+					}
+			}
 		}
 
 		private void GetMessageParams(string sIn, out string Left, out string Right)
@@ -400,7 +540,7 @@ namespace nsFxDataBaseManager
 
 			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
 				"DBDir",
-				DateTime.Today.ToShortDateString() + ".msg");
+				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
 			if(!File.Exists(FileSpec))
 				return;
@@ -413,6 +553,12 @@ namespace nsFxDataBaseManager
 					GetMessageParams(sCode, out sTime, out sUser);
 					if(sTime == "")
 						continue;
+					string[] fields = sCode.Split('#');
+					if(fields.Length == 4 && fields[2] == code)
+					{
+						sMessage = fields[2];
+						Clr = Color.FromArgb(int.Parse(fields[3]));
+					}
 				}
 			}
 		}

@@ -395,6 +395,8 @@ namespace MDIArhitech
 				return false;
 			}
 
+			// a change of user is journalled (message 888)
+			DBManager.UserChanged += new MainDataBase.UserChangedDelegate(_AdminTool_UserChanged);
 			m_MainWnd = new MyMainFrame();
 
 			_MDIUserViewManager = new MDIChildsAdjustmentForm(this);
@@ -539,6 +541,7 @@ namespace MDIArhitech
 			DirectoryManager.Add("CoreComponentsDir", CDirectoryManager.FromUniversalPath(rootDir + @"CoreComponents"));
 			DirectoryManager.Add("UpdatesDir",
 				CDirectoryManager.FromUniversalPath(rootDir + @"Updates"));
+			DirectoryManager.Add("DBDir", CDirectoryManager.FromUniversalPath(rootDir + @"DataBase"));
 
 			SoundManager.SoundsDirKey = "SoundsDir";
 			SoundManager.SoundsSchemasDirKey = "SoundsSchemasDir";

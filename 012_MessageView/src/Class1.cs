@@ -119,7 +119,7 @@ namespace MessageView
                 {
                     OnEventPointerChanged();
                     // The stored pointer is updated only after the new slots have been processed.
-                    m_iPtrNewPointer = memoryMap.GeRealPtr(m_NewPointerSectionIndex);
+                    m_iPtrNewPointer = memoryMap.GetSectionPtr(m_NewPointerSectionIndex);
                 }
             }
         }
@@ -234,7 +234,8 @@ namespace MessageView
                         // reaches the next slot.
                         dt = new DateTime(2006, 01, 1, 0, 0, 0);
                     }
-
+                    // The event goes to the journal and the panel with the next message flush.
+                    App.AddMessage("&&", msg, dt);
                 }
                 OldEventPointer++;
             }

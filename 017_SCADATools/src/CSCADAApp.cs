@@ -426,7 +426,7 @@ namespace SCADATools
       _SoundManager = new ScadaSoundManager();
       return base.InitInstance();
     }
-    private void _AdminTool_UserChanged(string user, int access)
+    protected void _AdminTool_UserChanged(string user, int access)
     {
       AddMessage("FX SCADA", 888, DateTime.Now);
     }
