@@ -486,6 +486,9 @@ namespace MDIArhitech
 		/// <returns></returns>
 		public override bool ExitInstance()
 		{
+			// General.cfg (sound scheme, user view) is read at start, so it is written at exit.
+			if (_MDIUserViewManager != null)
+				SaveCofiguration();
 			return base.ExitInstance();
 		}
 

@@ -328,6 +328,8 @@ namespace MDIArhitech
             // wrong layout. This undoes the Sorted = true set in CreateNavigationBar.
             UserviewCombo.Sorted = false;
             string[] files = System.IO.Directory.GetFiles(_ref2App.DirectoryManager.Get("UsersViewDir"), "*.usv");
+            // Name order, as the previous/next buttons step through it (the file system may list in any order).
+            Array.Sort(files, StringComparer.OrdinalIgnoreCase);
             foreach (string file in files)
             {
                 // Strip the extension, then the directory. Example: "Views\Shift A.usv" gives

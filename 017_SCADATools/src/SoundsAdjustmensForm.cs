@@ -89,6 +89,8 @@ namespace SCADATools {
 			_NeedNoUpdateCombobox = true;
 			
 			UpdateSchemasCombobox();
+			// The refilled list shows the current scheme again, as after saving one.
+			CurrentSoundShemaName = _CurrentSoundSchemaName ?? "";
 			_NeedNoUpdateCombobox = false;
 			  
 		}
@@ -208,9 +210,9 @@ namespace SCADATools {
 		/// Обновляет список Схем(только имена файлов)
 		protected void UpdateSchemasCombobox() 
 		{
-			// The list is filled from this array; each entry is turned relative to the schemes
+			// The list is filled from the *.shh files; each entry is turned relative to the schemes
 			// directory and its extension stripped, e.g. "Night.shh" becomes "Night".
-			string[] files = new string[2]{"",""};
+			string[] files = Directory.GetFiles(DirectoryManager.Get(_SoundManager.SoundsSchemasDirKey), "*.shh");
 			string location = null;
 			SchemsComboBox.Items.Clear();
 			foreach( string file in files ) 

@@ -45,6 +45,7 @@ namespace FXSoundPlayer
             // returns true.
             sp.SoundLocation = s;
             sp.Load();
+            SoundLocation = s;
             return true;
         }//LoadFile
 

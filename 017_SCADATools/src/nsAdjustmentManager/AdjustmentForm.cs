@@ -35,6 +35,8 @@ namespace nsAdjustmentManager
 		{
 			App = app;			
 			this.GlobalAdjustmentsMenuItem.Text = DalreVia.CLanguageSupport._G("GlobalSettings");
+			// The form is built before the language is loaded, so the caption is taken again here.
+			this.Text = DalreVia.CLanguageSupport._G("Settings");
 			if (this.MainWnd.AdjustmentsItem.Menu == null)
 				this.MainWnd.AdjustmentsItem.Menu = new ContextMenu ();
 			this.MainWnd.AdjustmentsItem.Menu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[]{this.GlobalAdjustmentsMenuItem});
