@@ -45,6 +45,8 @@ namespace ExternalGraphicsManager
             {
                 components.Dispose();
             }
+            if (disposing)
+                App.AlarmEvent -= new CSCADAApp.AlarmDelagate(App_AlarmEvent);
             base.Dispose(disposing);
         }
 
@@ -276,6 +278,26 @@ namespace ExternalGraphicsManager
             SectionsGraphicsNamesList.Font = new Font("Arial Cyr", 10.0f, FontStyle.Regular);
             // This runs after the columns exist, because loading adds rows with five subitems.
             LoadSettings();
+            App.AlarmEvent += new CSCADAApp.AlarmDelagate(App_AlarmEvent);
+        }
+
+        /// <summary>
+        /// Every 500 ms: each configured section whose write pointer moved since the last look is
+        /// handed to the section-changed delegate.
+        /// </summary>
+        private void App_AlarmEvent(bool phase)
+        {
+            if (ManagerGraphicMap == null || _SectionChangedDelegate == null)
+                return;
+            foreach (DictionaryEntry de in ManagerGraphicMap)
+            {
+                OneGraphicManagerDataStrust value = de.Value as OneGraphicManagerDataStrust;
+                int index = MemoryMap.GetSectionIndex(de.Key as string);
+                if (index < 0 || !MemoryMap.IsSectionWasUpdated(index, value._SectionPtr))
+                    continue;
+                value._SectionPtr = MemoryMap.GetSectionPtr(index);
+                _SectionChangedDelegate(index);
+            }
         }
 
         private void AddButton_Click(object sender, EventArgs e)
@@ -374,6 +396,7 @@ namespace ExternalGraphicsManager
             public string _ScaleValue;
             public string _FileName;
             public List<double> _DataBuffer = new List<double>();
+            public int _SectionPtr;
             public StreamWriter _FileSaveStream;
 
             public void FlushData()
@@ -439,7 +462,10 @@ namespace ExternalGraphicsManager
                     // Hashtable.Add throws on a duplicate key, so two rows with the same section
                     // name make Apply fail. The trend name is passed as the constructor's fname
                     // argument. The new entry has no stream open.
-                    ManagerGraphicMap.Add(sect, new OneGraphicManagerDataStrust(graph, xaxis, yaxis, scalevalue));
+                    OneGraphicManagerDataStrust item = new OneGraphicManagerDataStrust(graph, xaxis, yaxis, scalevalue);
+                    // Only writes to the section made after this point are recorded.
+                    item._SectionPtr = MemoryMap.GetSectionPtr(sect);
+                    ManagerGraphicMap.Add(sect, item);
                 }
             }
             else

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using DalreVia;
 using System.Drawing;
 using GarraLio;
-using DalreVia.Resources;
 using SCADATools;
 using System.IO;
 using System.Collections;
@@ -170,11 +169,22 @@ namespace ExternalGraphicsManager
         private void OnSectionChanged(Int32 SectionIndex)
         {
 
+            StartingDetect(SectionIndex);
             // Section changes are ignored until a start has been seen.
             if (_bStartWasDetected == false)
                 return;
 
             _bDataInProgress = true;
+
+            // The section's trend gets one point: the time (ms since 2000) and the section's first UInt16.
+            foreach (DictionaryEntry de in _Settings.ManagerGraphicMap)
+            {
+                if (MemoryMap.GetSectionIndex(de.Key as String) != SectionIndex)
+                    continue;
+                ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust Item = de.Value as ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust;
+                Item._DataBuffer.Add(App.Date2Milliseconds(DateTime.Now));
+                Item._DataBuffer.Add(MemoryMap.GetUInt16(SectionIndex, 0));
+            }
 
             _bDataInProgress = false;
         }

@@ -383,7 +383,7 @@ namespace ExternalGraphicsManager
 				for (;;)
 				{
 					sTmp = sr.ReadLine();
-					if (sr.EndOfStream)
+					if (sTmp == null)
 					{
 						break;
 					}
@@ -425,6 +425,8 @@ namespace ExternalGraphicsManager
 		protected override void OnCreateControl()
 		{
 			base.OnCreateControl();
+			// The layout made while the form was still hidden took the panel for hidden.
+			RecalcLayout();
 		}
 
 		private void OnTryToLoadGraphic(object sender, MouseEventArgs e)

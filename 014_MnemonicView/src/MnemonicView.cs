@@ -126,7 +126,7 @@ namespace MnemonicView
                     for (Int32 i = 0; i < CDoingDiscriber.GetDoingDiscriber(j).DiscribersState.Count; i++)
                     {
                         CDoingDiscriber dd = CDoingDiscriber.GetDoingDiscriber(j);
-                        CDoingDiscriber.DiscriberState ds = dd.DiscribersState[i];
+                        DiscriberState ds = dd.DiscribersState[i];
                         Int32 bool_res = 1;
                         // A state with no register tests keeps bool_res at 1 and so matches at
                         // once; states after it are never reached.
@@ -167,6 +167,7 @@ namespace MnemonicView
         {
             if (disposing)
             {
+                (CWinApp.App as CSCADAApp).AlarmEvent -= new CSCADAApp.AlarmDelagate(CMyXView_AlarmEvent);
                 SoundManager.Stop();
                 if (components != null)
                 {
@@ -269,7 +270,7 @@ namespace MnemonicView
             CChildFrame Frame = (CChildFrame)this.Parent;
             gManager = new CGraphObjectsManager();
             gManager.Parent = this;
-            gManager.SetConverterStringFunction(new NormeVia.CGraphObjectsManager._GfnDelegate(CLanguageSupport._G));
+            gManager.SetConverterStringFunction(new NormeVia.CGraphObjectsManager._GfnDelegate(DalreVia.CLanguageSupport._G));
             string FileName = DirectoryManager.FilePath("ModelsDir", MnemonicName);
             // Model file from ModelsDir; subclasses pick a different file by overriding
             // MnemonicName.

@@ -217,7 +217,7 @@ namespace nsMisanex485
 					if (_DevStruct.IsEqual(ts) == false)
 					{
 						//проверка номера порта
-						ArrayList cpl = MISANEX485_DEVICE.GetFreeDevicesList();					
+						System.Collections.Generic.List<int> cpl = MISANEX485_DEVICE.GetFreeDevicesList();					
 						// New settings are taken only if the port they name is in the list of free
 						// devices; if it is not, the earlier settings are kept.
 						if (cpl.Contains(ts.DevNumber) == false)							

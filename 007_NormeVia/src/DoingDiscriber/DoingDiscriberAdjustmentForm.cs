@@ -173,7 +173,7 @@ namespace NormeVia.DoingDiscriber
                 // The label counts rows already built, so state i is shown as number i + 1.
                 DiscriberAdjustmentRowPanel stateRow = new DiscriberAdjustmentRowPanel(_ref2GraphManager, CLanguageSupport._G("StateNumber") + (_DiscribersRows.Count + 1).ToString(), discriber.DiscribersState[i]);
                 stateRow.ActivateObject += new DiscriberAdjustmentRowPanel.ActivateDelegate(darp_ActivateObject);
-            stateRow.RemoveRow += new DiscriberAdjustmentRowPanel.ActivateDelegate(darp_RemoveRow);
+                stateRow.RemoveRow += new DiscriberAdjustmentRowPanel.ActivateDelegate(darp_RemoveRow);
                 if (discriber.ActiveStateIndex == i)
                     stateRow.Activate(true);
                 else

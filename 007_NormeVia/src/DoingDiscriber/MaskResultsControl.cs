@@ -64,8 +64,9 @@ namespace NormeVia.DoingDiscriber
         }
 
         /// <summary>
-        /// Lists the manager's sections and shows the condition; a condition whose section is not
-        /// in the map gets the first one, and masks are sized to the section's byte length.
+        /// Lists the manager's sections and shows the condition; a new condition (no section yet)
+        /// gets the first one, and masks are sized to the section's byte length. A condition on a
+        /// section the map lacks is shown as it is.
         /// </summary>
         public void FillValues()
         {
@@ -77,7 +78,7 @@ namespace NormeVia.DoingDiscriber
                 SectionCombo.Items.Add(_ref2GraphManager.MemMapSectionsInfo[i].RegName);
                 if (_ref2GraphManager.MemMapSectionsInfo[i].RegName == _Section.RegName) sel = i;
             }
-            if (sel < 0 && SectionCombo.Items.Count > 0) sel = 0;
+            if (sel < 0 && string.IsNullOrEmpty(_Section.RegName) && SectionCombo.Items.Count > 0) sel = 0;
             _bFilling = false;
             SectionCombo.SelectedIndex = sel;
             if (sel < 0) ShowBytes();

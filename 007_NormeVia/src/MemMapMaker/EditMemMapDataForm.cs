@@ -310,7 +310,7 @@ namespace NormeVia.MemMapMaker
             label5.Name = "label5";
             label5.Size = new Size(112, 13);
             label5.TabIndex = 1;
-            label5.Text = CLanguageSupport._G("�������� ��������");
+            label5.Text = CLanguageSupport._G("StartValue");
             // 
             // EditMemMapDataForm
             // 

@@ -532,6 +532,7 @@ namespace NormeVia.MemMapMaker
                 SectionsList.Items.Add(memMapListItem);
             }
             RefreshSectionsList();
+            UpdateTotalAndMomentaryMemMapSize();
         }
 
 		/// <summary>
