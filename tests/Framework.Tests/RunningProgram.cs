@@ -129,11 +129,16 @@ namespace Framework.Tests
             Xdotool("mousemove --window " + window + " " + Math.Max(x, 0) + " " + Math.Max(y, 0));
             if (x < 0 || y < 0)
                 Xdotool("mousemove_relative -- " + Math.Min(x, 0) + " " + Math.Min(y, 0));
+            Thread.Sleep(200);
             Xdotool("mousedown 1");
-            for (int i = 1; i <= 5; i++)
+            Thread.Sleep(300);
+            // the pointer travels in steps from where it was pressed, as a hand moves it
+            string[] at = Regex.Replace(Xdotool("getmouselocation"), "[a-z]+:", "").Split(' ');
+            int sx = int.Parse(at[0]), sy = int.Parse(at[1]);
+            for (int i = 1; i <= 10; i++)
             {
-                Thread.Sleep(150);
-                Xdotool("mousemove --sync " + x2 + " " + (y2 + (5 - i) * 40));
+                Xdotool("mousemove " + (sx + (x2 - sx) * i / 10) + " " + (sy + (y2 - sy) * i / 10));
+                Thread.Sleep(100);
             }
             Xdotool("mouseup 1");
             Thread.Sleep(500);
