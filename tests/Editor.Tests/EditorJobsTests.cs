@@ -144,6 +144,35 @@ namespace Editor.Tests
             }
         }
 
+        static void HoldCtrl(bool down)
+        {
+            // Control.ModifierKeys follows the X keyboard state of the program's own window
+            using (var p = System.Diagnostics.Process.Start("xdotool", down ? "mousemove 50 50 keydown ctrl" : "keyup ctrl"))
+                p.WaitForExit();
+            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+        }
+
+        [Fact]
+        public void CtrlDragCopiesTheSelection()
+        {
+            using (var c = new Canvas())
+            using (var f = new Form { StartPosition = FormStartPosition.Manual, Location = Point.Empty, Size = new Size(200, 200) })
+            {
+                var rect = c.Place("DrawRectangle", new Point(100, 100), new Point(200, 200));
+                c.Click(150, 150);
+                f.Show();
+                HoldCtrl(true);
+                try
+                {
+                    Assert.Equal(Keys.Control, Control.ModifierKeys & Keys.Control);
+                    c.Drag(150, 150, 211, 187);
+                }
+                finally { HoldCtrl(false); }
+                Assert.Equal(2, c.M.ObjectsQuantity());
+                Assert.Contains(new RectangleF(80, 72, 48, 48), c.Objects().Select(Rect));
+            }
+        }
+
         [Fact]
         public void DraggingEmptySpacePansTheCanvas()
         {
