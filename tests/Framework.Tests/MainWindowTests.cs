@@ -30,6 +30,10 @@ namespace Framework.Tests
                 // the toolbar the trends manager and the time synchroniser add their buttons to
                 DockedControl bar = frame.GetDockedControlByGuid(new Guid("5cd8d2fe-f86d-4d15-84d9-2c4bfcffdd21")) as DockedControl;
                 Assert.NotNull(bar);
+                // a button added after docking (as the plug-ins do) keeps the bar inside its panel
+                bar.Add(new DockedControlButton("", "x", null, 0));
+                Assert.True(bar.Parent.Height > bar.Bottom);
+                Assert.True(bar.Top >= menu.Bottom || bar.Left >= menu.Right);
 
                 frame.DoFullScreenMode();
                 Assert.Equal(Screen.PrimaryScreen.Bounds, frame.Bounds);

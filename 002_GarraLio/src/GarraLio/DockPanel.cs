@@ -699,9 +699,16 @@ namespace GarraLio
 				ctrl.MouseMove += new MouseEventHandler(ctrl_MouseMove);
 				ctrl.MouseDown += new MouseEventHandler(ctrl_MouseDown);
 				ctrl.MouseUp += new MouseEventHandler(ctrl_MouseUp);
-				// A bar that grows after docking (buttons added later) resizes the panel.
-				ctrl.SizeChanged += new EventHandler(DockPanel_DockChanged);
+				// A bar that grows after docking (buttons added later) re-lays the rows and the panel
+				// (DockedControl swallows OnSizeChanged, so its client size is what tells).
+				ctrl.ClientSizeChanged += new EventHandler(DockedBar_SizeChanged);
 			}
+			DockPanel_DockChanged(null, null);
+		}
+
+		private void DockedBar_SizeChanged(object sender, EventArgs e)
+		{
+			ResortControls(null);
 			DockPanel_DockChanged(null, null);
 		}
 
@@ -728,7 +735,7 @@ namespace GarraLio
 				ctrl.MouseMove -= new MouseEventHandler(ctrl_MouseMove);
 				ctrl.MouseDown -= new MouseEventHandler(ctrl_MouseDown);
 				ctrl.MouseUp -= new MouseEventHandler(ctrl_MouseUp);
-				ctrl.SizeChanged -= new EventHandler(DockPanel_DockChanged);
+				ctrl.ClientSizeChanged -= new EventHandler(DockedBar_SizeChanged);
 				ResortControls(null);
 				DockPanel_DockChanged(null, null);
             }
