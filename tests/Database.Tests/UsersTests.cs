@@ -51,6 +51,38 @@ namespace Database.Tests
         }
 
         [Fact]
+        public void ChangeUserButton_LogsInAnotherUser()
+        {
+            _fx.Db.CreateNewUser("shift", "s1", "Shift operator", 2, null);
+            string changedTo = null;
+            MainDataBase.UserChangedDelegate h = (nick, level) => changedTo = nick + level;
+            _fx.Db.UserChanged += h;
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f is AutorizationForm && f.Visible)
+                    {
+                        t.Stop();
+                        ((TextBox)Field(f, "LoginTextBox")).Text = "shift";
+                        ((TextBox)Field(f, "PasswordTextBox")).Text = "s1";
+                        Call(f, "OKBtn_Click", null, EventArgs.Empty);
+                        return;
+                    }
+            };
+            t.Start();
+            try
+            {
+                object admin = Field(_fx.Db, "_AdminManager");
+                admin.GetType().GetMethod("OnShowAutorizationForm", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(admin, new object[] { null, EventArgs.Empty });
+            }
+            finally { t.Dispose(); _fx.Db.UserChanged -= h; }
+            Assert.Equal("shift", _fx.Db.GetCurrentUserNick());
+            Assert.Equal("shift2", changedTo);
+        }
+
+        [Fact]
         public void NewUserForm_CreatesAUserThatLogsInAfterARestart()
         {
             NewUserForm f;
