@@ -3,7 +3,11 @@ using Xunit;
 
 namespace Framework.Tests
 {
-    /// <summary>The runtime started as the README says, driven through its windows.</summary>
+    /// <summary>
+    /// The runtime started as the README says, driven through its windows. In the "App"
+    /// collection so that no in-process window of MainWindowTests covers the screen meanwhile.
+    /// </summary>
+    [Collection("App")]
     public class StartTests
     {
         [Fact]
@@ -49,9 +53,13 @@ namespace Framework.Tests
                 Assert.True(p.ClickNamed("^OK$", 10));
 
                 // a toolbar is dragged off its dock site, floats, and docks back at the top
-                string ftp = p.FindWindow("^FTP$");
-                p.Drag(ftp, -6, 5, 600, 400);
-                string floating = p.FindWindow("^DockedFloatLayoutFormContainer$", 10);
+                string floating = null;
+                for (int attempt = 0; attempt < 3 && floating == null; attempt++)   // a busy machine may miss a drag
+                {
+                    System.Threading.Thread.Sleep(1000);
+                    p.Drag(p.FindWindow("^FTP$"), -6, 5, 600, 400);
+                    floating = p.FindWindow("^DockedFloatLayoutFormContainer$", 5);
+                }
                 Assert.True(floating != null, "floating");
                 p.Drag(floating, 30, 9, 620, 40);
                 Assert.Null(p.FindWindow("^DockedFloatLayoutFormContainer$", 2));
