@@ -122,7 +122,7 @@ namespace Framework.Tests
             Thread.Sleep(300);
         }
 
-        /// <summary>Presses at (x, y) of a window and releases at (x2, y2) of the screen, in steps.</summary>
+        /// <summary>Presses at (x, y) of a window and releases at (x2, y2) of the screen, moving across, then up or down.</summary>
         public void Drag(string window, int x, int y, int x2, int y2)
         {
             // a point left of or above the window is reached by a relative move (xdotool takes "-6" for an option)
@@ -132,12 +132,15 @@ namespace Framework.Tests
             Thread.Sleep(200);
             Xdotool("mousedown 1");
             Thread.Sleep(300);
-            // the pointer travels in steps from where it was pressed, as a hand moves it
+            // the pointer travels in steps from where it was pressed, first across, then up or down
             string[] at = Regex.Replace(Xdotool("getmouselocation"), "[a-z]+:", "").Split(' ');
             int sx = int.Parse(at[0]), sy = int.Parse(at[1]);
-            for (int i = 1; i <= 10; i++)
+            for (int i = 1; i <= 20; i++)
             {
-                Xdotool("mousemove " + (sx + (x2 - sx) * i / 10) + " " + (sy + (y2 - sy) * i / 10));
+                if (i <= 10)
+                    Xdotool("mousemove " + (sx + (x2 - sx) * i / 10) + " " + sy);
+                else
+                    Xdotool("mousemove " + x2 + " " + (sy + (y2 - sy) * (i - 10) / 10));
                 Thread.Sleep(100);
             }
             Xdotool("mouseup 1");

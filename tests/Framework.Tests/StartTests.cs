@@ -52,18 +52,18 @@ namespace Framework.Tests
                 Assert.True(p.ClickNamed("^About$"));
                 Assert.True(p.ClickNamed("^OK$", 10));
 
-                // a toolbar is dragged off its dock site, floats, and docks back at the top
+                // the menu bar is dragged off the top dock site, floats, and docks back at the top
                 string floating = null;
                 for (int attempt = 0; attempt < 3 && floating == null; attempt++)   // a busy machine may miss a drag
                 {
                     System.Threading.Thread.Sleep(1000);
-                    p.Drag(p.FindWindow("^FTP$"), -6, 5, 600, 400);
+                    p.Drag(p.FindWindow("^File$"), -6, 5, 600, 400);
                     floating = p.FindWindow("^DockedFloatLayoutFormContainer$", 5);
                 }
                 Assert.True(floating != null, "floating");
-                p.Drag(floating, 30, 9, 620, 40);
+                p.Drag(floating, 30, 9, 620, 10);
                 Assert.Null(p.FindWindow("^DockedFloatLayoutFormContainer$", 2));
-                Assert.True(p.FindWindow("^FTP$", 2) != null, "p.FindWindow('^FTP$', 2)");
+                Assert.NotNull(p.FindWindow("^File$", 2));
             }
         }
 
