@@ -453,15 +453,17 @@ namespace NormeVia
                 if (_DashPattern != null)
                 {
                     // A pattern of zero or one value draws a solid line. Longer patterns switch
-                    // the pen to a custom dash built from a copy, so the stored pattern is never
-                    // altered by the pen.
+                    // the pen to a custom dash scaled in a copy, so the stored pattern is never
+                    // altered by the pen. The pen's DashPattern getter returns a copy too, so the
+                    // scaled copy is handed to the pen whole.
                     if (_DashPattern.Length <= 1)
                         m_CurrPen.DashStyle = DashStyle.Solid;
                     else
                     {
                         m_CurrPen.DashStyle = DashStyle.Custom;
-                        m_CurrPen.DashPattern = (float[])_DashPattern.Clone();
-                        for (int i = 0; i < m_CurrPen.DashPattern.Length; i++) m_CurrPen.DashPattern[i] *= _DashPatternScale;
+                        float[] scaled = (float[])_DashPattern.Clone();
+                        for (int i = 0; i < scaled.Length; i++) scaled[i] *= _DashPatternScale;
+                        m_CurrPen.DashPattern = scaled;
                     }
                 }
             }
@@ -999,7 +1001,9 @@ namespace NormeVia
                 // Each point is written as two lines, coordinates first and direction second. The
                 // loader applies the direction to the last point it added, so this order must not
                 // change.
-                sw.WriteLine("X,Y=" + drp.point.X.ToString() + "," + drp.point.Y.ToString());
+                // The comma separates the coordinates, so they are written with the invariant
+                // culture's decimal point, whatever the current culture.
+                sw.WriteLine("X,Y=" + drp.point.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + drp.point.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 sw.WriteLine("DraggingDirecton=" + drp.DraggingDirecton);
             }
 
@@ -1018,14 +1022,15 @@ namespace NormeVia
                 ShapeBrush.SaveTo(sw);
                 sw.WriteLine("#ShapeBrush = END");
             }
-            // Newlines are escaped as backslash plus 'n' so the text stays on one line of the
-            // file. HandleParameters reverses this when the file is read.
+            // Newlines and carriage returns are escaped as backslash plus 'n' or 'r' so the text
+            // stays on one line of the file. HandleParameters reverses this when the file is read.
             String s = Text;
             for (int j = 0; j < s.Length; j++)
-                if (s[j] == '\n')
+                if (s[j] == '\n' || s[j] == '\r')
                 {
+                    String esc = s[j] == '\n' ? "\\n" : "\\r";
                     s = s.Remove(j, 1);
-                    s = s.Insert(j, "\\n");
+                    s = s.Insert(j, esc);
                 }
             sw.WriteLine("#Text = " + s);
             sw.WriteLine("#Visible = " + Visible.ToString());
@@ -1084,18 +1089,18 @@ namespace NormeVia
                     break;
                 case "#Type":
                     break;
-                // The two characters backslash and 'n' written by SaveTo become a format
-                // placeholder. The placeholder is then filled with a real newline, restoring
-                // multi-line text.
+                // The two characters backslash and 'n' or 'r' written by SaveTo become a real
+                // newline or carriage return again, restoring multi-line text.
                 case "#Text":
                     String s = sValue;
                     for (int i = 0; i + 1 < s.Length; i++)
-                        if (s[i] == '\\' && s[i + 1] == 'n')
+                        if (s[i] == '\\' && (s[i + 1] == 'n' || s[i + 1] == 'r'))
                         {
+                            String ch = s[i + 1] == 'n' ? "\n" : "\r";
                             s = s.Remove(i, 2);
-                            s = s.Insert(i, "{0}");
+                            s = s.Insert(i, ch);
                         }
-                    Text = string.Format(s, '\n');
+                    Text = s;
                     break;
                 case "#ClosedLines":
                     Closed = bool.Parse(sValue);
@@ -1113,19 +1118,20 @@ namespace NormeVia
                     FillMode = (enmFillMode)int.Parse(sValue);
                     break;
                 // The value is "x,y", optionally followed by more comma-separated text. x is the
-                // text up to the first comma, y is the text up to the next comma or the end.
-                // Example: "12,30" gives the point (12,30).
+                // text up to the first comma, y is the text up to the next comma or the end; both
+                // are read with the invariant culture SaveTo writes them in.
+                // Example: "12.5,30" gives the point (12.5,30).
                 case "X,Y":
                     int j;
                     float x, y;
                     j = sValue.IndexOf(",");
-                    x = float.Parse(sValue.Substring(0, j));
+                    x = float.Parse(sValue.Substring(0, j), System.Globalization.CultureInfo.InvariantCulture);
                     sValue = sValue.Remove(0, j + 1);
                     j = sValue.IndexOf(",");
                     if (j > 0)
-                        y = float.Parse(sValue.Substring(0, j));
+                        y = float.Parse(sValue.Substring(0, j), System.Globalization.CultureInfo.InvariantCulture);
                     else
-                        y = float.Parse(sValue.Substring(0, sValue.Length));
+                        y = float.Parse(sValue.Substring(0, sValue.Length), System.Globalization.CultureInfo.InvariantCulture);
                     AddPoint(new PointF(x, y), enmDraggingDirection.ddNone);
                     break;
                 case "DraggingDirecton":

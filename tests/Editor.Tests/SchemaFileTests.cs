@@ -68,6 +68,47 @@ namespace Editor.Tests
             }
         }
 
+        [Fact]
+        public void TextWithBracesAndCarriageReturnsComesBack()
+        {
+            string file = Path.Combine(dir, "t.m2d");
+            using (var c = new Canvas())
+            {
+                c.Place("PlaceText", new Point(500, 100), new Point(500, 100)).Text = "Level {1}\r\nTank";
+                c.M.SaveTo(file, false);
+            }
+            using (var c = new Canvas())
+            {
+                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                Assert.Equal("Level {1}\r\nTank", Assert.Single(c.Objects()).Text);
+            }
+        }
+
+        [Fact]
+        public void FractionalPointsComeBackWhereTheDecimalSeparatorIsAComma()
+        {
+            string file = Path.Combine(dir, "c.m2d");
+            var old = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+            try
+            {
+                string before;
+                using (var c = new Canvas())
+                {
+                    c.M.GridStep = 5;
+                    before = Points(c.Place("DrawEllipse", new Point(0, 0), new Point(20, 30)));
+                    Assert.Contains(",5", before);
+                    c.M.SaveTo(file, false);
+                }
+                using (var c = new Canvas())
+                {
+                    Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                    Assert.Equal(before, Points(Assert.Single(c.Objects())));
+                }
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = old; }
+        }
+
         static string[] Describe(CGraphObjectsManager m)
         {
             return Enumerable.Range(0, m.ObjectsQuantity()).Select(i => m.GetObject(i))
@@ -86,7 +127,7 @@ namespace Editor.Tests
             File.WriteAllLines(file, new[] {
                 "#DateTime=" + DateTime.Now, "#Version=" + 0.62f, "#Rights=x",
                 "#ManagerInfo=Curve", "#Object=Curve", "#FillMode=3",
-                "X,Y=" + xy.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator),
+                "X,Y=" + xy,
                 "DraggingDirecton=ddAlways", "X,Y=100,100", "DraggingDirecton=ddAlways",
                 "#EndObject", "#End Model" });
             using (var c = new Canvas())
