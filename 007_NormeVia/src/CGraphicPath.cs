@@ -109,8 +109,6 @@ namespace NormeVia
                 // The outline takes its colour from the shape brush, so the pen's own brush is
                 // replaced on every draw.
                 m_CurrPen.Brush = ShapeBrush.UsingBrush;
-                // Only the last child's figure is outlined, because the path is reset before each
-                // child is added.
                 g.DrawPath(m_CurrPen, _MYGP);
             }
 
@@ -214,12 +212,13 @@ namespace NormeVia
 			for(int i = 0; i < ChildsList.Count; i++)
 			{
 				
-				// Children are measured before the visibility check, so even hidden ones get their
-				// bounds refreshed.
+				// Children are measured before the brush check, so the brushes get their bounds
+				// refreshed too.
 				ChildsList[i].CalcRect();
-				// Only visible children set the bounds. If none qualify, the start values stay and
-				// the rectangle is built from those extremes.
-				if(!ChildsList[i].Visible)continue;
+				// The shapes set the bounds, hidden as they all are inside a path; the path's own
+				// brushes do not. If none qualify, the start values stay and the rectangle is built
+				// from those extremes.
+				if(ChildsList[i] is CBrush)continue;
 				
 				if(ChildsList[i].ObjectRectangle.Left < minx)		minx = ChildsList[i].ObjectRectangle.Left;
 				if(ChildsList[i].ObjectRectangle.Top < miny)		miny = ChildsList[i].ObjectRectangle.Top;
@@ -239,7 +238,8 @@ namespace NormeVia
 			bool isFirst = true;
 			for(int i = 0; i < ChildsList.Count; i++)
 			{
-				_MYGP.Reset();
+				// Each child opens its own figure, so the outline keeps every child's figure.
+				_MYGP.StartFigure();
 				
 				if(ChildsList[i] is CLineObject)
 				{

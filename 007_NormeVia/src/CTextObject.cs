@@ -232,13 +232,15 @@ namespace NormeVia
         {
           if ((FillMode & enmFillMode.fmSolid) == enmFillMode.fmSolid)
           {
-            // The text is skipped until CalcRect has built _ccTextFont at least once.
+            // The text is skipped until CalcRect has built _ccTextFont at least once. It is
+            // drawn from the corner of the object rectangle, which CalcRect places by the
+            // alignment.
             if (_ccTextFont != null)
             {
               if (!UseStringsIdenifyers)
-                g.DrawString(this.Text, _ccTextFont, this.FillBrush.UsingBrush, ref2Points[0].point);
+                g.DrawString(this.Text, _ccTextFont, this.FillBrush.UsingBrush, my_Rect.Location);
               else
-                g.DrawString(Manager._G(this.Text), _ccTextFont, this.FillBrush.UsingBrush, ref2Points[0].point);
+                g.DrawString(Manager._G(this.Text), _ccTextFont, this.FillBrush.UsingBrush, my_Rect.Location);
             }
           }
         }
@@ -358,6 +360,7 @@ namespace NormeVia
       if (Text == "" || Text == null) s = g.MeasureString("Hello World", TextFont);
       else if (UseStringsIdenifyers == false) s = g.MeasureString(Text, TextFont);
       else s = g.MeasureString(Manager._G(Text), TextFont);
+      g.Dispose();
 
       //исходя из данных расчитываем положение исходной точки
       float newX = p.point.X;
