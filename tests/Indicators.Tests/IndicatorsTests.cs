@@ -120,6 +120,26 @@ namespace Indicators.Tests
             }
             finally { Thread.CurrentThread.CurrentCulture = old; }
         }
+
+        [Fact]
+        public void MapSavedWithACommaOpensWhereTheSeparatorIsADot()
+        {
+            CultureInfo old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            string path = Path.Combine(F.TempDir, "comma.dat");
+            File.WriteAllLines(path, new[] { "MEMORY MAP FILE", "version = 0,26 ", "NOTP = 88, 10" });
+            try
+            {
+                using (Canvas c = new Canvas())
+                {
+                    MemMapEditForm f = new MemMapEditForm(c.M);
+                    Assert.True((bool)Modal.Call(f, "LoadMemMap", path));
+                    Assert.Equal(new[] { "1 NOTP 88 10" }, Rows(f));
+                    f.Dispose();
+                }
+            }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
+        }
     }
 
     /// <summary>Indicators (CDoingDiscriber) made and edited in the schema editor.</summary>
@@ -296,6 +316,23 @@ namespace Indicators.Tests
                 Assert.Same(second, dd.DiscribersState.Single());
                 Assert.Equal(0, dd.ActiveStateIndex);
                 Assert.True(c.M.IsObjectPresents(pending));
+            }
+        }
+
+        [Fact]
+        public void AddStateWithNoActiveIndicatorLeavesTheObjectOnTheCanvas()
+        {
+            using (Canvas c = new Canvas())
+            {
+                CDoingDiscriber.Activate(null);
+                CEllipseObject e = c.Add(new CEllipseObject(c.M, new RectangleF(40, 40, 40, 40)));
+                using (DoingDiscriberAdjustmentForm af = new DoingDiscriberAdjustmentForm(c.M, e))
+                {
+                    af.Show();
+                    Modal.Field<Button>(af, "AddStateBtn").PerformClick();
+                    Assert.Empty(Modal.Field<List<DiscriberAdjustmentRowPanel>>(af, "_DiscribersRows"));
+                }
+                Assert.True(c.M.IsObjectPresents(e));
             }
         }
 

@@ -310,12 +310,8 @@ namespace NormeVia.DoingDiscriber
                 for (int j = 0; j < DiscribersState[i].GraphicsObjects.Count; j++)
             {
                 RectangleF rnown = DiscribersState[i].GraphicsObjects[j].ObjectRectangle;
-                if (rnown.X < rnow.X) rnow.X = rnown.X;
-                // Only the width is copied, not the right edge measured from rnow.X, so the result
-                // is exact only when the widest frame also starts furthest left.
-                if (rnown.X + rnown.Width > rnow.X + rnow.Width) rnow.Width = rnown.Width;
-                if (rnown.Y < rnow.Y) rnow.Y = rnown.Y;
-                if (rnown.Y + rnown.Height > rnow.Y + rnow.Height) rnow.Height = rnown.Height;
+                // The first frame replaces the inverted start; each later one widens the union.
+                rnow = rnow.Width < 0 ? rnown : RectangleF.Union(rnow, rnown);
             }
             ObjectRectangle = rnow;
         }

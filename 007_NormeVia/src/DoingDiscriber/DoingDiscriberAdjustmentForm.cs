@@ -91,11 +91,11 @@ namespace NormeVia.DoingDiscriber
         /// <summary>
         /// Moves the pending graphic out of the graph manager into a new state of the active
         /// discriber; it runs at most once per placed graphic because the field is cleared at the
-        /// end.
+        /// end. With no active discriber the graphic stays on the canvas.
         /// </summary>
         private void AddStateBtn_Click(object sender, EventArgs e)
         {
-            if (_addedObject == null) return;
+            if (_addedObject == null || CDoingDiscriber.ActiveDiscriber == null) return;
             DiscriberState state = new DiscriberState();
             state.GraphicsObjects.Add(_addedObject);
             CDoingDiscriber.ActiveDiscriber.DiscribersState.Add(state);

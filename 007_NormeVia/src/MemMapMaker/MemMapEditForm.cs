@@ -344,8 +344,9 @@ namespace NormeVia.MemMapMaker
                     string s = sr.ReadLine();
                     s = sr.ReadLine(); // строка с версией: version=...
                     GetSParams(s, out sParam, out sName);
-                    // double.Parse uses the current culture, the one SaveAs writes the version in.
-                    if (double.Parse(sName) == 0.1)
+                    // SaveAs writes the version in the current culture, so a map saved where the
+                    // decimal separator is a comma says "0,26"; either separator is read here.
+                    if (double.Parse(sName.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) == 0.1)
                     {
                         // Format 0.1 lines are "name = bytes" with no buffer count, so every
                         // section gets 20 buffers.
@@ -373,7 +374,7 @@ namespace NormeVia.MemMapMaker
                             SaveDataFlag = false;
                         }
                     }
-                    else if (double.Parse(sName) == 0.26)
+                    else if (double.Parse(sName.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) == 0.26)
                     {
                         while (!sr.EndOfStream)
                         {
