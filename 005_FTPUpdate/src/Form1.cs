@@ -148,7 +148,7 @@ namespace FTP_Update
             }
             catch 
             {
-                result = "";
+                result = null;
             }
 
 
@@ -168,7 +168,7 @@ namespace FTP_Update
 
                 string str = GetStringResponse(ftp);
                 //replace CRLF to CR, remove last instance
-                if (str == "") return null;
+                if (str == null) return null;
                 str = str.Replace("\r\n", "\r").TrimEnd('\r');
 
                 return new FTPdirectory(str, _lastDirectory);
@@ -230,7 +230,7 @@ namespace FTP_Update
                 using (Stream datastream = response.GetResponseStream())
                 {
                     //Create a file stream to hold the file
-                    using (FileStream fs = targetFI.OpenWrite())
+                    using (FileStream fs = targetFI.Create())
                     {
                         try
                         {
@@ -545,7 +545,12 @@ namespace FTP_Update
 
         private void bkgndWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Error != null) return; // There was an error during the operation.
+            bkgndWorker = null;
+            if (e.Error != null) // There was an error during the operation.
+            {
+                OperationLabel2.Text = CLanguageSupport._G("ErrorText") + ": " + e.Error.Message;
+                return;
+            }
                 
             if (e.Cancelled == true)
             {

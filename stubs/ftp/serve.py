@@ -15,7 +15,6 @@ HOSTS_LINE = "127.0.0.1 " + HOST_NAME
 USER = "update@update-server.example"
 PASSWORD = "<password>"
 
-# The tree must hold no empty directory: the form takes an empty LIST for a lost connection.
 TREE = {
     "version.txt": "Update package\n",
     "DocumentsViews/Readme.txt": "Views updated from the FTP server\n",

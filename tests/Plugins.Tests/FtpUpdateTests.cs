@@ -66,7 +66,7 @@ namespace Plugins.Tests
             return form;
         }
 
-        static string RunUpdate(FTP_Updeter_Form form)
+        static string RunUpdate(FTP_Updeter_Form form, bool close = true)
         {
             SynchronizationContext old = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
@@ -74,14 +74,15 @@ namespace Plugins.Tests
             {
                 form.Show();
                 Label status = form.Controls.OfType<Label>().Single(l => l.Name == "OperationLabel2");
-                string[] ends = { CLanguageSupport._G("UpdateComplete"), CLanguageSupport._G("NoFTPConnection") };
+                status.Text = "";   // a second run on the same form waits for its own end
+                string[] ends = { CLanguageSupport._G("UpdateComplete"), CLanguageSupport._G("NoFTPConnection"), CLanguageSupport._G("ErrorText") + ": " };
                 form.Controls.OfType<Button>().Single(b => b.Name == "button3").PerformClick();
-                AppFixture.PumpUntil(() => status.Text == ends[0] || status.Text == ends[1], 60000);
+                AppFixture.PumpUntil(() => status.Text == ends[0] || status.Text == ends[1] || status.Text.StartsWith(ends[2]), 60000);
                 return status.Text;
             }
             finally
             {
-                form.Close();
+                if (close) form.Close();
                 SynchronizationContext.SetSynchronizationContext(old);
             }
         }
@@ -118,6 +119,60 @@ namespace Plugins.Tests
             finally
             {
                 foreach (string f in local) File.Delete(f);
+            }
+        }
+
+        [Fact]
+        public void UpdateOverAnEarlierLongerDownloadKeepsOnlyTheNewContent()
+        {
+            Serve("fresh.txt", DateTime.Now.AddHours(1));
+            File.WriteAllText(Path.Combine(_updates, "fresh.txt"), "fresh.txt of an earlier update, longer than today's\n");
+            StartServer();
+
+            Assert.Equal(CLanguageSupport._G("UpdateComplete"), RunUpdate(NewForm()));
+            Assert.Equal("fresh.txt from the server\n", File.ReadAllText(Path.Combine(_updates, "fresh.txt")));
+        }
+
+        [Fact]
+        public void UpdateGoesOnPastAnEmptyServerDirectory()
+        {
+            string empty = Directory.CreateDirectory(Path.Combine(_served, "Empty")).FullName;
+            try
+            {
+                StartServer();
+                Assert.Equal(CLanguageSupport._G("UpdateComplete"), RunUpdate(NewForm()));
+                Assert.True(File.Exists(Path.Combine(_updates, "update_complete.end")));
+            }
+            finally
+            {
+                Directory.Delete(empty);
+            }
+        }
+
+        [Fact]
+        public void UpdateShowsAnErrorAndCanRunAgain()
+        {
+            StartServer();
+            foreach (string d in Directory.GetDirectories(_served)) Directory.Delete(d, true);
+            foreach (string f in Directory.GetFiles(_served)) File.Delete(f);
+            Serve("stale.txt", DateTime.Now.AddDays(-400));
+            string local = Path.Combine(_exeDir, "stale.txt");
+            File.WriteAllText(local, "local\n");
+            Directory.Delete(_updates, true);   // nothing new, and no folder for update_complete.end
+            FTP_Updeter_Form form = NewForm();
+            try
+            {
+                string first = RunUpdate(form, false);
+                Directory.CreateDirectory(_updates);
+                string second = RunUpdate(form);
+
+                Assert.StartsWith(CLanguageSupport._G("ErrorText") + ": ", first);
+                Assert.Equal(CLanguageSupport._G("UpdateComplete"), second);
+            }
+            finally
+            {
+                Directory.CreateDirectory(_updates);
+                File.Delete(local);
             }
         }
 
