@@ -40,6 +40,7 @@ namespace MDIArhitech
 		/// <returns>Успешность операции</returns>
 		protected bool TryToReadAssembly(string name)
 		{
+			bool bViewAdded = false;
 			// пытаемся загрузить как dll
 			try
 			{
@@ -68,10 +69,7 @@ namespace MDIArhitech
 							try
 							{
 								AddViewAttribute(Activator.CreateInstance(t));
-								// Returning here stops the type scan, so one file contributes at
-								// most one view, and any drivers, external objects or database
-								// manager declared after it in the same file are not created.
-								return true;
+								bViewAdded = true;
 							}
 							catch
 							{
@@ -158,7 +156,7 @@ namespace MDIArhitech
 
 			// Files holding only drivers, external objects or a database manager also return
 			// false; true means only that a view was added.
-			return false;
+			return bViewAdded;
 		}
 		/// <summary>
 		/// Пытается загрузить сборку как внутренний объект приложения
