@@ -715,7 +715,7 @@ namespace MDIArhitech
             string str = sr.ReadLine();
             // Only a "#Frame=" line right after "#ManagerInfo" starts the block. Otherwise nothing
             // more is read, and the entry keeps its default guid and an empty rectangle.
-            if (str.Contains("#Frame="))
+            if (str != null && str.Contains("#Frame="))
             {
                 CSCADAApp.GetSParams(str, out key, out value);
                 HandleParameters(key, value, cs);
@@ -723,7 +723,7 @@ namespace MDIArhitech
                 {
                     // Read all parameters from file
                     string s = sr.ReadLine();
-                    if (s == "#EndFrame")
+                    if (s == null || s == "#EndFrame")
                         break;
                     CSCADAApp.GetSParams(s, out key, out value);
                     HandleParameters(key, value, cs);
@@ -759,11 +759,11 @@ namespace MDIArhitech
 
                 // Every "#ManagerInfo" line opens a frame block, which LoadParams reads up to
                 // "#EndFrame". Any other line between blocks is ignored. Reading stops at "#End
-                // Model", the last line SaveMDIChilds writes.
+                // Model", the last line SaveMDIChilds writes, or at the end of a file cut short.
                 while (true)
                 {
                     str = sr.ReadLine();
-                    if (str == "#End Model")
+                    if (str == null || str == "#End Model")
                         break;
                     CSCADAApp.GetSParams(str, out key, out value);
                     if (key == "#ManagerInfo")
