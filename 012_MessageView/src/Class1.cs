@@ -223,7 +223,7 @@ namespace MessageView
                     DateTime dt;
                     // The high and low 16-bit words are joined into one value. For example, hi 1
                     // and lo 5 give 65541.
-                    UInt64 Time = (UInt64)((time_hi << 16) | time_lo);
+                    UInt64 Time = (UInt64)(((uint)time_hi << 16) | time_lo);
                     try
                     {
                         dt = App.Sec2Date(Time);
