@@ -366,7 +366,7 @@ namespace DalreVia
 				return false;
 			}
 
-			originalDLL = INstr.Substring(0, i - 2);
+			originalDLL = INstr.Substring(0, i - 1);
 
 			if (i == INstr.Length)
 			{

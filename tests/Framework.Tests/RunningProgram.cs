@@ -26,12 +26,15 @@ namespace Framework.Tests
             }
         }
 
-        public RunningProgram(string exe = "MDIArhitech.exe")
+        /// <param name="prepare">Changes the copied folder (a configuration file) before the start.</param>
+        public RunningProgram(string exe = "MDIArhitech.exe", Action<string> prepare = null)
         {
             Dir = Path.Combine(Path.GetTempPath(), "fxrun" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(RepoRoot, "run"), Dir);
             foreach (string f in new[] { "MemMap.wl", "log.txt" })
                 File.Delete(Path.Combine(Dir, f));
+            if (prepare != null)
+                prepare(Dir);
             ProcessStartInfo psi = new ProcessStartInfo("mono", exe) { WorkingDirectory = Dir, UseShellExecute = false };
             _Process = Process.Start(psi);
         }

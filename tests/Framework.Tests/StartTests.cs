@@ -68,6 +68,17 @@ namespace Framework.Tests
         }
 
         [Fact]
+        public void RenameLineWithoutABlankBeforeTheArrowCopiesTheLibrary()
+        {
+            using (RunningProgram p = new RunningProgram(prepare: dir => File.WriteAllText(Path.Combine(dir, "Configuration", "OS.cfg"), "[Linux]\nOS{0}Linux{0}libMemMap.so->MemMap.wl\n")))
+            {
+                p.ChooseLanguageAndSystem();
+                Assert.True(p.FindWindow("^Authorization$", 40) != null, "p.FindWindow('^Authorization$', 40)");
+                Assert.Equal(File.ReadAllBytes(Path.Combine(p.Dir, "OS", "Linux", "libMemMap.so")), File.ReadAllBytes(Path.Combine(p.Dir, "MemMap.wl")));
+            }
+        }
+
+        [Fact]
         public void ExitInTheLoginDialogEndsTheProgram()
         {
             using (RunningProgram p = new RunningProgram())
