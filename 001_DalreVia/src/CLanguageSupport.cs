@@ -108,10 +108,10 @@ namespace DalreVia {
             if (Separator < 0)
                 return false;
             ++Separator;
-            // The value runs from the first quote to the last one, so inner quotes are kept; with
-            // a single quote the length is negative and Substring throws.
+            // The value runs from the first quote to the last one, so inner quotes are kept; a
+            // line with a single quote has no value and is skipped.
             int Separator2 = input.LastIndexOf('\"');
-            if (Separator2 < 0)
+            if (Separator2 < Separator)
                 return false;
 
             val = input.Substring(Separator, Separator2 - Separator);

@@ -59,6 +59,17 @@ namespace Framework.Tests
         }
 
         [Fact]
+        public void LanguageLineWithOneQuoteIsSkipped()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "@Half = \"no closing quote\n@After = \"loaded\"\n");
+            Assert.True(CLanguageSupport.LoadFromFile(file));
+            File.Delete(file);
+            Assert.Equal("????", CLanguageSupport._G("Half"));
+            Assert.Equal("loaded", CLanguageSupport._G("After"));
+        }
+
+        [Fact]
         public void ShippedLanguageHasEveryKeyOfTheFramework()
         {
             Assert.True(CLanguageSupport.LoadFromFile(Path.Combine("Language", "English", "Language.txt")));
