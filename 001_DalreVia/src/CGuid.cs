@@ -65,7 +65,7 @@ namespace DalreVia
 
 		public static bool operator ==(CGuid g1, CGuid g2)
 		{
-			return g1.m_Guid == g2.m_Guid;
+			return Object.Equals(g1, g2);
 		}
 		
 		public static bool operator !=(CGuid g1, CGuid g2)

@@ -70,6 +70,15 @@ namespace Framework.Tests
         }
 
         [Fact]
+        public void CGuidComparedWithNull()
+        {
+            CGuid none = null, g = new CGuid(Guid.NewGuid());
+            Assert.True(none == null);
+            Assert.True(g != null);
+            Assert.True(g == new CGuid((Guid)g));
+        }
+
+        [Fact]
         public void ShippedLanguageHasEveryKeyOfTheFramework()
         {
             Assert.True(CLanguageSupport.LoadFromFile(Path.Combine("Language", "English", "Language.txt")));
