@@ -287,6 +287,9 @@ namespace DalreVia
             }
             catch
             {
+                // A document made above for this frame leaves the manager again.
+                if (bCreateNew)
+                    m_vDocuments.Remove(doc);
                 return null;
             }
 
@@ -309,12 +312,18 @@ namespace DalreVia
 
 
         /// <summary>
-        /// Overload for a document attribute: looks its guid up among the frame guids of the open
-        /// documents.
+        /// Overload for a document attribute: true if a document of this attribute is open, which
+        /// it stays only while it has a frame.
         /// </summary>
         public bool IsFramePresent(CMDIDocumentAttribute va)
         {
-            return IsFramePresent(va.GetGuid());
+            foreach (CDocument doc in m_vDocuments)
+            {
+                if (doc.guid == va.GetGuid())
+                    return true;
+            }//foreach
+
+            return false;
         }
 
         /// <summary>

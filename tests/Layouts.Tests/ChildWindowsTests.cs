@@ -123,5 +123,14 @@ namespace Layouts.Tests
             Assert.Same(a, CustomChildFrame.FocusedChild);
             Assert.False(F.App.DocManager.IsFramePresent(LayoutFixture.ViewGuids[1]));
         }
+
+        [Fact]
+        public void AnOpenWindowIsFoundByItsDocumentAttribute()
+        {
+            CMDIDocumentAttribute doc = F.App.DocManager.GetViewAttribute(LayoutFixture.ViewGuids[0]).DocAttribute;
+            Assert.False(F.App.DocManager.IsFramePresent(doc));
+            F.Open(LayoutFixture.ViewGuids[0], new Rectangle(10, 10, 300, 200));
+            Assert.True(F.App.DocManager.IsFramePresent(doc));
+        }
     }
 }
