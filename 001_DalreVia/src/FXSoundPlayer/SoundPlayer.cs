@@ -13,7 +13,7 @@ namespace FXSoundPlayer
         public string SoundLocation
         {
             get { return _SoundLocation; }
-            set { _SoundLocation = value; }
+            set { _SoundLocation = value; sp.SoundLocation = value; }
         }
 
         public SoundPlayer()
@@ -45,7 +45,7 @@ namespace FXSoundPlayer
             // returns true.
             sp.SoundLocation = s;
             sp.Load();
-            SoundLocation = s;
+            _SoundLocation = s;
             return true;
         }//LoadFile
 
