@@ -97,10 +97,13 @@ namespace DalreVia
 			SolidBrush sb = new SolidBrush(clr);
 			Pen p1 = new Pen(sb, 1);
 			g.FillRectangle(sb, 0, 0, Width , Height);
+			p1.Dispose();
+			sb.Dispose();
 
 			// The border is drawn at Width - 1 and Height - 1 so its right and bottom edges fall
 			// inside the client area.
-			g.DrawRectangle(new Pen(new SolidBrush(Color.FromArgb(255, 255, 128)), 1), 0, 0, Width - 1, Height - 1);
+			using (Pen border = new Pen(Color.FromArgb(255, 255, 128), 1))
+				g.DrawRectangle(border, 0, 0, Width - 1, Height - 1);
 		}
 		
 		protected override void OnPaint(PaintEventArgs e)
