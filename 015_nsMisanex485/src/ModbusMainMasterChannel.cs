@@ -329,11 +329,6 @@ namespace nsMisanex485
 					_DevStruct.SetupSettings();
                     _DevStruct.SettingsHasBeenChanged = false;
                     bTryInitialize = false;	
-
-					//занести сообщение о восстановлении линии
-
-					if (bConnectionWasLost == true)
-						App.AddMessage(24, DateTime.Now);	
 				}
 
 				// количество опрашиваемых устройств с графиками
@@ -409,9 +404,13 @@ namespace nsMisanex485
 								}
 								return;
 							case 5:
-								WriteComand();
-								// The write command is sent without waiting for a reply, and the
-								// cycle starts again straight away.
+								if (WriteComand())
+								{
+									// The slave echoes the write; the echo is read before the
+									// next request is sent.
+									RecieveStady  = enmRecieveStadies.ReadAnswer;
+									return;
+								}
 								Mode = 0;
 								RecieveStady = enmRecieveStadies.MakeReqest;
 								return;
@@ -485,10 +484,12 @@ namespace nsMisanex485
 					}
 
 					//если был ликвидирован сбой на линии, сбрасываем флаг потери связи
+					//и заносим сообщение о восстановлении линии
 							
 					if (bConnectionWasLost == true && bTryInitialize == false)
 					{
 						bConnectionWasLost = false;
+						App.AddMessage(24, DateTime.Now);
 					}
 
 					int Step = 0;
@@ -703,6 +704,13 @@ namespace nsMisanex485
 							Mode++;
 							return;
                         }
+						else if (Mode == 5)
+						{
+							// the echo of the operator write carries no data; the cycle starts again
+							RecieveStady = enmRecieveStadies.MakeReqest;
+							Mode = 0;
+							return;
+						}
 					}	//fixed (byte* ptr = ReceiveBuffer)	
 				}	//if (RecieveStady == enmRecieveStadies.HandlingPackage)
 				#endregion if (RecieveStady == enmRecieveStadies.HandlingPackage)

@@ -95,6 +95,12 @@ namespace Driver.Tests
             Assert.True(WaitFor(() => File.Exists(StandInLink + "-device"), 5000), "stand-in did not start");
         }
 
+        /// <summary>STOP makes the stand-in a silent device on a line that stays open; CONT wakes it.</summary>
+        public void SignalStandIn(string signal)
+        {
+            Process.Start("kill", "-" + signal + " " + _StandIn.Id).WaitForExit();
+        }
+
         /// <summary>SIGTERM, so the stand-in removes its socat pair.</summary>
         public void StopStandIn()
         {

@@ -88,11 +88,15 @@ namespace Driver.Tests
             ModbusMainMasterChannel ch = NewMaster();
             try
             {
+                lock (F.App._MessageBufferList) F.App._MessageBufferList.Clear();
                 F.App.TransmitStruct.ParamAddress = 5;
                 F.App.TransmitStruct.Value = 77;
                 F.App.TransmitStruct.Need2Transmit = true;
                 Assert.True(Poll(ch, () => !F.App.TransmitStruct.Need2Transmit, 10000));
-                Assert.True(DriverFixture.WaitFor(() => { lock (F.StandInLog) return F.StandInLog.ToString().Contains("< 03060005004d581c"); }, 3000));
+                // the cycle goes on as in the driver thread: the slave's echo comes before the next request
+                Poll(ch, () => false, 1000);
+                Assert.True(DriverFixture.WaitFor(() => { lock (F.StandInLog) return F.StandInLog.ToString().Contains("< 03060005004d581c > 03060005004d581c"); }, 3000));
+                Assert.False(HasMessage(22));
             }
             finally
             {
@@ -118,6 +122,33 @@ namespace Driver.Tests
                 Assert.True(Poll(ch, () => HasMessage(24), 10000), "no link-restored message");
                 Map.FillMemMapByArrayFromSection("NOTP", new byte[88], 88);
                 Assert.True(Poll(ch, () => U16("NOTP", 2) != 0, 10000), "polling did not resume");
+            }
+            finally
+            {
+                ch.ExitInstance();
+            }
+        }
+
+        [Fact]
+        public void SilentDeviceIsReportedRestoredOnlyWhenItAnswersAgain()
+        {
+            ModbusMainMasterChannel ch = NewMaster();
+            try
+            {
+                Assert.True(Poll(ch, () => U16("NOTP", 2) != 0, 10000));
+                lock (F.App._MessageBufferList) F.App._MessageBufferList.Clear();
+                F.SignalStandIn("STOP");
+                try
+                {
+                    Assert.True(Poll(ch, () => HasMessage(22), 10000), "no link-lost message");
+                    Poll(ch, () => false, 2500);
+                    Assert.False(HasMessage(24));
+                }
+                finally
+                {
+                    F.SignalStandIn("CONT");
+                }
+                Assert.True(Poll(ch, () => HasMessage(24), 10000), "no link-restored message");
             }
             finally
             {
