@@ -231,13 +231,14 @@ namespace nsMisanex485
 				// Parameter address is doubled and sent low byte first, then the value high byte
 				// first. Address 0x123 becomes 0x246, giving bytes 0x46, 0x02.
 				int addr_hex = checked(App.TransmitStruct.ParamAddress * 2);
-				// The command code is sent with its top bit set. The checked casts throw
-				// OverflowException if Code or the doubled address exceed a byte or 16 bits.
+				// The command code is sent with its top bit set. Each low byte is cut from its
+				// word; only a doubled address above 16 bits makes a checked cast throw
+				// OverflowException.
 				TransmitBuffer[1] = checked((byte)(App.TransmitStruct.Code | 0x80));
-				TransmitBuffer[2] = checked((byte)addr_hex);
+				TransmitBuffer[2] = unchecked((byte)addr_hex);
 				TransmitBuffer[3] = checked((byte)(addr_hex >> 8));
 				TransmitBuffer[4] = checked((byte)(App.TransmitStruct.Value >> 8));
-				TransmitBuffer[5] = checked((byte)App.TransmitStruct.Value);
+				TransmitBuffer[5] = unchecked((byte)App.TransmitStruct.Value);
 
 				// Checksum covers bytes 0 to 5 only and goes in byte 6, so the frame is 7 bytes,
 				// matching the length passed in Transmit; byte 7 is never written.

@@ -156,6 +156,27 @@ namespace Driver.Tests
             }
         }
 
+        [Fact]
+        public void SlaveFrameTakesTheLowBytesOfTheDoubledAddressAndOfTheValue()
+        {
+            ModbusMainSlaveChannel ch = new ModbusMainSlaveChannel();
+            F.App.TransmitStruct.Address = 1;
+            F.App.TransmitStruct.Code = 6;
+            F.App.TransmitStruct.ParamAddress = 0x123;
+            F.App.TransmitStruct.Value = 0x1234;
+            F.App.TransmitStruct.Need2Transmit = true;
+            try
+            {
+                ch.GetType().GetMethod("PrepareToTransmit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ch, null);
+                byte[] frame = (byte[])ch.GetType().GetField("TransmitBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ch);
+                Assert.Equal(new byte[] { 0x01, 0x86, 0x46, 0x02, 0x12, 0x34 }, frame.Take(6).ToArray());
+            }
+            finally
+            {
+                F.App.TransmitStruct.Need2Transmit = false;
+            }
+        }
+
         /// <summary>Shows the dialog the way the channel does (driver thread, ShowDialog), and works it from a timer.</summary>
         private static void WorkDialog(Action show, Action<PortSettingsForm> act)
         {
