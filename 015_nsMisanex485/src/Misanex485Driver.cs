@@ -36,11 +36,14 @@ namespace nsMisanex485
 
         /// <summary>
         /// Destroy sets Terminate, waits about half a second, then aborts the worker and disposes
-        /// the toolbar. Create then builds a new core and thread on the last stored path.
+        /// the toolbar. The toolbar is built again for the current user, and Create then builds a
+        /// new core and thread on the last stored path.
         /// </summary>
         public void RestartCore()
         {
             Destroy();
+            InitToolbar();
+            ToolBarReInit(App.DBManager.GetAccessLevel(App.DBManager.GetCurrentUserNick()));
             Create(_DirectoryPath);
         }
 

@@ -177,6 +177,26 @@ namespace Driver.Tests
             }
         }
 
+        [Fact]
+        public void RestartCoreBuildsTheToolbarAgain()
+        {
+            if (F.App.MainWnd == null)
+                F.App.MainWnd = new CSCADAMainFrame();
+            Misanex485Driver drv = new Misanex485Driver();
+            drv.Path = F.Dir;
+            drv.InitInstance();
+            try
+            {
+                drv.RestartCore();
+                Assert.False(drv.AdjustmentsBar.IsDisposed);
+                Assert.Same(drv.AdjustmentsBar, F.App.MainWnd.GetDockedControlByGuid(new Guid("0d3ef8ee-db9b-43ae-b376-664199f8063a")));
+            }
+            finally
+            {
+                drv.ExitInstance();
+            }
+        }
+
         /// <summary>Shows the dialog the way the channel does (driver thread, ShowDialog), and works it from a timer.</summary>
         private static void WorkDialog(Action show, Action<PortSettingsForm> act)
         {
