@@ -88,6 +88,7 @@ namespace nsMisanex485
             this.formTimer.Tick += new System.EventHandler(this.UpdateEvent);
             this.formTimer.Interval = 2000;
             this.formTimer.Start();
+            this.FormClosed += delegate { this.formTimer.Stop(); };
         }
 
         private void UpdateSpeedOnForm(MISANEX485_DEVICE devs)
@@ -290,16 +291,16 @@ namespace nsMisanex485
 
         private void Apply_Click(object sender, System.EventArgs e)
         {
-            // The lock is switched before the pauses are checked, so it moves even when the pauses
-            // are rejected. DevNumber is -1 after Detach, and this test excludes it.
+            if (!(this.CheckPauses()))
+            {
+                return;
+            }
+            // The lock is switched only once the pauses are accepted, together with the settings.
+            // DevNumber is -1 after Detach, and this test excludes it.
             if ((this._SaveParams.DevNumber != this._ref2Settings.DevNumber) && (this._SaveParams.DevNumber > 0))
             {
                 this._ref2Settings.UnlockDevice();
                 this._SaveParams.LockDevice();
-            }
-            if (!(this.CheckPauses()))
-            {
-                return;
             }
             if (!(this._SaveParams.IsEqual(this._ref2Settings)))
             {
@@ -311,11 +312,6 @@ namespace nsMisanex485
         {
             // From here on only the timer refreshes the device list, even if the form stays open.
             MISANEX485_DEVICE.FreeDeviceListChanged -= new MISANEX485_DEVICE.FreeDeviceListChangedDelegate(this.UpdateDeviceList);
-            if ((this._SaveParams.DevNumber != this._ref2Settings.DevNumber) && (this._SaveParams.DevNumber > 0))
-            {
-                this._ref2Settings.UnlockDevice();
-                this._SaveParams.LockDevice();
-            }
             this.GetType();
             if (this._SaveParams.IsEqual(this._ref2Settings))
             {
@@ -326,6 +322,12 @@ namespace nsMisanex485
             // With changes but no device, DialogResult is never set and the form stays open.
             if (this.CheckPauses() && (this._SaveParams.DevNumber > 0))
             {
+                // The lock moves to the chosen device only when its settings are committed.
+                if (this._SaveParams.DevNumber != this._ref2Settings.DevNumber)
+                {
+                    this._ref2Settings.UnlockDevice();
+                    this._SaveParams.LockDevice();
+                }
                 DialogResult = DialogResult.OK;
                 this._ref2Settings.CopyFrom(this._SaveParams);
                 DialogResult = DialogResult.OK;

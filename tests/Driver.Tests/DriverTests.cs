@@ -289,6 +289,44 @@ namespace Driver.Tests
             }
         }
 
+        [Theory]
+        [InlineData("Apply")]
+        [InlineData("OKButton")]
+        public void RejectedPausesLeaveTheDeviceLocksAsTheyWere(string button)
+        {
+            MISANEX485_DEVICE held = new MISANEX485_DEVICE();
+            held.DevNumber = 3;     // listed but absent: the dialog offers the free devices
+            held.LockDevice();
+            try
+            {
+                WorkDialog(() => new PortSettingsForm("ModbusMainMasterChannel", held).ShowDialog(), form =>
+                {
+                    Find<ComboBox>(form, "DeviceCombo").SelectedItem = 2;
+                    Find<TextBox>(form, "Pause1Textbox").Text = "0";     // the device takes 1 at least
+                    Timer answer = new Timer();
+                    answer.Interval = 50;
+                    answer.Tick += (s, e) =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToArray())
+                            f.DialogResult = DialogResult.OK;
+                    };
+                    answer.Start();
+                    Find<Button>(form, button).PerformClick();
+                    answer.Dispose();
+                    Find<Button>(form, "Cancel").PerformClick();
+                });
+                Assert.Equal(3, held.DevNumber);
+                Assert.DoesNotContain(3, MISANEX485_DEVICE.GetFreeDevicesList());
+                Assert.Contains(2, MISANEX485_DEVICE.GetFreeDevicesList());
+            }
+            finally
+            {
+                held.UnlockDevice();
+                held.DevNumber = 2;
+                held.UnlockDevice();
+            }
+        }
+
         [Fact]
         public void RunSPKOpensForm1()
         {
