@@ -487,27 +487,26 @@ namespace SCADATools
       if (_MessageBufferList.Count == 0)
         return;
 
+      ArrayList flushed;
       //store the messages in the database
       lock (_MessageBufferList)
       {
         for (int i = 0; i < _MessageBufferList.Count; i++)
         {
           INTERNAL_MSG_STRUCT imst = (INTERNAL_MSG_STRUCT)_MessageBufferList[i];
-          // The row gets the current user at flush time rather than imst.User.
-          DBManager.CreateNewMessageRow(imst.Source, imst.Code, DBManager.GetCurrentUserNick(),
+          // The row gets the user saved in the message when it was queued.
+          DBManager.CreateNewMessageRow(imst.Source, imst.Code, imst.User,
             imst.Date, null);
         }
-      }
-      // Subscribers get the live list outside the lock and it is cleared right after, so they must
-      // copy what they want to keep. Messages added between the write and Clear are lost without
-      // ever being stored.
-      FireDoFlushMessageEvent(_MessageBufferList);
 
-      //clear all the messages from the buffer
-      lock (_MessageBufferList)
-      {
+        //take the stored messages out of the buffer in the same lock, so a message added later
+        //stays for the next flush
+        flushed = new ArrayList(_MessageBufferList);
         _MessageBufferList.Clear();
       }
+      // Subscribers get the flushed messages as a list of their own, outside the lock.
+      FireDoFlushMessageEvent(flushed);
+
       _DatabaseManager.Refresh();
     }
 

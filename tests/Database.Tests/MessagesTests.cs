@@ -48,6 +48,28 @@ namespace Database.Tests
             finally { Thread.CurrentThread.CurrentCulture = old; }
         }
 
+        [Fact]
+        public void QueuedMessage_IsJournalledWithTheUserSavedInIt()
+        {
+            _fx.Db.SetCurrentUser("Admin");
+            _fx.App.AddMessage("FX SCADA", "Operator", 22, DateTime.Now);
+            _fx.App.FlushMessages(null, EventArgs.Empty);
+            Assert.EndsWith("#Operator#22", LastJournalLine);
+        }
+
+        [Fact]
+        public void MessageQueuedDuringAFlush_IsJournalledByTheNextFlush()
+        {
+            _fx.Db.SetCurrentUser("Admin");
+            CSCADAApp.MessageFlushDelegate late = null;
+            late = list => { _fx.App.MessageFlush -= late; _fx.App.AddMessage(23); };
+            _fx.App.MessageFlush += late;
+            _fx.App.AddMessage(22);
+            _fx.App.FlushMessages(null, EventArgs.Empty);
+            _fx.App.FlushMessages(null, EventArgs.Empty);
+            Assert.EndsWith("#Admin#23", LastJournalLine);
+        }
+
         [Theory]
         [InlineData(24, "Connection with the device restored", 0xFF00FF00)]
         [InlineData(888, "User logged in", 0xFFFFA500)]
