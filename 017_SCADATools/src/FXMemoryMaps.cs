@@ -324,11 +324,17 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
 
         unsafe public byte* GetBufferFromPtr(int SectionIndex, int iPtr)
         {
-            // The pin ends when this method returns, so the returned pointer stays inside the
-            // managed array only while nothing moves it; the caller must use it at once.
-            fixed(byte *pMemMapArr = _MemStream.GetBuffer())
-            return pGetBufferFromPtr(MemMapIndex, SectionIndex, iPtr, pMemMapArr);
+            // The returned pointer outlives this call, so the map's array stays pinned (pinned
+            // again when the stream gets a new array) and the pointer stays valid.
+            if (!_BufferPin.IsAllocated || _BufferPin.Target != _MemStream.GetBuffer())
+            {
+                if (_BufferPin.IsAllocated)
+                    _BufferPin.Free();
+                _BufferPin = GCHandle.Alloc(_MemStream.GetBuffer(), GCHandleType.Pinned);
+            }
+            return pGetBufferFromPtr(MemMapIndex, SectionIndex, iPtr, (byte*)_BufferPin.AddrOfPinnedObject());
         }
+        GCHandle _BufferPin;
         ///<summary>
         ///CopyBufferFromPtr(int SectionIndex, int iPtr, byte* pBuf)
         ///<param name="pBuf">буффер назначения</param>
@@ -464,10 +470,9 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
                     line = sr.ReadLine();
                     line = sr.ReadLine();
                     CSCADAApp.GetSParams(line, out name, out sVersion);
-                    // The version field is compared as an exact double, so "0.1" and "0.26" are
-                    // parsed by the current culture; with a comma decimal separator the parse
-                    // throws and Load returns false.
-                    if (double.Parse(sVersion) == 0.1)
+                    // The version field is compared as an exact double, parsed with the point as
+                    // decimal separator whatever the current culture.
+                    if (double.Parse(sVersion, System.Globalization.CultureInfo.InvariantCulture) == 0.1)
                     {
                         while (sr.EndOfStream == false)
                         {
@@ -480,7 +485,7 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
 
                     }
                     else
-                        if (double.Parse(sVersion) == 0.26)
+                        if (double.Parse(sVersion, System.Globalization.CultureInfo.InvariantCulture) == 0.26)
                         {
                             while (sr.EndOfStream == false)
                             {
@@ -491,11 +496,11 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
                                     continue;
                                 CSCADAApp.GetSParams(line, out name, out sVersion);
                                 if (name.Length > 0)
-                                    while ((name[0] == ' ' || name[0] == '\t') && name.Length > 0)
+                                    while (name.Length > 0 && (name[0] == ' ' || name[0] == '\t'))
                                         name = name.Remove(0, 1);
                                 if (name.Length > 0)                                
-                                     while ((name[name.Length-1] == ' ' || name[name.Length - 1] == '\t')&& 
-                                            name.Length > 0)
+                                     while (name.Length > 0 &&
+                                            (name[name.Length-1] == ' ' || name[name.Length - 1] == '\t'))
                                         name = name.Remove(name.Length-1, 1);
 
 

@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using SCADATools;
 using Xunit;
 
@@ -34,6 +37,18 @@ namespace Framework.Tests
             Assert.Equal(-1, map.GetSectionIndex("Missing"));
             Assert.Equal(4, map.SectionSize(1));
             Assert.Equal(8 * 10 + 4 * 5 + 16 * 10, map.GetBuffer().Length);
+        }
+
+        [Fact]
+        public void LoadsUnderACultureWithADecimalComma()
+        {
+            CultureInfo old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+            try
+            {
+                Assert.Equal(2, LoadMap(Map026).GetSectionIndex("GraphBuffer1"));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
         }
 
         [Theory]
@@ -98,6 +113,29 @@ namespace Framework.Tests
             fixed (byte* p = copy)
                 map.CopyBufferFromPtr(g, written, p);
             Assert.Equal(data, copy);
+        }
+
+        /// <summary>The pointer is kept on the heap, as a reader that holds it does (not on the stack, where it pins).</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static unsafe void KeepBufferPointer(FXMemoryMap map, int section, long[] keep)
+        {
+            keep[0] = (long)map.GetBufferFromPtr(section, (map.GetSectionPtr(section) + 9) % 10);
+        }
+
+        [Fact]
+        public unsafe void BufferPointerStaysOnTheMapAfterACollection()
+        {
+            FXMemoryMap map = LoadMap(Map026);
+            int g = map.GetSectionIndex("GraphBuffer1");
+            map.FillMemMapByArrayFromSection(g, new byte[16], 16);
+            long[] keep = new long[1];
+            KeepBufferPointer(map, g, keep);
+            GC.Collect();
+            // ten writes later the ring is back at that buffer
+            for (int i = 0; i < 10; i++)
+                map.FillMemMapByArrayFromSection(g, new byte[] { 7, 7, 7, 7, 7, 7, 7, 7, 7, 7, 7, 7, 7, 7, 7, 7 }, 16);
+            Assert.Equal(7, ((byte*)keep[0])[0]);
+            Assert.Equal(7, ((byte*)keep[0])[15]);
         }
 
         [Theory]
