@@ -148,6 +148,7 @@ namespace SCADATools
         {
             AboutForm af = new AboutForm();
             af.ShowDialog();
+            af.Dispose();
         }
 
         private GarraLio.MenuControlButton _MenuFileItem;

@@ -180,6 +180,7 @@ namespace nsAdjustmentManager
 				VisibleControl.Width = Width-VisibleControl.Left-10;
 				VisibleControl.Height = treeView1.Height;
 			}
+			base.OnSizeChanged(e);
 		}
 		#endregion
 		#region Component Designer generated code
