@@ -88,11 +88,15 @@ namespace Driver.Tests
             ModbusMainMasterChannel ch = NewMaster();
             try
             {
+                lock (F.App._MessageBufferList) F.App._MessageBufferList.Clear();
                 F.App.TransmitStruct.ParamAddress = 5;
                 F.App.TransmitStruct.Value = 77;
                 F.App.TransmitStruct.Need2Transmit = true;
                 Assert.True(Poll(ch, () => !F.App.TransmitStruct.Need2Transmit, 10000));
-                Assert.True(DriverFixture.WaitFor(() => { lock (F.StandInLog) return F.StandInLog.ToString().Contains("< 03060005004d581c"); }, 3000));
+                // the cycle goes on as in the driver thread: the slave's echo comes before the next request
+                Poll(ch, () => false, 1000);
+                Assert.True(DriverFixture.WaitFor(() => { lock (F.StandInLog) return F.StandInLog.ToString().Contains("< 03060005004d581c > 03060005004d581c"); }, 3000));
+                Assert.False(HasMessage(22));
             }
             finally
             {
@@ -122,6 +126,74 @@ namespace Driver.Tests
             finally
             {
                 ch.ExitInstance();
+            }
+        }
+
+        [Fact]
+        public void SilentDeviceIsReportedRestoredOnlyWhenItAnswersAgain()
+        {
+            ModbusMainMasterChannel ch = NewMaster();
+            try
+            {
+                Assert.True(Poll(ch, () => U16("NOTP", 2) != 0, 10000));
+                lock (F.App._MessageBufferList) F.App._MessageBufferList.Clear();
+                F.SignalStandIn("STOP");
+                try
+                {
+                    Assert.True(Poll(ch, () => HasMessage(22), 10000), "no link-lost message");
+                    Poll(ch, () => false, 2500);
+                    Assert.False(HasMessage(24));
+                }
+                finally
+                {
+                    F.SignalStandIn("CONT");
+                }
+                Assert.True(Poll(ch, () => HasMessage(24), 10000), "no link-restored message");
+            }
+            finally
+            {
+                ch.ExitInstance();
+            }
+        }
+
+        [Fact]
+        public void SlaveFrameTakesTheLowBytesOfTheDoubledAddressAndOfTheValue()
+        {
+            ModbusMainSlaveChannel ch = new ModbusMainSlaveChannel();
+            F.App.TransmitStruct.Address = 1;
+            F.App.TransmitStruct.Code = 6;
+            F.App.TransmitStruct.ParamAddress = 0x123;
+            F.App.TransmitStruct.Value = 0x1234;
+            F.App.TransmitStruct.Need2Transmit = true;
+            try
+            {
+                ch.GetType().GetMethod("PrepareToTransmit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ch, null);
+                byte[] frame = (byte[])ch.GetType().GetField("TransmitBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ch);
+                Assert.Equal(new byte[] { 0x01, 0x86, 0x46, 0x02, 0x12, 0x34 }, frame.Take(6).ToArray());
+            }
+            finally
+            {
+                F.App.TransmitStruct.Need2Transmit = false;
+            }
+        }
+
+        [Fact]
+        public void RestartCoreBuildsTheToolbarAgain()
+        {
+            if (F.App.MainWnd == null)
+                F.App.MainWnd = new CSCADAMainFrame();
+            Misanex485Driver drv = new Misanex485Driver();
+            drv.Path = F.Dir;
+            drv.InitInstance();
+            try
+            {
+                drv.RestartCore();
+                Assert.False(drv.AdjustmentsBar.IsDisposed);
+                Assert.Same(drv.AdjustmentsBar, F.App.MainWnd.GetDockedControlByGuid(new Guid("0d3ef8ee-db9b-43ae-b376-664199f8063a")));
+            }
+            finally
+            {
+                drv.ExitInstance();
             }
         }
 
@@ -214,6 +286,44 @@ namespace Driver.Tests
             finally
             {
                 DevStruct(ch).UnlockDevice();
+            }
+        }
+
+        [Theory]
+        [InlineData("Apply")]
+        [InlineData("OKButton")]
+        public void RejectedPausesLeaveTheDeviceLocksAsTheyWere(string button)
+        {
+            MISANEX485_DEVICE held = new MISANEX485_DEVICE();
+            held.DevNumber = 3;     // listed but absent: the dialog offers the free devices
+            held.LockDevice();
+            try
+            {
+                WorkDialog(() => new PortSettingsForm("ModbusMainMasterChannel", held).ShowDialog(), form =>
+                {
+                    Find<ComboBox>(form, "DeviceCombo").SelectedItem = 2;
+                    Find<TextBox>(form, "Pause1Textbox").Text = "0";     // the device takes 1 at least
+                    Timer answer = new Timer();
+                    answer.Interval = 50;
+                    answer.Tick += (s, e) =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToArray())
+                            f.DialogResult = DialogResult.OK;
+                    };
+                    answer.Start();
+                    Find<Button>(form, button).PerformClick();
+                    answer.Dispose();
+                    Find<Button>(form, "Cancel").PerformClick();
+                });
+                Assert.Equal(3, held.DevNumber);
+                Assert.DoesNotContain(3, MISANEX485_DEVICE.GetFreeDevicesList());
+                Assert.Contains(2, MISANEX485_DEVICE.GetFreeDevicesList());
+            }
+            finally
+            {
+                held.UnlockDevice();
+                held.DevNumber = 2;
+                held.UnlockDevice();
             }
         }
 
