@@ -87,6 +87,18 @@ namespace Layouts.Tests
         }
 
         [Fact]
+        public void TheSideDockSitesLeaveTheTabStripOfMaximizedWindowsUncovered()
+        {
+            CChildFrame a = F.Open(LayoutFixture.ViewGuids[0], new Rectangle(10, 10, 300, 200));
+            ClickOn(CaptionButton(a, "Maximize"));
+
+            Control strip = LayoutFixture.Find(F.App.MainWnd, c => c is TabControl).Parent;
+            foreach (Control site in F.App.MainWnd.Controls)
+                if (site is DockPanel && site != strip)
+                    Assert.False(site.Bounds.IntersectsWith(strip.Bounds), site.Bounds + " covers " + strip.Bounds);
+        }
+
+        [Fact]
         public void ClosingWhileMaximizedDropsItsTabAndTheLastCloseEndsTheMaximizedState()
         {
             CChildFrame a = F.Open(LayoutFixture.ViewGuids[0], new Rectangle(10, 10, 300, 200));

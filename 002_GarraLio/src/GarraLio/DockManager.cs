@@ -237,12 +237,12 @@ namespace GarraLio
                 {
                     this._LeftDockSite[i].BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 
-                    // Pairs left site i with top and bottom site i, so the left list must not
-                    // outgrow either list.
-                    this._LeftDockSite[i].Top = this._TopDockSite[i].Bottom;
-                    // Height is the gap between pair i only, e.g. 500 - 20 - 30 = 450; extra top
-                    // rows such as the caption strip are not subtracted.
-                    this._LeftDockSite[i].Height = ClR.Height - this._BottomDockSite[i].Height - this._TopDockSite[i].Height;
+                    // Pairs left site i with bottom site i, so the left list must not outgrow
+                    // it; the site starts below the last top row, such as the caption strip.
+                    this._LeftDockSite[i].Top = this._TopDockSite[this._TopDockSite.Count - 1].Bottom;
+                    // Height is the gap between all top rows and bottom site i, e.g. 500 - 20 - 30
+                    // = 450.
+                    this._LeftDockSite[i].Height = ClR.Height - this._BottomDockSite[i].Height - yTop;
                     if (i > 0)
                         this._LeftDockSite[i].Left = this._LeftDockSite[i - 1].Right;
                     else
@@ -258,7 +258,7 @@ namespace GarraLio
                 for (i = 0; i < this._RightDockSite.Count; ++i)
                 {
                     this._RightDockSite[i].BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-                    this._RightDockSite[i].Top = this._TopDockSite[i].Bottom;
+                    this._RightDockSite[i].Top = this._TopDockSite[this._TopDockSite.Count - 1].Bottom;
                     this._RightDockSite[i].Height = this._LeftDockSite[i].Height;
 
                     // Right sites stack leftward from the client right edge.
