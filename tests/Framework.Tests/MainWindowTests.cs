@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using DalreVia;
 using GarraLio;
@@ -39,5 +40,41 @@ namespace Framework.Tests
                 Assert.Equal(Screen.PrimaryScreen.Bounds, frame.Bounds);
             }
         }
+
+        static DockedControl Bar(int buttons)
+        {
+            DockedControl bar = new DockedControl();
+            for (int i = 0; i < buttons; i++)
+                bar.Add(new DockedControlButton("", "", null, 0));
+            return bar;
+        }
+
+        static void Mouse(Control c, string handler, int x, int y)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+
+        [Fact]
+        public void ABarDraggedWithinItsNearlyFullRowStaysInThatRow()
+        {
+            using (Form f = new Form { ClientSize = new Size(600, 300) })
+            {
+                DockManager dm = new DockManager(f);
+                f.Show();
+                DockedControl a = Bar(8), b = Bar(8);
+                dm.DockContol(a, enmDockSite.Top);
+                dm.DockContol(b, enmDockSite.Top);
+                Assert.Equal(a.Top, b.Top);
+                int height = b.Parent.Height;
+
+                Mouse(b, "OnMouseDown", 3, 5);             // the grip at the bar's leading edge
+                Mouse(b, "OnMouseMove", 13, 5);
+                Mouse(b, "OnMouseUp", 3, 5);
+
+                Assert.Equal(a.Top, b.Top);
+                Assert.Equal(height, b.Parent.Height);
+            }
+        }
+
     }
 }

@@ -291,7 +291,7 @@ namespace GarraLio
 			{
 				int total = 0;
 				foreach(Control c in _RowBarsList[row] as ArrayList)
-					total += c.Width;
+					if(c != ctrl) total += c.Width;
 				if(total + ctrl.Width <= this.Width)
 					return true;
 			}
@@ -299,7 +299,7 @@ namespace GarraLio
 			{
 				int total = 0;
 				foreach(Control c in _RowBarsList[row] as ArrayList)
-					total += c.Height;
+					if(c != ctrl) total += c.Height;
 				if(total + ctrl.Height <= this.Height)
 					return true;
 			}
