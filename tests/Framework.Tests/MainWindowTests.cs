@@ -41,6 +41,23 @@ namespace Framework.Tests
             }
         }
 
+        [Fact]
+        public void MenuButtonsAddedOneCallAtATimeAreEachSizedToTheirCaption()
+        {
+            using (MyMainFrame frame = new MyMainFrame())
+            {
+                frame.Show();
+                Application.DoEvents();
+                // File is the first of the buttons the main frame adds, one call each
+                Control file = null;
+                foreach (Control c in frame.MainMenu.Controls)
+                    if (file == null && c is MenuControlButton) file = c;
+                MenuControlButton again = new MenuControlButton(file.Text, "", null, null, 0);
+                frame.MainMenu.Add(new Control[] { again });
+                Assert.Equal(file.Size, again.Size);
+            }
+        }
+
         static DockedControl Bar(int buttons)
         {
             DockedControl bar = new DockedControl();

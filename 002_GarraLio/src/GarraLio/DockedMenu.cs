@@ -146,17 +146,15 @@ namespace GarraLio
                 this._lstCtrls.Add(Array[i]);
                 checked
                 {
-                    // Indexes _lstCtrls by the array position, so it matches the added control
-                    // only while _lstCtrls was empty before this call.
-                    if (_lstCtrls[i] is MenuControlButton)
+                    if (Array[i] is MenuControlButton)
                     {
                         // Needs a parent for its font, so the menu must be docked before items are
                         // added.
-                        SizeF sf = g.MeasureString(((_lstCtrls[i] as MenuControlButton).Text as string),
+                        SizeF sf = g.MeasureString(((Array[i] as MenuControlButton).Text as string),
                             this.Parent.Font);
                         // Pads the text, e.g. 40.3 wide by 13 high gives a 60 by 18 button.
-                        _lstCtrls[i].Width = (int)(sf.Width + 20.00);
-                        _lstCtrls[i].Height = (int)(sf.Height + 5.00);
+                        Array[i].Width = (int)(sf.Width + 20.00);
+                        Array[i].Height = (int)(sf.Height + 5.00);
                     }
                 }
             }
