@@ -93,5 +93,23 @@ namespace Framework.Tests
             }
         }
 
+        [Fact]
+        public void ADockedBarThatGrowsRaisesSizeChanged()
+        {
+            using (Form f = new Form { ClientSize = new Size(600, 300) })
+            {
+                DockManager dm = new DockManager(f);
+                f.Show();
+                DockedControl bar = Bar(1);
+                dm.DockContol(bar, enmDockSite.Top);
+                int raised = 0;
+                bar.SizeChanged += delegate { raised++; };
+
+                bar.Add(new DockedControlButton("", "", null, 0));
+
+                Assert.True(raised > 0);
+            }
+        }
+
     }
 }

@@ -699,8 +699,7 @@ namespace GarraLio
 				ctrl.MouseMove += new MouseEventHandler(ctrl_MouseMove);
 				ctrl.MouseDown += new MouseEventHandler(ctrl_MouseDown);
 				ctrl.MouseUp += new MouseEventHandler(ctrl_MouseUp);
-				// A bar that grows after docking (buttons added later) re-lays the rows and the panel
-				// (DockedControl swallows OnSizeChanged, so its client size is what tells).
+				// A bar that grows after docking (buttons added later) re-lays the rows and the panel.
 				ctrl.ClientSizeChanged += new EventHandler(DockedBar_SizeChanged);
 			}
 			DockPanel_DockChanged(null, null);

@@ -250,6 +250,7 @@ namespace GarraLio
 		}
 		protected override void OnSizeChanged(EventArgs e)
 		{
+			base.OnSizeChanged(e);
 		}
 		public override void Refresh()
 		{
