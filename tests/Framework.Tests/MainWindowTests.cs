@@ -111,5 +111,24 @@ namespace Framework.Tests
             }
         }
 
+        [Fact]
+        public void ClearingAButtonsTooltipTextRemovesTheOldTip()
+        {
+            DockedControlButton button = new DockedControlButton("", "", null, 0);
+            ZenroRel.SOLTELIXCaptionButton caption = new ZenroRel.SOLTELIXCaptionButton();
+            button.ToolTipText = "Save";
+            caption.ToolTipText = "Close";
+
+            button.ToolTipText = "";
+            caption.ToolTipText = "";
+
+            Assert.Equal("", Tip(button).GetToolTip(button));
+            Assert.Equal("", Tip(caption).GetToolTip(caption));
+        }
+
+        static ToolTip Tip(Control c)
+        {
+            return (ToolTip)c.GetType().GetField("_toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);
+        }
     }
 }

@@ -75,9 +75,9 @@ namespace GarraLio
 					_toolTip.ShowAlways = false;
 				}
 				else
-					_toolTip.SetToolTip( this, _ToolTipText);
+					_toolTip.ShowAlways = true;
 
-				_toolTip.ShowAlways = true;
+				_toolTip.SetToolTip( this, _ToolTipText);
 			}
 		}
 

@@ -16,16 +16,14 @@ namespace ZenroRel
 		public System.Drawing.Image ClickedImage { get{return _ButtonClickedImage;}set{_ButtonClickedImage = value;} }
 		public System.Drawing.Image UnderMouseImage { get{return _ButtonUnderMouseImage;}set{_ButtonUnderMouseImage = value;} }
 		/// <summary>
-		/// An empty string stops the tooltip from showing only until the final line runs, because
-		/// ShowAlways is set back to true on every assignment; a non-empty string replaces the tip
-		/// text.
+		/// An empty string removes the tip; a non-empty string replaces the tip text.
 		/// </summary>
 		public string ToolTipText { get{return _ToolTipText;} set 
 									 { 
 										_ToolTipText = value; 
 										if(_ToolTipText == "") _toolTip.ShowAlways = false;
-										else _toolTip.SetToolTip(this, _ToolTipText); 
-										_toolTip.ShowAlways = true; 
+										else _toolTip.ShowAlways = true; 
+										_toolTip.SetToolTip(this, _ToolTipText); 
 									 } }
 		private System.Drawing.Image _ButtonUsualImage = null;
 		private System.Drawing.Image _ButtonClickedImage = null;
