@@ -867,6 +867,8 @@ namespace GarraLio
 
 		            dc.FillRectangle(SolidBrush2, rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2);
 		            dc.FillRectangle(SolidBrush3, rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2 + 1);
+		            SolidBrush2.Dispose();
+		            SolidBrush3.Dispose();
 	            }
 	            else
 	            {
@@ -878,6 +880,8 @@ namespace GarraLio
 		
 		            dc.FillRectangle(SolidBrush2, rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2);
 		            dc.FillRectangle(SolidBrush3, rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2+1);
+		            SolidBrush2.Dispose();
+		            SolidBrush3.Dispose();
 	            }
 
 	            Icon icon = new Icon(SystemIcons.Application, 40, 40);
@@ -893,7 +897,11 @@ namespace GarraLio
 	            SizeF size = dc.MeasureString(Text, f);
 	            // The title starts CaptionHeight pixels from the left, which places it just past
 	            // the icon square, and is vertically centered in the caption.
-	            dc.DrawString(Text, f,new SolidBrush(Color.White), new Rectangle(CaptionHeight, 0, (int)size.Width+2,CaptionHeight), sf);
+	            dc.DrawString(Text, f,Brushes.White, new Rectangle(CaptionHeight, 0, (int)size.Width+2,CaptionHeight), sf);
+	            f.Dispose();
+	            sf.Dispose();
+	            signetBitmap.Dispose();
+	            icon.Dispose();
             }
             
             base.OnPaint(e);
