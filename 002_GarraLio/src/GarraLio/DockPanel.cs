@@ -361,8 +361,8 @@ namespace GarraLio
 
 		/// <summary>
 		/// Row i covers the band from the previous row's far edge up to its own far edge, with the
-		/// first band starting at 1. A point past the last row returns Count, which callers treat
-		/// as a new row. Any other miss, including an empty panel, returns row 0.
+		/// first band starting at 1. A point on or past the last row's far edge returns Count, which
+		/// callers treat as a new row. Any other miss, including an empty panel, returns row 0.
 		/// </summary>
 		public virtual int GetRowByPos(System.Drawing.Point pt)
 		{
@@ -394,12 +394,12 @@ namespace GarraLio
 			if(lastrow >= 0)
 			{
 				if (IsHorizontalSite)
-				{	if(pt.Y > GetRowBottomRightPoint(lastrow).Y)
+				{	if(pt.Y >= GetRowBottomRightPoint(lastrow).Y)
 						return lastrow + 1;
 				}
 				else if (IsVerticalSite)
 				{
-					if(pt.X > GetRowBottomRightPoint(lastrow).X)
+					if(pt.X >= GetRowBottomRightPoint(lastrow).X)
 						return lastrow + 1;					
 				}
 			}
@@ -636,7 +636,7 @@ namespace GarraLio
 			int py_pos = space;
 
 			// Empty rows are dropped first so that no band of zero thickness is left between rows.
-			for(int row = 0; row <_RowBarsList.Count; ++row)
+			for(int row = _RowBarsList.Count - 1; row >= 0; --row)
 			{
 				if(((_RowBarsList[row]) as ArrayList).Count == 0)
 					_RowBarsList.RemoveAt(row);
