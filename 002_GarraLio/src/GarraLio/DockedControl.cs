@@ -336,7 +336,7 @@ namespace GarraLio
 					}
 					if(_lstCtrls.Count > 0)
 					{
-						Width=_lstCtrls[_lstCtrls.Count-1].Right+_DDBtn.Width+1;
+						Width=_lstCtrls[_lstCtrls.Count-1].Right+25+1;
 					}
 				}
 			}
@@ -358,7 +358,7 @@ namespace GarraLio
 					}
 					if(_lstCtrls.Count > 0)
 					{
-						Height=_lstCtrls[_lstCtrls.Count-1].Bottom+_DDBtn.Height+1;
+						Height=_lstCtrls[_lstCtrls.Count-1].Bottom+25+1;
 					}
 				}
 			}
