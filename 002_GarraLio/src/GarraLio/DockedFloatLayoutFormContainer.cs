@@ -133,6 +133,7 @@ namespace GarraLio
 			if(Controls.Count==0) return;
 			DragOperation = enmDragOperation.Caption;
 			MDIClientPt=PointToScreen(new Point(15,15));
+			WndPt=new Point(15,15);
 			Opacity=0.7;
 			// Capturing the mouse keeps move events arriving after the cursor leaves the small
 			// window.
