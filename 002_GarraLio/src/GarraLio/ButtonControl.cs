@@ -167,23 +167,23 @@ namespace GarraLio
 			{ 
 				if ( !IsVertical)
 				{
-                    g.FillRectangle( new SolidBrush( Color.FromArgb( 50, Color.Orange)), this.ClientRectangle);
+                    using ( SolidBrush brush = new SolidBrush( Color.FromArgb( 50, Color.Orange))) g.FillRectangle( brush, this.ClientRectangle);
 					
-                    g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(0, 0), new Point(0, Height));
-                    g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(Width - 1, 0), new Point( Width - 1, Height));
+                    g.DrawLine( Pens.AliceBlue, new Point(0, 0), new Point(0, Height));
+                    g.DrawLine( Pens.AliceBlue, new Point(Width - 1, 0), new Point( Width - 1, Height));
 
-					g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(0, 0), new Point( Width, 0));
-                    g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(0, Height - 1), new Point( Width , Height - 1));
+					g.DrawLine( Pens.AliceBlue, new Point(0, 0), new Point( Width, 0));
+                    g.DrawLine( Pens.AliceBlue, new Point(0, Height - 1), new Point( Width , Height - 1));
 				}
 				else  //вертикальная прорисовка// по идее мы здесь быть не должны)//
 				{
-                    g.FillRectangle( new SolidBrush( Color.FromArgb( 50, Color.Orange)), this.ClientRectangle);
+                    using ( SolidBrush brush = new SolidBrush( Color.FromArgb( 50, Color.Orange))) g.FillRectangle( brush, this.ClientRectangle);
 
-                    g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(0, 0), new Point( Width, 0));
-                    g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(0, Height - 1), new Point( Width , Height - 1));
+                    g.DrawLine( Pens.AliceBlue, new Point(0, 0), new Point( Width, 0));
+                    g.DrawLine( Pens.AliceBlue, new Point(0, Height - 1), new Point( Width , Height - 1));
 
-                    g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(0, 0), new Point(0, Height));
-                    g.DrawLine( new Pen( new SolidBrush( Color.AliceBlue), 1), new Point(Width - 1, 0), new Point( Width - 1, Height));
+                    g.DrawLine( Pens.AliceBlue, new Point(0, 0), new Point(0, Height));
+                    g.DrawLine( Pens.AliceBlue, new Point(Width - 1, 0), new Point( Width - 1, Height));
 				}
 			}
 

@@ -80,9 +80,9 @@ namespace ZenroRel
 				if(UsualImage != null) e.Graphics.DrawImage(UsualImage,rect);
 				else
 				{
-					e.Graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,0,100, 200)),rect);
-					e.Graphics.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White)),rect);
-					e.Graphics.DrawString("X",new System.Drawing.Font("Aryal",12F),new System.Drawing.SolidBrush(System.Drawing.Color.White),rect);
+					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,0,100, 200))) e.Graphics.FillRectangle(brush,rect);
+					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 			else if(_bPressed)
@@ -90,9 +90,9 @@ namespace ZenroRel
 				if(ClickedImage != null) e.Graphics.DrawImage(ClickedImage,rect);
 				else
 				{
-					e.Graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,128,64, 0)),rect);
-					e.Graphics.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White)),rect);
-					e.Graphics.DrawString("X",new System.Drawing.Font("Aryal",12F),new System.Drawing.SolidBrush(System.Drawing.Color.White),rect);
+					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,128,64, 0))) e.Graphics.FillRectangle(brush,rect);
+					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 			else
@@ -100,9 +100,9 @@ namespace ZenroRel
 				if(UnderMouseImage != null) e.Graphics.DrawImage(UnderMouseImage, rect);
 				else
 				{
-					e.Graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,255,128,0)),rect);
-					e.Graphics.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White)),rect);
-					e.Graphics.DrawString("X",new System.Drawing.Font("Aryal",12F),new System.Drawing.SolidBrush(System.Drawing.Color.White),rect);
+					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,255,128,0))) e.Graphics.FillRectangle(brush,rect);
+					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 		}
