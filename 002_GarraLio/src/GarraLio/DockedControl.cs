@@ -250,6 +250,7 @@ namespace GarraLio
 		}
 		protected override void OnSizeChanged(EventArgs e)
 		{
+			base.OnSizeChanged(e);
 		}
 		public override void Refresh()
 		{
@@ -335,7 +336,7 @@ namespace GarraLio
 					}
 					if(_lstCtrls.Count > 0)
 					{
-						Width=_lstCtrls[_lstCtrls.Count-1].Right+_DDBtn.Width+1;
+						Width=_lstCtrls[_lstCtrls.Count-1].Right+25+1;
 					}
 				}
 			}
@@ -357,7 +358,7 @@ namespace GarraLio
 					}
 					if(_lstCtrls.Count > 0)
 					{
-						Height=_lstCtrls[_lstCtrls.Count-1].Bottom+_DDBtn.Height+1;
+						Height=_lstCtrls[_lstCtrls.Count-1].Bottom+25+1;
 					}
 				}
 			}

@@ -16,16 +16,14 @@ namespace ZenroRel
 		public System.Drawing.Image ClickedImage { get{return _ButtonClickedImage;}set{_ButtonClickedImage = value;} }
 		public System.Drawing.Image UnderMouseImage { get{return _ButtonUnderMouseImage;}set{_ButtonUnderMouseImage = value;} }
 		/// <summary>
-		/// An empty string stops the tooltip from showing only until the final line runs, because
-		/// ShowAlways is set back to true on every assignment; a non-empty string replaces the tip
-		/// text.
+		/// An empty string removes the tip; a non-empty string replaces the tip text.
 		/// </summary>
 		public string ToolTipText { get{return _ToolTipText;} set 
 									 { 
 										_ToolTipText = value; 
 										if(_ToolTipText == "") _toolTip.ShowAlways = false;
-										else _toolTip.SetToolTip(this, _ToolTipText); 
-										_toolTip.ShowAlways = true; 
+										else _toolTip.ShowAlways = true; 
+										_toolTip.SetToolTip(this, _ToolTipText); 
 									 } }
 		private System.Drawing.Image _ButtonUsualImage = null;
 		private System.Drawing.Image _ButtonClickedImage = null;
@@ -82,9 +80,9 @@ namespace ZenroRel
 				if(UsualImage != null) e.Graphics.DrawImage(UsualImage,rect);
 				else
 				{
-					e.Graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,0,100, 200)),rect);
-					e.Graphics.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White)),rect);
-					e.Graphics.DrawString("X",new System.Drawing.Font("Aryal",12F),new System.Drawing.SolidBrush(System.Drawing.Color.White),rect);
+					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,0,100, 200))) e.Graphics.FillRectangle(brush,rect);
+					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 			else if(_bPressed)
@@ -92,9 +90,9 @@ namespace ZenroRel
 				if(ClickedImage != null) e.Graphics.DrawImage(ClickedImage,rect);
 				else
 				{
-					e.Graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,128,64, 0)),rect);
-					e.Graphics.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White)),rect);
-					e.Graphics.DrawString("X",new System.Drawing.Font("Aryal",12F),new System.Drawing.SolidBrush(System.Drawing.Color.White),rect);
+					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,128,64, 0))) e.Graphics.FillRectangle(brush,rect);
+					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 			else
@@ -102,9 +100,9 @@ namespace ZenroRel
 				if(UnderMouseImage != null) e.Graphics.DrawImage(UnderMouseImage, rect);
 				else
 				{
-					e.Graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,255,128,0)),rect);
-					e.Graphics.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White)),rect);
-					e.Graphics.DrawString("X",new System.Drawing.Font("Aryal",12F),new System.Drawing.SolidBrush(System.Drawing.Color.White),rect);
+					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,255,128,0))) e.Graphics.FillRectangle(brush,rect);
+					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 		}
