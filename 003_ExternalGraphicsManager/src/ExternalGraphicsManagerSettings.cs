@@ -459,13 +459,13 @@ namespace ExternalGraphicsManager
                     string  yaxis = SectionsGraphicsNamesList.Items[i].SubItems[3].Text;
                     string scalevalue = SectionsGraphicsNamesList.Items[i].SubItems[4].Text;     
                     
-                    // Hashtable.Add throws on a duplicate key, so two rows with the same section
-                    // name make Apply fail. The trend name is passed as the constructor's fname
-                    // argument. The new entry has no stream open.
+                    // A section has one entry: of two rows with the same section name, the later
+                    // one is kept. The trend name is passed as the constructor's fname argument.
+                    // The new entry has no stream open.
                     OneGraphicManagerDataStrust item = new OneGraphicManagerDataStrust(graph, xaxis, yaxis, scalevalue);
                     // Only writes to the section made after this point are recorded.
                     item._SectionPtr = MemoryMap.GetSectionPtr(sect);
-                    ManagerGraphicMap.Add(sect, item);
+                    ManagerGraphicMap[sect] = item;
                 }
             }
             else

@@ -135,6 +135,18 @@ namespace TrendsManager.Tests
             });
         }
 
+        [Fact]
+        public void SettingsPage_TwoRowsOfOneSectionLoadAndApply()
+        {
+            File.WriteAllLines(Cfg, new[] { "item0=Flow", "F1", "t", "q", "1", "item1=Flow", "F2", "t", "q", "1" });
+            WithSettingsPage((page, list) =>
+            {
+                Assert.Equal(2, list.Items.Count);
+                Click(page, "ApplyButton");
+                Assert.Equal("F2", ((ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust)page.ManagerGraphicMap["Flow"])._FileName);
+            });
+        }
+
         [Theory]
         [InlineData("Temperature", "T", true, 1)]
         [InlineData("Temperature", "T", false, 0)]
