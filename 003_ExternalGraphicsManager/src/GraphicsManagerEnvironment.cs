@@ -231,16 +231,22 @@ namespace ExternalGraphicsManager
                             _StartingTime.Minute.ToString() + "m" +
                             _StartingTime.Second.ToString() + "s_" +
                             Item._FileName + ".gr2d");
-                        Item._FileSaveStream = new StreamWriter(strGraphFile);
-                        // записать Хэдэр
-                        Item._FileSaveStream.WriteLine("#DateTime=" + _StartingTime.ToShortDateString() + "_" + _StartingTime.ToShortTimeString());
-                        Double dVersion = 0.8;
-                        Item._FileSaveStream.WriteLine("#Version=" + dVersion.ToString());
-                        Item._FileSaveStream.WriteLine("#Rights=Copyrights: All Rights Reserved by Jon Sample, 2006 (C) ");
-                        Item._FileSaveStream.WriteLine("#Title=" + Item._FileName);
-                        Item._FileSaveStream.WriteLine("#XAxis=" + Item._XAxisName);
-                        Item._FileSaveStream.WriteLine("#YAxis=" + Item._YAxisName);
-                        Item._FileSaveStream.WriteLine("#ScaleValue="+Item._ScaleValue);
+                        // After Apply the run's file exists already: its points stay and the new
+                        // ones are appended after them, under the header written first.
+                        Boolean bAppend = File.Exists(strGraphFile);
+                        Item._FileSaveStream = new StreamWriter(strGraphFile, bAppend);
+                        if (!bAppend)
+                        {
+                            // записать Хэдэр
+                            Item._FileSaveStream.WriteLine("#DateTime=" + _StartingTime.ToShortDateString() + "_" + _StartingTime.ToShortTimeString());
+                            Double dVersion = 0.8;
+                            Item._FileSaveStream.WriteLine("#Version=" + dVersion.ToString());
+                            Item._FileSaveStream.WriteLine("#Rights=Copyrights: All Rights Reserved by Jon Sample, 2006 (C) ");
+                            Item._FileSaveStream.WriteLine("#Title=" + Item._FileName);
+                            Item._FileSaveStream.WriteLine("#XAxis=" + Item._XAxisName);
+                            Item._FileSaveStream.WriteLine("#YAxis=" + Item._YAxisName);
+                            Item._FileSaveStream.WriteLine("#ScaleValue="+Item._ScaleValue);
+                        }
 
                     }
 

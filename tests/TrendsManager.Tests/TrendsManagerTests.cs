@@ -210,6 +210,39 @@ namespace TrendsManager.Tests
             Assert.True(x[0] >= before && x[1] > x[0] && x[1] < before + 60000);
         }
 
+        [Fact]
+        public void Recorder_ApplyDuringARunKeepsThePointsAlreadyWritten()
+        {
+            File.WriteAllLines(Cfg, new[] { "item0=Pressure", "TrendA", "Time", "Bar", "1" });
+            ExternalObject env = null;
+            fx.Ui(() => env = StartEnvironment());
+            Control settings = (Control)env.GetType().GetField("_Settings").GetValue(env);
+            Func<int, string[]> waitFor = points =>
+            {
+                string[] lines = new string[0];
+                for (int i = 0; i < 30 && lines.Count(l => l == "#Y=5") < points; i++)
+                {
+                    Thread.Sleep(500);
+                    string file = Directory.GetFiles(GraphDir, "*_TrendA.gr2d").SingleOrDefault();
+                    if (file != null)
+                        using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                            lines = r.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                }
+                return lines;
+            };
+            // The run goes on with the same value (a new nonzero value would start a new file).
+            fx.Ui(() => fx.App.Write("Pressure", 5));
+            Assert.Contains("#Y=5", waitFor(1));
+            fx.Ui(() => Raise(AppFixture.Find(settings, "ApplyButton"), "OnClick", EventArgs.Empty));
+            fx.Ui(() => fx.App.Write("Pressure", 5));
+            string[] after = waitFor(2);
+            fx.Ui(() => fx.App.Write("Pressure", 0));
+            // The environments of later tests start without this trend.
+            File.Delete(Cfg);
+            Assert.Equal(new[] { "#Y=5", "#Y=5" }, after.Where(l => l.StartsWith("#Y=")));
+            Assert.Single(after, l => l.StartsWith("#Version="));
+        }
+
         class Plot
         {
             public List<double> X, Y;
