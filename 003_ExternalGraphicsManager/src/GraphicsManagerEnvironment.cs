@@ -225,8 +225,8 @@ namespace ExternalGraphicsManager
                         // current time, so every flush of one run writes into the same file for as
                         // long as the stream stays open.
                         String strGraphFile = DirectoryManager.FilePath("GraphDir", _StartingTime.Year.ToString() +
-                            _StartingTime.Month.ToString() +
-                            _StartingTime.Day.ToString() + "_" +
+                            _StartingTime.Month.ToString("00") +
+                            _StartingTime.Day.ToString("00") + "_" +
                             _StartingTime.Hour.ToString() + "h" +
                             _StartingTime.Minute.ToString() + "m" +
                             _StartingTime.Second.ToString() + "s_" +
