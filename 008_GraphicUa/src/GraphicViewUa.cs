@@ -89,6 +89,10 @@ namespace GraphicUa
 			ArrayList ar = new ArrayList();
 			lock (MemoryMap)
 			{
+				// A section not written since the last pass adds no points: they are plotted
+				// already, and read again they would only take the times after the last one.
+				if (!MemoryMap.IsSectionWasUpdated(SectionIndex, _SectionPtr)) return;
+				_SectionPtr = MemoryMap.GetSectionPtr(SectionIndex);
 				for (int j = 0; j + 1 < MemoryMap.SectionSize(SectionIndex) / 8; j += 2)
 				{
 					double t = MemoryMap.GetUlong64(SectionIndex, (uint)(j * 8));
@@ -401,6 +405,7 @@ namespace GraphicUa
         String _SectionName;
         private Boolean first;
         private double msFilter;
+        private int _SectionPtr = -1;
         private GraphSettings _Settings;
 	}
 

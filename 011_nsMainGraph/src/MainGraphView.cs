@@ -116,6 +116,14 @@ namespace nsMainGraph
                     
                     ArrayList ar = new ArrayList();
                     bool ms_inverted = false;
+                    // A section not written since the last pass adds no points: they are plotted
+                    // already, and read again they would only take the times after the last one.
+                    if (!MemoryMap.IsSectionWasUpdated(index, _SectionPtr[_SectionIndexes.IndexOf(index)]))
+                    {
+                        arr.Add(ar);
+                        continue;
+                    }
+                    _SectionPtr[_SectionIndexes.IndexOf(index)] = MemoryMap.GetSectionPtr(index);
                     // Each section is read as 8-byte unsigned words that alternate time, value,
                     // time, value. SectionSize/8 drops any trailing partial word, and an odd word
                     // count leaves the list ending on a time with no value.

@@ -122,6 +122,24 @@ namespace Charts.Tests
 			finally { f.Close(); }
 		}
 
+		[Theory]
+		[InlineData("Trend№7", "GraphBuffer7")]
+		[InlineData("Trends", "GraphBuffer1")]
+		public void ABufferNotWrittenAgainAddsNoPoints(string view, string section)
+		{
+			CChildFrame f = F.Open(View(view));
+			try
+			{
+				GraphXControl g = (GraphXControl)f.View;
+				F.Write(section, 4000, 1, 4020, 2);
+				F.AlarmTick();
+				double[] once = g.Points(0);
+				F.AlarmTick();
+				Assert.Equal(once, g.Points(0));
+			}
+			finally { f.Close(); }
+		}
+
 		static GraphSettings Page(string node, string item)
 		{
 			TreeView tree = CWinApp.App is SCADATools.CSCADAApp app
