@@ -225,22 +225,28 @@ namespace ExternalGraphicsManager
                         // current time, so every flush of one run writes into the same file for as
                         // long as the stream stays open.
                         String strGraphFile = DirectoryManager.FilePath("GraphDir", _StartingTime.Year.ToString() +
-                            _StartingTime.Month.ToString() +
-                            _StartingTime.Day.ToString() + "_" +
+                            _StartingTime.Month.ToString("00") +
+                            _StartingTime.Day.ToString("00") + "_" +
                             _StartingTime.Hour.ToString() + "h" +
                             _StartingTime.Minute.ToString() + "m" +
                             _StartingTime.Second.ToString() + "s_" +
                             Item._FileName + ".gr2d");
-                        Item._FileSaveStream = new StreamWriter(strGraphFile);
-                        // записать Хэдэр
-                        Item._FileSaveStream.WriteLine("#DateTime=" + _StartingTime.ToShortDateString() + "_" + _StartingTime.ToShortTimeString());
-                        Double dVersion = 0.8;
-                        Item._FileSaveStream.WriteLine("#Version=" + dVersion.ToString());
-                        Item._FileSaveStream.WriteLine("#Rights=Copyrights: All Rights Reserved by Jon Sample, 2006 (C) ");
-                        Item._FileSaveStream.WriteLine("#Title=" + Item._FileName);
-                        Item._FileSaveStream.WriteLine("#XAxis=" + Item._XAxisName);
-                        Item._FileSaveStream.WriteLine("#YAxis=" + Item._YAxisName);
-                        Item._FileSaveStream.WriteLine("#ScaleValue="+Item._ScaleValue);
+                        // After Apply the run's file exists already: its points stay and the new
+                        // ones are appended after them, under the header written first.
+                        Boolean bAppend = File.Exists(strGraphFile);
+                        Item._FileSaveStream = new StreamWriter(strGraphFile, bAppend);
+                        if (!bAppend)
+                        {
+                            // записать Хэдэр
+                            Item._FileSaveStream.WriteLine("#DateTime=" + _StartingTime.ToShortDateString() + "_" + _StartingTime.ToShortTimeString());
+                            Double dVersion = 0.8;
+                            Item._FileSaveStream.WriteLine("#Version=" + dVersion.ToString());
+                            Item._FileSaveStream.WriteLine("#Rights=Copyrights: All Rights Reserved by Jon Sample, 2006 (C) ");
+                            Item._FileSaveStream.WriteLine("#Title=" + Item._FileName);
+                            Item._FileSaveStream.WriteLine("#XAxis=" + Item._XAxisName);
+                            Item._FileSaveStream.WriteLine("#YAxis=" + Item._YAxisName);
+                            Item._FileSaveStream.WriteLine("#ScaleValue="+Item._ScaleValue);
+                        }
 
                     }
 
