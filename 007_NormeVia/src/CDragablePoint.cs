@@ -366,9 +366,9 @@ namespace NormeVia
                 {
                     if (go.ref2Points[i] == this)
                         continue;
-                    // Each other point of the object gets X = oldPt.X - its X + newPt.X, keeping
-                    // its Y. Example: old 10, other 4, new 15 gives 21.
-                    go.ref2Points[i].m_point = new LogicalPoint(oldPt.X - go.ref2Points[i].m_point.X + newPt.X, go.ref2Points[i].m_point.Y);
+                    // Each other point of the object is shifted by the X offset of the drag,
+                    // keeping its Y. Example: old 10, other 4, new 15 gives 9.
+                    go.ref2Points[i].m_point = new LogicalPoint(go.ref2Points[i].m_point.X - oldPt.X + newPt.X, go.ref2Points[i].m_point.Y);
                 }
             }
             // Restoring oldPt first makes the top/bottom pass see only the X change.
@@ -381,8 +381,8 @@ namespace NormeVia
                 {
                     if (go.ref2Points[i] == this)
                         continue;
-                    // Same rule on Y: old 10, other 4, new 15 gives other Y = 21, X kept.
-                    go.ref2Points[i].m_point = new LogicalPoint(go.ref2Points[i].m_point.X, oldPt.Y - go.ref2Points[i].m_point.Y + newPt.Y);
+                    // Same rule on Y: old 10, other 4, new 15 gives other Y = 9, X kept.
+                    go.ref2Points[i].m_point = new LogicalPoint(go.ref2Points[i].m_point.X, go.ref2Points[i].m_point.Y - oldPt.Y + newPt.Y);
                 }
             }
             // The old point is assigned and then immediately replaced, so the always pass sees
@@ -393,6 +393,9 @@ namespace NormeVia
             {
                 go.DoPointDragging(this);
             }
+            // The shifted objects get their bounds from their points in their final place.
+            foreach (CGraphicObject go in DockedLeftRightGraphicObjects) go.CalcRect();
+            foreach (CGraphicObject go in DockedTopBottomGraphicObjects) go.CalcRect();
         }
     }
 }

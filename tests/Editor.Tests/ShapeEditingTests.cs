@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NormeVia;
+using Xunit;
+
+namespace Editor.Tests
+{
+    [Collection("Editor")]
+    public class ShapeEditingTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "edshape" + Guid.NewGuid().ToString("N"));
+
+        public ShapeEditingTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        static string Points(CGraphicObject go)
+        {
+            return string.Join(" ", go.ref2Points.Select(p => p.point.X + ";" + p.point.Y));
+        }
+
+        /// <summary>
+        /// An ellipse made for a rectangle (as a copy of a drawn one is), its side handles docked
+        /// left/right and the others top/bottom.
+        /// </summary>
+        static CGraphicObject Ellipse(Canvas c)
+        {
+            var ell = new CEllipseObject(c.M, new RectangleF(40, 40, 48, 32));
+            c.M.AddObject(ell);
+            ell.CalcRect();
+            ell.ShowPoints = true;
+            Assert.Equal("40;56 64;40 88;56 64;72", Points(ell));
+            return ell;
+        }
+
+        /// <summary>Grabs the handle at device x0,y0 and lets it go at x1,y1 after one mouse move.</summary>
+        static void MoveHandle(Canvas c, int x0, int y0, int x1, int y1)
+        {
+            c.Down(x0, y0);
+            c.Move(x1, y1, MouseButtons.Left);
+            c.Up(x1, y1);
+        }
+
+        [Fact]
+        public void DraggingASideHandleSidewaysShiftsTheOtherPoints()
+        {
+            using (var c = new Canvas())
+            {
+                var ell = Ellipse(c);
+                // The left handle (logical 40,56, device 80,112) goes 8 units left.
+                MoveHandle(c, 80, 112, 64, 112);
+                Assert.Equal("32;56 56;40 80;56 56;72", Points(ell));
+                // The ellipse is drawn in its bounds, which follow the points.
+                Assert.Equal(new RectangleF(32, 40, 48, 32), ell.ObjectRectangle);
+            }
+        }
+
+        [Fact]
+        public void DraggingATopHandleUpShiftsTheOtherPoints()
+        {
+            using (var c = new Canvas())
+            {
+                var ell = Ellipse(c);
+                // The top handle (logical 64,40, device 128,80) goes 8 units up.
+                MoveHandle(c, 128, 80, 128, 64);
+                Assert.Equal("40;48 64;32 88;48 64;64", Points(ell));
+            }
+        }
+    }
+}
