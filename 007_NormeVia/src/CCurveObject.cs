@@ -321,6 +321,10 @@ namespace NormeVia
     public override object IsPointInObject(LogicalPoint pt)
     {
       if (ObjectRegion.IsVisible(pt)) return this;
+      // The region is only the inside of the path, empty for a straight line, so the line itself
+      // is hit within 5 units of it.
+      using (Pen hit = new Pen(Color.Black, 10))
+        if (_MYGP.IsOutlineVisible(pt, hit)) return this;
 
       return null;
 

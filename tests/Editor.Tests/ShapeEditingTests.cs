@@ -70,5 +70,17 @@ namespace Editor.Tests
                 Assert.Equal("40;48 64;32 88;48 64;64", Points(ell));
             }
         }
+
+        [Fact]
+        public void AStraightLineIsSelectedByClickingOnIt()
+        {
+            using (var c = new Canvas())
+            {
+                var line = c.Place("DrawBrokenLine", new Point(200, 400), new Point(400, 400));
+                Assert.Equal("96;200 200;200", Points(line));
+                c.Click(300, 402);
+                Assert.Equal(new object[] { line }, c.M.SelectedObjects.ToArray());
+            }
+        }
     }
 }
