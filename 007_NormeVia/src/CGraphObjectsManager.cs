@@ -1226,7 +1226,7 @@ namespace NormeVia
             if ((m_complexSelectionRect.Width != 0) && (m_complexSelectionRect.Height != 0))
             {
                 RectangleF r = LP2DP(ref m_complexSelectionRect);
-                g.DrawRectangle(new Pen(Color.Yellow), r.Left, r.Top, r.Width, r.Height);
+                g.DrawRectangle(new Pen(Color.Yellow), Math.Min(r.Left, r.Right), Math.Min(r.Top, r.Bottom), Math.Abs(r.Width), Math.Abs(r.Height));
             }
 		}
 
@@ -1656,11 +1656,12 @@ namespace NormeVia
         private ArrayList GetObjectsByRect(RectangleF rect)
         {
             ArrayList aa = new ArrayList();
+            // A band dragged up or left has a negative width or height; it is taken with its
+            // corners swapped.
+            rect = RectangleF.FromLTRB(Math.Min(rect.Left, rect.Right), Math.Min(rect.Top, rect.Bottom), Math.Max(rect.Left, rect.Right), Math.Max(rect.Top, rect.Bottom));
             for (int i = 0; i < ObjectsQuantity(); i++)
             {
                 CGraphicObject go = GetObject(i);
-                // The rectangle can have a negative width or height when it was dragged up or
-                // left. How that case is handled depends on IsObjectInRect.
                 if (go.IsObjectInRect(rect) && !rect.IsEmpty)
                 {
                     //Галка на выделение
@@ -1839,7 +1840,7 @@ namespace NormeVia
 						GetSParams(sLine, out sParam, out sName);
 						// Each object block has to begin with a #ManagerInfo line that names its
 						// type. Any other line stops loading quietly and keeps what was loaded so
-						// far. An unknown type name leaves go holding the previous object.
+						// far. A block of an unknown type is skipped up to its #EndObject line.
 						if (sParam == "#ManagerInfo")                       
 						{
 							switch (sName)
@@ -1867,6 +1868,10 @@ namespace NormeVia
 									break;
                                 case "DoingDiscriber":
                                     go = new CDoingDiscriber(this);
+                                    break;
+                                default:
+                                    go = null;
+                                    while (!fs.EndOfStream && fs.ReadLine() != "#EndObject") ;
                                     break;
 							}
 						}

@@ -82,5 +82,35 @@ namespace Editor.Tests
                 Assert.Equal(new object[] { line }, c.M.SelectedObjects.ToArray());
             }
         }
+
+        [Fact]
+        public void ABandDraggedUpAndLeftSelectsTheObjectsInIt()
+        {
+            using (var c = new Canvas())
+            {
+                var a = c.Place("DrawRectangle", new Point(100, 100), new Point(150, 150));
+                c.Place("DrawRectangle", new Point(500, 500), new Point(550, 550));
+                c.Button("SelectGroupOfObjects").PerformClick();
+                c.Drag(300, 200, 80, 80);
+                Assert.Equal(new object[] { a }, c.M.SelectedObjects.ToArray());
+            }
+        }
+
+        [Fact]
+        public void ABlockOfAnUnknownTypeIsSkipped()
+        {
+            string file = Path.Combine(dir, "u.m2d");
+            File.WriteAllLines(file, new[] {
+                "#DateTime=" + DateTime.Now, "#Version=" + 0.62f, "#Rights=x",
+                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=1,2", "DraggingDirecton=ddAlways", "X,Y=9,2", "DraggingDirecton=ddAlways", "#EndObject",
+                "#ManagerInfo=Star", "#Object=Star", "X,Y=50,50", "DraggingDirecton=ddAlways", "#EndObject",
+                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=3,4", "DraggingDirecton=ddAlways", "X,Y=7,4", "DraggingDirecton=ddAlways", "#EndObject",
+                "#End Model" });
+            using (var c = new Canvas())
+            {
+                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                Assert.Equal(new[] { "1;2 9;2", "3;4 7;4" }, c.Objects().Select(Points).ToArray());
+            }
+        }
     }
 }
