@@ -305,12 +305,13 @@ namespace NormeVia
                             PointsToSet = 2; break;
                         case BrushTypeEnumeration.Bilinear:
                             PointsToSet = 2; break;
+                        // Texture, Hatch and PathGradient have no blend of their own; the linear
+                        // brush takes every point, as for Multilinear.
                         case BrushTypeEnumeration.Multilinear:
-                            PointsToSet = bpList.Count; break;
+                        case BrushTypeEnumeration.Texture:
+                        case BrushTypeEnumeration.Hatch:
                         case BrushTypeEnumeration.PathGradient:
-                            // Path gradient leaves one entry; a blend with a single colour is
-                            // likely to be rejected by GDI+.
-                            break;
+                            PointsToSet = bpList.Count; break;
                     }
 
                     System.Drawing.Color[] CompositeColorArray = new Color[PointsToSet];

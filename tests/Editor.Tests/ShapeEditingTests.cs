@@ -97,6 +97,25 @@ namespace Editor.Tests
         }
 
         [Fact]
+        public void AnObjectWithAHatchBrushLoads()
+        {
+            string file = Path.Combine(dir, "h.m2d");
+            using (var c = new Canvas())
+            {
+                c.Place("DrawRectangle", new Point(100, 100), new Point(200, 200));
+                c.M.SaveTo(file, false);
+            }
+            string text = File.ReadAllText(file);
+            int at = text.IndexOf("#BrushType = ");
+            File.WriteAllText(file, text.Substring(0, at) + "#BrushType = Hatch" + text.Substring(text.IndexOf('\n', at)));
+            using (var c = new Canvas())
+            {
+                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                Assert.Equal(CBrush.BrushTypeEnumeration.Hatch, Assert.Single(c.Objects()).FillBrush.BrushType);
+            }
+        }
+
+        [Fact]
         public void ABlockOfAnUnknownTypeIsSkipped()
         {
             string file = Path.Combine(dir, "u.m2d");
