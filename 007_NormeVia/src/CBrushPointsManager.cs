@@ -263,8 +263,6 @@ namespace NormeVia
                         _DeletePointItem.Enabled = false;
                         _SetColorPointItem.Enabled = true;
                         break;
-                    // For bilinear brushes, clicking empty space leaves add and delete in whatever
-                    // state the previous menu left them.
                     case CBrush.BrushTypeEnumeration.Bilinear:
                         if(Res!=null)
                         {
@@ -274,6 +272,8 @@ namespace NormeVia
                         }
                         else
                         {
+                            _AddPointItem.Enabled = false;
+                            _DeletePointItem.Enabled = false;
                             _SetColorPointItem.Enabled = false;
                         }
                         break;
@@ -407,14 +407,13 @@ namespace NormeVia
         }
 
         /// <summary>
-        /// Removes the first stop at or past the pressed position, which may be a neighbour if the
-        /// press was between stops; the end stops are never removed.
+        /// Removes the stop under the pressed position; the end stops are never removed.
         /// </summary>
         private void RemovePoint(double Coord)
         {
             if (Coord == 0 || Coord == 1 || Coord < 0 || Coord > 1) return;
-            int index = 0;
-            while (Coord > _BrushPoints[index].point) index++;
+            int index = _BrushPoints.IndexOf(IsPointInObject(Coord));
+            if (index <= 0 || index >= _BrushPoints.Count - 1) return;
             _BrushPoints.RemoveAt(index);
             var _Brush = new LinearGradientBrush(new Point(0, 0), new Point(1, 0), Color.FromArgb(128, 255, 255, 255), Color.FromArgb(255, 255, 0, 0));
             CBrush.UpdateColorParametersOfBrush(_Brush, _BrushPoints,_BrushType);

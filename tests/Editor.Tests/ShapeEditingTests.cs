@@ -131,5 +131,37 @@ namespace Editor.Tests
                 Assert.Equal(new[] { "1;2 9;2", "3;4 7;4" }, c.Objects().Select(Points).ToArray());
             }
         }
+
+        [Fact]
+        public void RemovingAStopRemovesTheOneClicked()
+        {
+            using (var f = new Form())
+            using (var panel = new Panel { Size = new Size(500, 80) })
+            {
+                f.Controls.Add(panel);
+                var bm = new CBrushPointsManager();
+                bm.Initialize(panel);
+                bm.BrushPoints = new List<CBrushPoint> {
+                    new CBrushPoint { point = 0, PointColor = Color.Red },
+                    new CBrushPoint { point = 0.5, PointColor = Color.Blue },
+                    new CBrushPoint { point = 1, PointColor = Color.Green } };
+                bm.BrushType = CBrush.BrushTypeEnumeration.Multilinear;
+                // Zoomed in 5 times and scrolled by 1000 pixels: window x 250 is the stop at 0.5,
+                // and 251 (0.5004) still hits it.
+                bm.Scale = 5;
+                bm.TranslatePoint = 1000;
+                // The menu opens at the press; "Remove point", its sixth item, is clicked.
+                Point menu = panel.PointToScreen(new Point(251, 40));
+                // The menu runs its own loop, so the click comes from another thread.
+                new System.Threading.Thread(() =>
+                {
+                    System.Threading.Thread.Sleep(1000);
+                    using (var p = System.Diagnostics.Process.Start("xdotool", "mousemove " + (menu.X + 50) + " " + (menu.Y + 108) + " click 1"))
+                        p.WaitForExit();
+                }).Start();
+                bm.OnMouseDown(panel, new MouseEventArgs(MouseButtons.Right, 1, 251, 40, 0));
+                Assert.Equal(new[] { 0.0, 1.0 }, bm.BrushPoints.Select(p => p.point).ToArray());
+            }
+        }
     }
 }
