@@ -119,6 +119,7 @@ public partial class BrushEditorCtrl : UserControl
         // The size is measured without the "%" that is appended to the label text.
         Graphics picture = Graphics.FromHwnd(frm1.Handle);
         SizeF size = picture.MeasureString(_BrushManager.Wnd2LP(e.Location.X).ToString(), frm1.Font);
+        picture.Dispose();
         frm1.Width = (int) size.Width;
         frm1.Height = (int) size.Height;
         frm1.Controls[0].Text = _BrushManager.Wnd2LP(e.Location.X).ToString() + "%";

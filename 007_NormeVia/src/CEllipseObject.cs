@@ -213,10 +213,11 @@ namespace NormeVia
             // The ellipse is drawn in logical coordinates through the manager's logical-to-device
             // matrix; the caller's transform is saved here and put back before base.Draw.
             Matrix savedXForm = g.Transform;
-            g.Transform =new Matrix(Manager.LP2DP_MATRIX.Elements[0][0],
+            using (Matrix xForm = new Matrix(Manager.LP2DP_MATRIX.Elements[0][0],
                 Manager.LP2DP_MATRIX.Elements[0][1],Manager.LP2DP_MATRIX.Elements[1][0],
                 Manager.LP2DP_MATRIX.Elements[1][1],Manager.LP2DP_MATRIX.Elements[0][2],
-                Manager.LP2DP_MATRIX.Elements[1][2]);
+                Manager.LP2DP_MATRIX.Elements[1][2]))
+                g.Transform = xForm;
 
             RectangleF r1 = this.ObjectRectangle;
             RectangleF r2 = r1;
@@ -242,6 +243,7 @@ namespace NormeVia
                 this.m_CurrPen.Width = saveWidth;
             }
             g.Transform = savedXForm;
+            savedXForm.Dispose();
 			base.Draw(g);
 		}//END public override void Draw(Graphics g)
 		

@@ -374,7 +374,7 @@ namespace NormeVia
 			// from 2 units outside the edge to 2 units inside it.
 			if(this.FillMode == enmFillMode.fmWire)
 			{
-                System.GC.SuppressFinalize(GP);
+                GP.Dispose();
 				GP = new GraphicsPath();
 
 				RectangleF r1 = r,r2 = r;			
@@ -393,7 +393,7 @@ namespace NormeVia
 				GP.AddRectangle(r1);
 
 				ObjectRegion.Exclude(GP);
-                System.GC.SuppressFinalize(GP);
+                GP.Dispose();
 			}
 		}//END public override void CalcRect()
 
