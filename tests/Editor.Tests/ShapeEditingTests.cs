@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NormeVia;
+using Xunit;
+
+namespace Editor.Tests
+{
+    [Collection("Editor")]
+    public class ShapeEditingTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "edshape" + Guid.NewGuid().ToString("N"));
+
+        public ShapeEditingTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        static string Points(CGraphicObject go)
+        {
+            return string.Join(" ", go.ref2Points.Select(p => p.point.X + ";" + p.point.Y));
+        }
+
+        /// <summary>
+        /// An ellipse made for a rectangle (as a copy of a drawn one is), its side handles docked
+        /// left/right and the others top/bottom.
+        /// </summary>
+        static CGraphicObject Ellipse(Canvas c)
+        {
+            var ell = new CEllipseObject(c.M, new RectangleF(40, 40, 48, 32));
+            c.M.AddObject(ell);
+            ell.CalcRect();
+            ell.ShowPoints = true;
+            Assert.Equal("40;56 64;40 88;56 64;72", Points(ell));
+            return ell;
+        }
+
+        /// <summary>Grabs the handle at device x0,y0 and lets it go at x1,y1 after one mouse move.</summary>
+        static void MoveHandle(Canvas c, int x0, int y0, int x1, int y1)
+        {
+            c.Down(x0, y0);
+            c.Move(x1, y1, MouseButtons.Left);
+            c.Up(x1, y1);
+        }
+
+        [Fact]
+        public void DraggingASideHandleSidewaysShiftsTheOtherPoints()
+        {
+            using (var c = new Canvas())
+            {
+                var ell = Ellipse(c);
+                // The left handle (logical 40,56, device 80,112) goes 8 units left.
+                MoveHandle(c, 80, 112, 64, 112);
+                Assert.Equal("32;56 56;40 80;56 56;72", Points(ell));
+                // The ellipse is drawn in its bounds, which follow the points.
+                Assert.Equal(new RectangleF(32, 40, 48, 32), ell.ObjectRectangle);
+            }
+        }
+
+        [Fact]
+        public void DraggingATopHandleUpShiftsTheOtherPoints()
+        {
+            using (var c = new Canvas())
+            {
+                var ell = Ellipse(c);
+                // The top handle (logical 64,40, device 128,80) goes 8 units up.
+                MoveHandle(c, 128, 80, 128, 64);
+                Assert.Equal("40;48 64;32 88;48 64;64", Points(ell));
+            }
+        }
+
+        [Fact]
+        public void AStraightLineIsSelectedByClickingOnIt()
+        {
+            using (var c = new Canvas())
+            {
+                var line = c.Place("DrawBrokenLine", new Point(200, 400), new Point(400, 400));
+                Assert.Equal("96;200 200;200", Points(line));
+                c.Click(300, 402);
+                Assert.Equal(new object[] { line }, c.M.SelectedObjects.ToArray());
+            }
+        }
+
+        [Fact]
+        public void ABandDraggedUpAndLeftSelectsTheObjectsInIt()
+        {
+            using (var c = new Canvas())
+            {
+                var a = c.Place("DrawRectangle", new Point(100, 100), new Point(150, 150));
+                c.Place("DrawRectangle", new Point(500, 500), new Point(550, 550));
+                c.Button("SelectGroupOfObjects").PerformClick();
+                c.Drag(300, 200, 80, 80);
+                Assert.Equal(new object[] { a }, c.M.SelectedObjects.ToArray());
+            }
+        }
+
+        [Fact]
+        public void AnObjectWithAHatchBrushLoads()
+        {
+            string file = Path.Combine(dir, "h.m2d");
+            using (var c = new Canvas())
+            {
+                c.Place("DrawRectangle", new Point(100, 100), new Point(200, 200));
+                c.M.SaveTo(file, false);
+            }
+            string text = File.ReadAllText(file);
+            int at = text.IndexOf("#BrushType = ");
+            File.WriteAllText(file, text.Substring(0, at) + "#BrushType = Hatch" + text.Substring(text.IndexOf('\n', at)));
+            using (var c = new Canvas())
+            {
+                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                Assert.Equal(CBrush.BrushTypeEnumeration.Hatch, Assert.Single(c.Objects()).FillBrush.BrushType);
+            }
+        }
+
+        [Fact]
+        public void ABlockOfAnUnknownTypeIsSkipped()
+        {
+            string file = Path.Combine(dir, "u.m2d");
+            File.WriteAllLines(file, new[] {
+                "#DateTime=" + DateTime.Now, "#Version=" + 0.62f, "#Rights=x",
+                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=1,2", "DraggingDirecton=ddAlways", "X,Y=9,2", "DraggingDirecton=ddAlways", "#EndObject",
+                "#ManagerInfo=Star", "#Object=Star", "X,Y=50,50", "DraggingDirecton=ddAlways", "#EndObject",
+                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=3,4", "DraggingDirecton=ddAlways", "X,Y=7,4", "DraggingDirecton=ddAlways", "#EndObject",
+                "#End Model" });
+            using (var c = new Canvas())
+            {
+                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                Assert.Equal(new[] { "1;2 9;2", "3;4 7;4" }, c.Objects().Select(Points).ToArray());
+            }
+        }
+
+        [Fact]
+        public void RemovingAStopRemovesTheOneClicked()
+        {
+            using (var f = new Form())
+            using (var panel = new Panel { Size = new Size(500, 80) })
+            {
+                f.Controls.Add(panel);
+                var bm = new CBrushPointsManager();
+                bm.Initialize(panel);
+                bm.BrushPoints = new List<CBrushPoint> {
+                    new CBrushPoint { point = 0, PointColor = Color.Red },
+                    new CBrushPoint { point = 0.5, PointColor = Color.Blue },
+                    new CBrushPoint { point = 1, PointColor = Color.Green } };
+                bm.BrushType = CBrush.BrushTypeEnumeration.Multilinear;
+                // Zoomed in 5 times and scrolled by 1000 pixels: window x 250 is the stop at 0.5,
+                // and 251 (0.5004) still hits it.
+                bm.Scale = 5;
+                bm.TranslatePoint = 1000;
+                // The menu opens at the press; "Remove point", its sixth item, is clicked.
+                Point menu = panel.PointToScreen(new Point(251, 40));
+                // The menu runs its own loop, so the click comes from another thread.
+                new System.Threading.Thread(() =>
+                {
+                    System.Threading.Thread.Sleep(1000);
+                    using (var p = System.Diagnostics.Process.Start("xdotool", "mousemove " + (menu.X + 50) + " " + (menu.Y + 108) + " click 1"))
+                        p.WaitForExit();
+                }).Start();
+                bm.OnMouseDown(panel, new MouseEventArgs(MouseButtons.Right, 1, 251, 40, 0));
+                Assert.Equal(new[] { 0.0, 1.0 }, bm.BrushPoints.Select(p => p.point).ToArray());
+            }
+        }
+    }
+}
