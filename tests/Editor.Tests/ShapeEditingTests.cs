@@ -150,16 +150,10 @@ namespace Editor.Tests
                 // and 251 (0.5004) still hits it.
                 bm.Scale = 5;
                 bm.TranslatePoint = 1000;
-                // The menu opens at the press; "Remove point", its sixth item, is clicked.
-                Point menu = panel.PointToScreen(new Point(251, 40));
-                // The menu runs its own loop, so the click comes from another thread.
-                new System.Threading.Thread(() =>
-                {
-                    System.Threading.Thread.Sleep(1000);
-                    using (var p = System.Diagnostics.Process.Start("xdotool", "mousemove " + (menu.X + 50) + " " + (menu.Y + 108) + " click 1"))
-                        p.WaitForExit();
-                }).Start();
-                bm.OnMouseDown(panel, new MouseEventArgs(MouseButtons.Right, 1, 251, 40, 0));
+                // A press 1 pixel right of the stop, then "Remove point" of the menu, which acts on
+                // the last press (the menu itself is not opened: it runs a loop of its own).
+                bm.OnMouseDown(panel, new MouseEventArgs(MouseButtons.Left, 1, 251, 40, 0));
+                ((MenuItem)typeof(CBrushPointsManager).GetField("_DeletePointItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(bm)).PerformClick();
                 Assert.Equal(new[] { 0.0, 1.0 }, bm.BrushPoints.Select(p => p.point).ToArray());
             }
         }
