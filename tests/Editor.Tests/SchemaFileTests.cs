@@ -18,7 +18,7 @@ namespace Editor.Tests
 
         public void Dispose() { Directory.Delete(dir, true); }
 
-        static string Points(CGraphicObject go)
+        internal static string Points(CGraphicObject go)
         {
             return string.Join(" ", go.ref2Points.Select(p => p.point.X + ";" + p.point.Y));
         }
@@ -164,6 +164,42 @@ namespace Editor.Tests
             {
                 Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
                 Assert.Equal("1;2 9;2", Points(Assert.Single(c.Objects())));
+            }
+        }
+
+        [Fact]
+        public void AnObjectWithAHatchBrushLoads()
+        {
+            string file = Path.Combine(dir, "h.m2d");
+            using (var c = new Canvas())
+            {
+                c.Place("DrawRectangle", new Point(100, 100), new Point(200, 200));
+                c.M.SaveTo(file, false);
+            }
+            string text = File.ReadAllText(file);
+            int at = text.IndexOf("#BrushType = ");
+            File.WriteAllText(file, text.Substring(0, at) + "#BrushType = Hatch" + text.Substring(text.IndexOf('\n', at)));
+            using (var c = new Canvas())
+            {
+                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                Assert.Equal(CBrush.BrushTypeEnumeration.Hatch, Assert.Single(c.Objects()).FillBrush.BrushType);
+            }
+        }
+
+        [Fact]
+        public void ABlockOfAnUnknownTypeIsSkipped()
+        {
+            string file = Path.Combine(dir, "u.m2d");
+            File.WriteAllLines(file, new[] {
+                "#DateTime=" + DateTime.Now, "#Version=" + 0.62f, "#Rights=x",
+                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=1,2", "DraggingDirecton=ddAlways", "X,Y=9,2", "DraggingDirecton=ddAlways", "#EndObject",
+                "#ManagerInfo=Star", "#Object=Star", "X,Y=50,50", "DraggingDirecton=ddAlways", "#EndObject",
+                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=3,4", "DraggingDirecton=ddAlways", "X,Y=7,4", "DraggingDirecton=ddAlways", "#EndObject",
+                "#End Model" });
+            using (var c = new Canvas())
+            {
+                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
+                Assert.Equal(new[] { "1;2 9;2", "3;4 7;4" }, c.Objects().Select(Points).ToArray());
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NormeVia;
@@ -10,18 +9,9 @@ using Xunit;
 namespace Editor.Tests
 {
     [Collection("Editor")]
-    public class ShapeEditingTests : IDisposable
+    public class ShapeEditingTests
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "edshape" + Guid.NewGuid().ToString("N"));
-
-        public ShapeEditingTests() { Directory.CreateDirectory(dir); }
-
-        public void Dispose() { Directory.Delete(dir, true); }
-
-        static string Points(CGraphicObject go)
-        {
-            return string.Join(" ", go.ref2Points.Select(p => p.point.X + ";" + p.point.Y));
-        }
+        static string Points(CGraphicObject go) { return SchemaFileTests.Points(go); }
 
         /// <summary>
         /// An ellipse made for a rectangle (as a copy of a drawn one is), its side handles docked
@@ -93,42 +83,6 @@ namespace Editor.Tests
                 c.Button("SelectGroupOfObjects").PerformClick();
                 c.Drag(300, 200, 80, 80);
                 Assert.Equal(new object[] { a }, c.M.SelectedObjects.ToArray());
-            }
-        }
-
-        [Fact]
-        public void AnObjectWithAHatchBrushLoads()
-        {
-            string file = Path.Combine(dir, "h.m2d");
-            using (var c = new Canvas())
-            {
-                c.Place("DrawRectangle", new Point(100, 100), new Point(200, 200));
-                c.M.SaveTo(file, false);
-            }
-            string text = File.ReadAllText(file);
-            int at = text.IndexOf("#BrushType = ");
-            File.WriteAllText(file, text.Substring(0, at) + "#BrushType = Hatch" + text.Substring(text.IndexOf('\n', at)));
-            using (var c = new Canvas())
-            {
-                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
-                Assert.Equal(CBrush.BrushTypeEnumeration.Hatch, Assert.Single(c.Objects()).FillBrush.BrushType);
-            }
-        }
-
-        [Fact]
-        public void ABlockOfAnUnknownTypeIsSkipped()
-        {
-            string file = Path.Combine(dir, "u.m2d");
-            File.WriteAllLines(file, new[] {
-                "#DateTime=" + DateTime.Now, "#Version=" + 0.62f, "#Rights=x",
-                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=1,2", "DraggingDirecton=ddAlways", "X,Y=9,2", "DraggingDirecton=ddAlways", "#EndObject",
-                "#ManagerInfo=Star", "#Object=Star", "X,Y=50,50", "DraggingDirecton=ddAlways", "#EndObject",
-                "#ManagerInfo=Line2d", "#Object=Line2d", "X,Y=3,4", "DraggingDirecton=ddAlways", "X,Y=7,4", "DraggingDirecton=ddAlways", "#EndObject",
-                "#End Model" });
-            using (var c = new Canvas())
-            {
-                Assert.Equal(CGraphObjectsManager.LoadingResult.OK, c.M.LoadFrom(file));
-                Assert.Equal(new[] { "1;2 9;2", "3;4 7;4" }, c.Objects().Select(Points).ToArray());
             }
         }
 
