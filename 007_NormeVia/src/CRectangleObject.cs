@@ -388,7 +388,7 @@ namespace NormeVia
 				GP.AddRectangle(r2);							
 
 				ObjectRegion = new Region(GP);
-				
+				GP.Dispose();
 				GP = new GraphicsPath();
 				GP.AddRectangle(r1);
 
