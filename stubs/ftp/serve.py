@@ -1,5 +1,5 @@
 #!/usr/bin/python3
-# Stand-in for the update server of 005_FTPUpdate: a real FTP server (Debian's python3-pyftpdlib)
+# Stand-in for the update server of FTP_Update: a real FTP server (Debian's python3-pyftpdlib)
 # on 127.0.0.1:21 with the account FTP_Updeter_Form names and a small tree to mirror. The host
 # name the form names is pointed at this machine by a line in /etc/hosts, added here if missing.
 # Run as root: /usr/bin/python3 stubs/ftp/serve.py [--root DIR]   (Ctrl+C or a signal stops it)
