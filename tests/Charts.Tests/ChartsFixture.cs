@@ -18,7 +18,7 @@ namespace Charts.Tests
 		public readonly CSCADAApp App;
 		public readonly string ConfigDir;
 		/// <summary>The shipped data (Language/, MemoryMap.dat) the build copies into run/.</summary>
-		public static readonly string DataDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../010_MDIArhitech/data"));
+		public static readonly string DataDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../MDIArhitech/data"));
 
 		public ChartsFixture()
 		{

@@ -36,7 +36,7 @@ namespace Database.Tests
 
         public DatabaseFixture()
         {
-            string data = Path.Combine(RepoRoot, "010_MDIArhitech", "data");
+            string data = Path.Combine(RepoRoot, "MDIArhitech", "data");
             Directory.CreateDirectory(Path.Combine(Root, "Configuration"));
             File.Copy(Path.Combine(data, "Configuration", "ScadaBase.xml"), Path.Combine(Root, "Configuration", "ScadaBase.xml"));
             CLanguageSupport.LoadFromFile(Path.Combine(data, "Language", "English", "Language.txt"));

@@ -41,7 +41,7 @@ namespace Driver.Tests
             while (!File.Exists(Path.Combine(root, "FXScada.slnx")))
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
             RepoRoot = root;
-            Assert.True(App.MemoryMap.Load(Path.Combine(root, "010_MDIArhitech/data/MemoryMap.dat")));
+            Assert.True(App.MemoryMap.Load(Path.Combine(root, "MDIArhitech/data/MemoryMap.dat")));
 
             Dir = Path.Combine(Path.GetTempPath(), "drvtests-" + Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(Dir);
