@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the RS-485 devices polled by the FX SCADA driver (015_nsMisanex485).
+"""Stand-in for the RS-485 devices polled by the FX SCADA driver (nsMisanex485).
 
 A plain Modbus RTU slave on one end of a pseudo-terminal pair made by socat; the driver opens
 the other end (Configuration/Misanex485Ports.cfg maps device number 1 to it). It is not the real
