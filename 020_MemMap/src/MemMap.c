@@ -1,7 +1,7 @@
 /*
  * MemMap.c - the native section table of the SCADA memory map ("MemMap.wl").
  *
- * Written from its callers in 017_SCADATools/src/FXMemoryMaps.cs (FXMemoryMap P/Invokes
+ * Written from its callers in SCADATools/src/FXMemoryMaps.cs (FXMemoryMap P/Invokes
  * DllImport("./MemMap.wl")); every export below has the name and a C signature matching one
  * declaration there (int = int32, uint = uint32, bool = 4-byte BOOL, Byte* = unsigned char*).
  * Build: gcc -shared -fPIC -O2 -o libMemMap.so 020_MemMap/src/MemMap.c, then install it as
