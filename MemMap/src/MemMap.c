@@ -4,7 +4,7 @@
  * Written from its callers in SCADATools/src/FXMemoryMaps.cs (FXMemoryMap P/Invokes
  * DllImport("./MemMap.wl")); every export below has the name and a C signature matching one
  * declaration there (int = int32, uint = uint32, bool = 4-byte BOOL, Byte* = unsigned char*).
- * Build: gcc -shared -fPIC -O2 -o libMemMap.so 020_MemMap/src/MemMap.c, then install it as
+ * Build: gcc -shared -fPIC -O2 -o libMemMap.so MemMap/src/MemMap.c, then install it as
  * MemMap.wl next to SCADATools.dll: Mono looks for the literal file "./MemMap.wl" first in the
  * folder of the assembly holding the DllImport, then relative to the current directory; its
  * lib<name>.so probing does not work for a "./" name, so a file called libMemMap.so is never found.
