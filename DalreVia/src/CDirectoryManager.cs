@@ -13,7 +13,7 @@ namespace DalreVia
     {
         //------------------------------------
         #region .private data ...
-        private Hashtable _Directoryes = new Hashtable();
+        private Hashtable _Directories = new Hashtable();
         #endregion
 
         #region .constructor/destructor ...
@@ -115,8 +115,8 @@ namespace DalreVia
 
             // The duplicate key is checked only after the folders are created, so a rejected add
             // can still create folders.
-            if (_Directoryes.Contains(Key)) return false;
-            _Directoryes.Add(Key, path);
+            if (_Directories.Contains(Key)) return false;
+            _Directories.Add(Key, path);
             return true;
         }//Add(string Key, string path)
 
@@ -164,17 +164,17 @@ namespace DalreVia
 
         public void Remove(string Key)
         {
-            _Directoryes.Remove(Key);
+            _Directories.Remove(Key);
         }
         public void RemoveAll()
         {
-            _Directoryes.Clear();
+            _Directories.Clear();
         }
         public int Count
         {
             get
             {
-                return _Directoryes.Count;
+                return _Directories.Count;
             }
         }
 
@@ -184,7 +184,7 @@ namespace DalreVia
         /// </summary>
         public string Get(string Key)
         {
-            return (string)_Directoryes[Key];
+            return (string)_Directories[Key];
         }
 
 

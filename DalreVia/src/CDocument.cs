@@ -12,7 +12,7 @@ namespace DalreVia
     public class CDocument
     {
         protected ArrayList  m_vFrames;
-        protected bool       m_bModifyed;
+        protected bool       m_bModified;
         protected Guid       m_guid;
         protected string     m_sName ;
         protected string     m_sTitle;
@@ -20,11 +20,11 @@ namespace DalreVia
 
         public bool IsModify()
         {
-            return m_bModifyed;
+            return m_bModified;
         }//IsModify
         public void SetModifyFlag(bool bVal)
         {
-            m_bModifyed = bVal;
+            m_bModified = bVal;
         }
 
         public Guid guid
@@ -230,7 +230,7 @@ namespace DalreVia
         public CDocument()
         {
             m_vFrames = new ArrayList();
-            m_bModifyed = false;
+            m_bModified = false;
             CWinApp.App.DocManager.AddDocument(this);
 
         }//CDocument()
