@@ -89,11 +89,11 @@ namespace DalreVia
         /// </summary>
         public bool Run()
         {
-            CrossPlatformRun deterver = new CrossPlatformRun();
+            CrossPlatformRun languageDialog = new CrossPlatformRun();
 
-            deterver.StartDirectory = String.Format(Application.StartupPath + "{0}Language", Path.DirectorySeparatorChar);
-            deterver.FileName = "Language.txt";
-            if (deterver.ShowDialog() == DialogResult.Cancel)
+            languageDialog.StartDirectory = String.Format(Application.StartupPath + "{0}Language", Path.DirectorySeparatorChar);
+            languageDialog.FileName = "Language.txt";
+            if (languageDialog.ShowDialog() == DialogResult.Cancel)
                return false;
 
             // A failed InitInstance still calls ExitInstance, which closes any main window that

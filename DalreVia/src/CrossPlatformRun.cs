@@ -335,7 +335,7 @@ namespace DalreVia
 				return false;
 			}
 
-			bool is_finded = false;
+			bool is_found = false;
 			int i = 0;
 			int len_find = 0;
 			string find_s = "";
@@ -347,7 +347,7 @@ namespace DalreVia
 				{
 					if (find_s == "->")
 					{
-						is_finded = true;
+						is_found = true;
 						break;
 					}
 					else
@@ -361,7 +361,7 @@ namespace DalreVia
 				len_find += 1;
 			}
 
-			if (!is_finded)
+			if (!is_found)
 			{
 				return false;
 			}
