@@ -65,8 +65,7 @@ namespace DalreVia
         /// </summary>
         public virtual Type GetViewType()
         {
-            Type retType = typeof(Object);
-            return retType;
+            return typeof(Object);
         }
 
         public Guid GetGuid()
@@ -121,8 +120,7 @@ namespace DalreVia
 
         public virtual Type GetDocumentType()
         {
-            Type retType = typeof(Object);
-            return retType;
+            return typeof(Object);
         }
 
         public virtual string GetName()

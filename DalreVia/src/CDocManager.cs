@@ -78,8 +78,7 @@ namespace DalreVia
         /// </summary>
         public ArrayList Get2DListAttrByDoc()
         {
-            ArrayList doclist = new ArrayList(m_2DListAttrByDocs);
-            return doclist;
+            return new ArrayList(m_2DListAttrByDocs);
         }
 
 
@@ -114,7 +113,7 @@ namespace DalreVia
                 lstfirst.Add(NewAttr);
                 m_2DListAttrByDocs.Add(lstfirst);
                 return true;
-            }//if (doc_m_2DListAttrByDocslist.Count == 0)
+            }//if (m_2DListAttrByDocs.Count == 0)
 
 
             //Check if corrensponding document type already there

@@ -54,8 +54,7 @@ namespace DalreVia
         {
             if (m_App != null)
             {
-                ApplicationException e = new ApplicationException("Application already exists!!!");
-                throw e;
+                throw new ApplicationException("Application already exists!!!");
             }
 
             m_App = this;
