@@ -54,8 +54,7 @@ namespace DalreVia
         {
             if (m_App != null)
             {
-                ApplicationException e = new ApplicationException("Application already exists!!!");
-                throw e;
+                throw new ApplicationException("Application already exists!!!");
             }
 
             m_App = this;
@@ -89,11 +88,11 @@ namespace DalreVia
         /// </summary>
         public bool Run()
         {
-            CrossPlatformRun deterver = new CrossPlatformRun();
+            CrossPlatformRun languageDialog = new CrossPlatformRun();
 
-            deterver.StartDirectory = String.Format(Application.StartupPath + "{0}Language", Path.DirectorySeparatorChar);
-            deterver.FileName = "Language.txt";
-            if (deterver.ShowDialog() == DialogResult.Cancel)
+            languageDialog.StartDirectory = String.Format(Application.StartupPath + "{0}Language", Path.DirectorySeparatorChar);
+            languageDialog.FileName = "Language.txt";
+            if (languageDialog.ShowDialog() == DialogResult.Cancel)
                return false;
 
             // A failed InitInstance still calls ExitInstance, which closes any main window that
