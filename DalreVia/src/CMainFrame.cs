@@ -98,7 +98,7 @@ namespace DalreVia
 			}
 			
 			// Добавить панель в менеджер панелей
-			Dock_Manager.DockContol(ctl, ds);
+			Dock_Manager.DockControl(ctl, ds);
 
 			// Запоминаем панель по Guid-у
 			_ctlInToolBars.Add(g, ctl);

@@ -79,8 +79,8 @@ namespace Framework.Tests
                 DockManager dm = new DockManager(f);
                 f.Show();
                 DockedControl a = Bar(8), b = Bar(8);
-                dm.DockContol(a, enmDockSite.Top);
-                dm.DockContol(b, enmDockSite.Top);
+                dm.DockControl(a, enmDockSite.Top);
+                dm.DockControl(b, enmDockSite.Top);
                 Assert.Equal(a.Top, b.Top);
                 int height = b.Parent.Height;
 
@@ -101,7 +101,7 @@ namespace Framework.Tests
                 DockManager dm = new DockManager(f);
                 f.Show();
                 DockedControl bar = Bar(1);
-                dm.DockContol(bar, enmDockSite.Top);
+                dm.DockControl(bar, enmDockSite.Top);
                 int raised = 0;
                 bar.SizeChanged += delegate { raised++; };
 

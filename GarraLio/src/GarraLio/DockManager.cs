@@ -348,7 +348,7 @@ namespace GarraLio
         /// </summary>
         /// <param name="dc">Стыкуемый контрол.</param>
         /// <param name="ds">Панель стыковки.</param>
-        public void DockContol(DockedControl dc, enmDockSite ds)
+        public void DockControl(DockedControl dc, enmDockSite ds)
         {
             // Always docks at position 0 of the permanent site; an unknown or Float value docks
             // nothing.
