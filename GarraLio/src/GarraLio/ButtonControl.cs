@@ -296,7 +296,7 @@ namespace GarraLio
 		/// </summary>
 		private void UpdateLayout()
 		{
-			Font font = new Font("Aryal Cyr", 14);
+			Font font = new Font("Arial Cyr", 14);
 			Graphics g = this.CreateGraphics();
 			SizeF sizef;
 			if ( Parent != null)

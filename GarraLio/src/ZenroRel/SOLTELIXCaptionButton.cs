@@ -82,7 +82,7 @@ namespace ZenroRel
 				{
 					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,0,100, 200))) e.Graphics.FillRectangle(brush,rect);
 					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
-					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Arial",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 			else if(_bPressed)
@@ -92,7 +92,7 @@ namespace ZenroRel
 				{
 					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,128,64, 0))) e.Graphics.FillRectangle(brush,rect);
 					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
-					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Arial",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 			else
@@ -102,7 +102,7 @@ namespace ZenroRel
 				{
 					using(System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200,255,128,0))) e.Graphics.FillRectangle(brush,rect);
 					e.Graphics.DrawRectangle(System.Drawing.Pens.White,rect);
-					using(System.Drawing.Font font = new System.Drawing.Font("Aryal",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
+					using(System.Drawing.Font font = new System.Drawing.Font("Arial",12F)) e.Graphics.DrawString("X",font,System.Drawing.Brushes.White,rect);
 				}
 			}
 		}
