@@ -41,7 +41,7 @@ namespace GarraLio
         }
         
         private Container components = null;
-        private List<SOLTELIXCaptionButton> _CaptionButons = new List<SOLTELIXCaptionButton>();
+        private List<SOLTELIXCaptionButton> _CaptionButtons = new List<SOLTELIXCaptionButton>();
         /// <summary>
         /// Maximized state is shared by all frames: maximizing one maximizes every frame in
         /// _allWindowsList, and a frame created while this is true starts out maximized.
@@ -117,26 +117,26 @@ namespace GarraLio
                 item.Click += ClickFn;
             }
             item.Tag = key;
-            this._CaptionButons.Add(item);
+            this._CaptionButtons.Add(item);
             base.Controls.Add(item);
         }
 
         public void RemoveCaptionButton(string key)
         {
             SOLTELIXCaptionButton item = null;
-            for (int i = 0; i < this._CaptionButons.Count; i++)
+            for (int i = 0; i < this._CaptionButtons.Count; i++)
             {
                 // Equals works on objects here, so the match is by string value of the key and a
                 // null Tag never matches. Only the first button with the key is removed.
-                if (Equals(this._CaptionButons[i].Tag, key))
+                if (Equals(this._CaptionButtons[i].Tag, key))
                 {
-                    item = this._CaptionButons[i];
+                    item = this._CaptionButtons[i];
                     break;
                 }
             }
             if (item == null)
                 return;
-            this._CaptionButons.Remove(item);
+            this._CaptionButtons.Remove(item);
             base.Controls.Remove(item);
             item.Dispose();
         }
@@ -291,20 +291,20 @@ namespace GarraLio
             base.OnSizeChanged(e);
             // Layout only runs when there are at least two buttons. After DragCaptionButtons
             // empties the list, nothing is positioned.
-            if (_CaptionButons.Count > 1)
+            if (_CaptionButtons.Count > 1)
             {
-                if ((_CaptionButons[0] != null) && (_CaptionButons[1] != null))
+                if ((_CaptionButtons[0] != null) && (_CaptionButtons[1] != null))
                 {
                     int num = 0;
-                    for (int i = 0; i < this._CaptionButons.Count; i++)
+                    for (int i = 0; i < this._CaptionButtons.Count; i++)
                     {
                         if (i == 0)
-                            this._CaptionButons[i].Left = this.Width - this._CaptionButons[i].Width - this.BorderSize - num;
+                            this._CaptionButtons[i].Left = this.Width - this._CaptionButtons[i].Width - this.BorderSize - num;
                         else
-                            this._CaptionButons[i].Left = this._CaptionButons[i - 1].Left - this._CaptionButons[i].Width - 2;
+                            this._CaptionButtons[i].Left = this._CaptionButtons[i - 1].Left - this._CaptionButtons[i].Width - 2;
                         // Centers each button vertically in the caption: (25 - 15) / 2 = 5.
-                        this._CaptionButons[i].Top = (this.CaptionHeight - this._CaptionButons[i].Height) / 2;
-                        num = this._CaptionButons[i].Left;
+                        this._CaptionButtons[i].Top = (this.CaptionHeight - this._CaptionButtons[i].Height) / 2;
+                        num = this._CaptionButtons[i].Left;
                     }
                 }
             }
@@ -317,12 +317,12 @@ namespace GarraLio
         internal List<SOLTELIXCaptionButton> DragCaptionButtons()
         {
             List<SOLTELIXCaptionButton> list = new List<SOLTELIXCaptionButton>();
-            for (int i = 0; i < this._CaptionButons.Count; i++)
+            for (int i = 0; i < this._CaptionButtons.Count; i++)
             {
-                list.Add(this._CaptionButons[i]);
-                base.Controls.Remove(this._CaptionButons[i]);
+                list.Add(this._CaptionButtons[i]);
+                base.Controls.Remove(this._CaptionButtons[i]);
             }
-            this._CaptionButons.Clear();
+            this._CaptionButtons.Clear();
             base.Invalidate();
             return list;
         }
@@ -331,12 +331,12 @@ namespace GarraLio
         {
             // Buttons already in the list are dropped from the list but stay in Controls. Callers
             // are expected to pass buttons that came from DragCaptionButtons.
-            this._CaptionButons.Clear();
+            this._CaptionButtons.Clear();
             for (int i = 0; i < cb.Count; i++)
             {
-                this._CaptionButons.Add(cb[i]);
+                this._CaptionButtons.Add(cb[i]);
                 base.Controls.Add(cb[i]);
-                this._CaptionButons[this._CaptionButons.Count - 1].Visible = true;
+                this._CaptionButtons[this._CaptionButtons.Count - 1].Visible = true;
             }
             base.Invalidate();
         }
