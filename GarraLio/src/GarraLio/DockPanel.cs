@@ -516,7 +516,7 @@ namespace GarraLio
 					// whether there is room to shift them backward.
 					int min_x = 0;
 					int min_y = 0;
-					int old_x_rigth = 0;
+					int old_x_right = 0;
 					int old_y_bottom = 0;
 					for(int j = 0; j < indOfDocked; ++j)
 					{
@@ -524,8 +524,8 @@ namespace GarraLio
 						Control cj = ctrls[j] as Control;
 						if(IsHorizontalSite)
 						{
-							min_x += cj.Left - old_x_rigth - 1;
-							old_x_rigth = cj.Right;
+							min_x += cj.Left - old_x_right - 1;
+							old_x_right = cj.Right;
 						}
 						else if(IsVerticalSite)
 						{
