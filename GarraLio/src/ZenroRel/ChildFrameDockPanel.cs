@@ -42,7 +42,7 @@ namespace ZenroRel
 
 			// The handler is attached only after the initial selection so that building the tabs
 			// does not activate windows or rebuild the buttons.
-			_tabCtrl.Selected += new System.Windows.Forms.TabControlEventHandler(_tabCtrl_TabIndexChanged);
+			_tabCtrl.Selected += new System.Windows.Forms.TabControlEventHandler(_tabCtrl_Selected);
 
 			// The button set comes from List2DOfSOLTELIXCaptionButtons at the selected tab's index,
 			// so that list must follow the same order as the tabs.
@@ -58,7 +58,7 @@ namespace ZenroRel
 
 			// The Selected handler is detached so that removing a page and reselecting one does
 			// not call Activate on a window partway through the change.
-			_tabCtrl.Selected -= new System.Windows.Forms.TabControlEventHandler(_tabCtrl_TabIndexChanged);
+			_tabCtrl.Selected -= new System.Windows.Forms.TabControlEventHandler(_tabCtrl_Selected);
 
 			for(int i = 0; i < _tabCtrl.TabPages.Count; ++i)
 			{
@@ -82,7 +82,7 @@ namespace ZenroRel
 
 			ChangingButtons(_tabCtrl.SelectedIndex);
 
-			_tabCtrl.Selected += new System.Windows.Forms.TabControlEventHandler(_tabCtrl_TabIndexChanged);
+			_tabCtrl.Selected += new System.Windows.Forms.TabControlEventHandler(_tabCtrl_Selected);
 
 			_tabCtrl.ResumeLayout();
 
@@ -137,7 +137,7 @@ namespace ZenroRel
 			base.Dispose( disposing );
 		}
 
-		private void _tabCtrl_TabIndexChanged(object sender, System.Windows.Forms.TabControlEventArgs e)
+		private void _tabCtrl_Selected(object sender, System.Windows.Forms.TabControlEventArgs e)
 		{
 			if(e.Action == System.Windows.Forms.TabControlAction.Selected)
 			{
