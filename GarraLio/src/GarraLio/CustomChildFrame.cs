@@ -60,7 +60,7 @@ namespace GarraLio
         /// The caption bar is 25 pixels high. Caption button images are scaled to 60 percent of
         /// this, and a press is a caption drag when it falls between BorderSize and this height.
         /// </summary>
-        private int _CaptionHeight = 0x19;
+        private int _CaptionHeight = 25;
         private int _BorderSize = 5;
         private CustomChildFrame.enmDragOperation DragOperation;
         private Point MDIClientPt;
@@ -859,29 +859,29 @@ namespace GarraLio
 		            // tone, and the bottom half goes from mid tone to black. The rectangles
 		            // overlap by one pixel and are one pixel wider than the frame, so no seam
 		            // shows.
-		            LinearGradientBrush SolidBrush2 = new LinearGradientBrush(new Rectangle(
+		            LinearGradientBrush upperBrush = new LinearGradientBrush(new Rectangle(
 			            rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2), Color.LightBlue, Color.RoyalBlue, 90, true);
 		
-		            LinearGradientBrush SolidBrush3 = new LinearGradientBrush(new Rectangle(
+		            LinearGradientBrush lowerBrush = new LinearGradientBrush(new Rectangle(
 			            rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2 + 1), Color.RoyalBlue, Color.Black, 90, true);
 
-		            dc.FillRectangle(SolidBrush2, rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2);
-		            dc.FillRectangle(SolidBrush3, rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2 + 1);
-		            SolidBrush2.Dispose();
-		            SolidBrush3.Dispose();
+		            dc.FillRectangle(upperBrush, rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2);
+		            dc.FillRectangle(lowerBrush, rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2 + 1);
+		            upperBrush.Dispose();
+		            lowerBrush.Dispose();
 	            }
 	            else
 	            {
-		            LinearGradientBrush SolidBrush2 = new LinearGradientBrush(new Rectangle(
+		            LinearGradientBrush upperBrush = new LinearGradientBrush(new Rectangle(
 			            rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2), Color.LightGray, Color.DarkGray, 90, true);
 		
-		            LinearGradientBrush SolidBrush3 = new LinearGradientBrush(new Rectangle(
+		            LinearGradientBrush lowerBrush = new LinearGradientBrush(new Rectangle(
 			            rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2+1), Color.DarkGray, Color.Black, 90, true);
 		
-		            dc.FillRectangle(SolidBrush2, rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2);
-		            dc.FillRectangle(SolidBrush3, rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2+1);
-		            SolidBrush2.Dispose();
-		            SolidBrush3.Dispose();
+		            dc.FillRectangle(upperBrush, rcCaptionBar.Left, 0, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2);
+		            dc.FillRectangle(lowerBrush, rcCaptionBar.Left, rcCaptionBar.Height / 2 - 1, rcCaptionBar.Width + 1, rcCaptionBar.Height / 2+1);
+		            upperBrush.Dispose();
+		            lowerBrush.Dispose();
 	            }
 
 	            Icon icon = new Icon(SystemIcons.Application, 40, 40);
