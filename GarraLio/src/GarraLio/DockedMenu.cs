@@ -150,7 +150,7 @@ namespace GarraLio
                     {
                         // Needs a parent for its font, so the menu must be docked before items are
                         // added.
-                        SizeF sf = g.MeasureString(((Array[i] as MenuControlButton).Text as string),
+                        SizeF sf = g.MeasureString((Array[i] as MenuControlButton).Text,
                             this.Parent.Font);
                         // Pads the text, e.g. 40.3 wide by 13 high gives a 60 by 18 button.
                         Array[i].Width = (int)(sf.Width + 20.00);
