@@ -21,7 +21,7 @@ namespace DalreVia
 
 		public CPromptWnd()
 		{
-			m_Font = new Font("Aryal Narrow", 10, FontStyle.Regular); 
+			m_Font = new Font("Arial Narrow", 10, FontStyle.Regular); 
 			
 			InitializeComponent();
 
