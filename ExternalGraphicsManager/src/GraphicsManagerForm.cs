@@ -88,8 +88,8 @@ namespace ExternalGraphicsManager
             this.GraphXCtrl.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             this.GraphXCtrl.BorderWidth = 2F;
             this.GraphXCtrl.DynamicMode = false;
-            this.GraphXCtrl.GreedColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(255)))), ((int)(((byte)(0)))));
-            this.GraphXCtrl.GreedWidth = 1F;
+            this.GraphXCtrl.GridColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(255)))), ((int)(((byte)(0)))));
+            this.GraphXCtrl.GridWidth = 1F;
             this.GraphXCtrl.Location = new System.Drawing.Point(339, 12);
             this.GraphXCtrl.MarkColor = System.Drawing.Color.FromArgb(((int)(((byte)(50)))), ((int)(((byte)(240)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
             this.GraphXCtrl.MaxX = 10D;

@@ -228,8 +228,8 @@ namespace GraphicUa
                         line.WriteLine("BACKGROUND_COLOR=" + BackGroundColor.ToArgb().ToString());
                         line.WriteLine("BORDER_COLOR=" + BorderColor.ToArgb().ToString());
                         line.WriteLine("BORDER_WIDTH=" + ((int)BorderWidth).ToString());
-                        line.WriteLine("GRID_COLOR=" + GreedColor.ToArgb().ToString());
-                        line.WriteLine("GRID_WIDTH=" + ((int)GreedWidth).ToString());
+                        line.WriteLine("GRID_COLOR=" + GridColor.ToArgb().ToString());
+                        line.WriteLine("GRID_WIDTH=" + ((int)GridWidth).ToString());
                         line.WriteLine("TEXT_FONT_NAME=" + TextFont.Name.ToString());
                         line.WriteLine("TEXT_FONT_SIZE=" + TextFont.Size.ToString());
                         line.WriteLine("TEXT_FONT_STYLE=2");
@@ -329,11 +329,11 @@ namespace GraphicUa
                             }
                             if (Left == "GRID_COLOR")
                             {
-                                GreedColor = Color.FromArgb(int.Parse(val));
+                                GridColor = Color.FromArgb(int.Parse(val));
                             }
                             if (Left == "GRID_WIDTH")
                             {
-                                GreedWidth = float.Parse(val);
+                                GridWidth = float.Parse(val);
                             }
                             if (Left == "TEXT_FONT_NAME")
                             {

@@ -36,11 +36,11 @@ namespace nsGraphX
 			AddColor("BACKGROUND_COLOR", "Background", chart.BackGroundColor);
 			AddColor("AXIS_LINE_COLOR", "Axis lines", chart.AxisLineColor);
 			AddColor("BORDER_COLOR", "Border", chart.BorderColor);
-			AddColor("GRID_COLOR", "Grid", chart.GreedColor);
+			AddColor("GRID_COLOR", "Grid", chart.GridColor);
 			AddColor("TEXT_COLOR", "Text", chart.TextColor);
 			AxisWidthBox = AddWidth("Axis width", chart.AxisWidth);
 			BorderWidthBox = AddWidth("Border width", chart.BorderWidth);
-			GridWidthBox = AddWidth("Grid width", chart.GreedWidth);
+			GridWidthBox = AddWidth("Grid width", chart.GridWidth);
 			ApplyButton = new Button();
 			ApplyButton.Text = "Apply";
 			ApplyButton.Location = new Point(150, 10 + _Row * 26 + 6);
@@ -147,11 +147,11 @@ namespace nsGraphX
 			_Chart.BackGroundColor = Colors["BACKGROUND_COLOR"];
 			_Chart.AxisLineColor = Colors["AXIS_LINE_COLOR"];
 			_Chart.BorderColor = Colors["BORDER_COLOR"];
-			_Chart.GreedColor = Colors["GRID_COLOR"];
+			_Chart.GridColor = Colors["GRID_COLOR"];
 			_Chart.TextColor = Colors["TEXT_COLOR"];
 			_Chart.AxisWidth = (float)AxisWidthBox.Value;
 			_Chart.BorderWidth = (float)BorderWidthBox.Value;
-			_Chart.GreedWidth = (float)GridWidthBox.Value;
+			_Chart.GridWidth = (float)GridWidthBox.Value;
 			Save(_Chart._FILE_NAME);
 		}
 
@@ -168,8 +168,8 @@ namespace nsGraphX
 			Put(v, "BACKGROUND_COLOR", _Chart.BackGroundColor.ToArgb().ToString());
 			Put(v, "BORDER_COLOR", _Chart.BorderColor.ToArgb().ToString());
 			Put(v, "BORDER_WIDTH", _Chart.BorderWidth.ToString());
-			Put(v, "GRID_COLOR", _Chart.GreedColor.ToArgb().ToString());
-			Put(v, "GRID_WIDTH", _Chart.GreedWidth.ToString());
+			Put(v, "GRID_COLOR", _Chart.GridColor.ToArgb().ToString());
+			Put(v, "GRID_WIDTH", _Chart.GridWidth.ToString());
 			AddFontValues(v, "TEXT", _Chart.TextFont);
 			Put(v, "TEXT_COLOR", _Chart.TextColor.ToArgb().ToString());
 

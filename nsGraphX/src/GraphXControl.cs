@@ -50,8 +50,8 @@ namespace nsGraphX
 		Color _BackGroundColor = Color.Black;
 		Color _BorderColor = Color.FromArgb(0, 255, 0);
 		float _BorderWidth = 2F;
-		Color _GreedColor = Color.FromArgb(0, 96, 0);
-		float _GreedWidth = 1F;
+		Color _GridColor = Color.FromArgb(0, 96, 0);
+		float _GridWidth = 1F;
 		Color _TextColor = Color.White;
 		int _TextFieldY = 50;
 		Color _MarkColor = Color.FromArgb(50, 240, 255, 255);
@@ -86,8 +86,8 @@ namespace nsGraphX
 		public Color BackGroundColor { get { return _BackGroundColor; } set { _BackGroundColor = value; Invalidate(); } }
 		public Color BorderColor { get { return _BorderColor; } set { _BorderColor = value; Invalidate(); } }
 		public float BorderWidth { get { return _BorderWidth; } set { _BorderWidth = value; Invalidate(); } }
-		public Color GreedColor { get { return _GreedColor; } set { _GreedColor = value; Invalidate(); } }
-		public float GreedWidth { get { return _GreedWidth; } set { _GreedWidth = value; Invalidate(); } }
+		public Color GridColor { get { return _GridColor; } set { _GridColor = value; Invalidate(); } }
+		public float GridWidth { get { return _GridWidth; } set { _GridWidth = value; Invalidate(); } }
 		public Color TextColor { get { return _TextColor; } set { _TextColor = value; Invalidate(); } }
 		/// <summary>Height of the field under the plot that holds the X numbers and caption.</summary>
 		public int TextFieldY { get { return _TextFieldY; } set { _TextFieldY = value; Invalidate(); } }
@@ -320,7 +320,7 @@ namespace nsGraphX
 				Func<double, float> py = y => (float)(plot.Bottom - (y - y0) / (y1 - y0) * plot.Height);
 
 				// Grid and Y numbers
-				using (Pen grid = new Pen(_GreedColor, _GreedWidth))
+				using (Pen grid = new Pen(_GridColor, _GridWidth))
 				{
 					for (double v = Math.Ceiling(y0 / stepY) * stepY; v <= y1; v += stepY)
 					{

@@ -257,8 +257,8 @@ namespace nsMainGraph
                         myFile.WriteLine("BACKGROUND_COLOR=" + this.BackGroundColor.ToArgb().ToString() );
                         myFile.WriteLine("BORDER_COLOR=" + this.BorderColor.ToArgb().ToString() );
                         myFile.WriteLine("BORDER_WIDTH=" + ((int)this.BorderWidth).ToString() );
-                        myFile.WriteLine("GRID_COLOR=" + this.GreedColor.ToArgb().ToString() );
-                        myFile.WriteLine("GRID_WIDTH=" + ((int)this.GreedWidth).ToString() );
+                        myFile.WriteLine("GRID_COLOR=" + this.GridColor.ToArgb().ToString() );
+                        myFile.WriteLine("GRID_WIDTH=" + ((int)this.GridWidth).ToString() );
                         myFile.WriteLine("TEXT_FONT_NAME=" + this.TextFont.Name.ToString() );
                         myFile.WriteLine("TEXT_FONT_SIZE=" + this.TextFont.Size.ToString() );
                         myFile.WriteLine("TEXT_FONT_STYLE=2");
@@ -385,11 +385,11 @@ namespace nsMainGraph
                             }                              
                             if (L == "GRID_COLOR")
                             {
-                                this.GreedColor = Color.FromArgb(int.Parse(R));  
+                                this.GridColor = Color.FromArgb(int.Parse(R));  
                             }                              
                             if (L == "GRID_WIDTH")
                             {
-                                this.GreedWidth = float.Parse(R);  
+                                this.GridWidth = float.Parse(R);  
                             }                              
                             if (L == "TEXT_FONT_NAME")
                             {

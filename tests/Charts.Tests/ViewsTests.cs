@@ -184,7 +184,7 @@ namespace Charts.Tests
 				Assert.Equal("P, bar", g.AxisY);
 				Assert.Equal(Color.Navy.ToArgb(), g.BackGroundColor.ToArgb());
 				Assert.Equal(Color.Yellow.ToArgb(), g.TextColor.ToArgb());
-				Assert.Equal(2F, g.GreedWidth);
+				Assert.Equal(2F, g.GridWidth);
 				Assert.Equal(20F, g.TitleFont.Size);
 				Assert.Equal(GraphicsUnit.Pixel, g.TitleFont.Unit);
 				Assert.Equal(FontStyle.Italic, g.TitleFont.Style);
