@@ -291,7 +291,7 @@ namespace ExternalGraphicsManager
                 return;
             foreach (DictionaryEntry de in ManagerGraphicMap)
             {
-                OneGraphicManagerDataStrust value = de.Value as OneGraphicManagerDataStrust;
+                OneGraphicManagerDataStruct value = de.Value as OneGraphicManagerDataStruct;
                 int index = MemoryMap.GetSectionIndex(de.Key as string);
                 if (index < 0 || !MemoryMap.IsSectionWasUpdated(index, value._SectionPtr))
                     continue;
@@ -364,7 +364,7 @@ namespace ExternalGraphicsManager
         }
 
         /// <summary>
-        /// Keyed by section name. Each value is a OneGraphicManagerDataStrust built from one
+        /// Keyed by section name. Each value is a OneGraphicManagerDataStruct built from one
         /// ListView row.
         /// </summary>
         public Hashtable  ManagerGraphicMap
@@ -376,9 +376,9 @@ namespace ExternalGraphicsManager
         /// Holds one trend's axis names, its scale text, a buffer of X/Y points and the stream they
         /// are written to.
         /// </summary>
-        public class OneGraphicManagerDataStrust
+        public class OneGraphicManagerDataStruct
         {
-            public OneGraphicManagerDataStrust(string fname,string xAxisName, string yAxisName, string scalevalue)
+            public OneGraphicManagerDataStruct(string fname,string xAxisName, string yAxisName, string scalevalue)
             {
                 _FileName = fname;
                 _XAxisName = xAxisName;
@@ -386,7 +386,7 @@ namespace ExternalGraphicsManager
                 _ScaleValue = scalevalue;
             }
 
-            public OneGraphicManagerDataStrust()
+            public OneGraphicManagerDataStruct()
             {
                 
             }
@@ -462,7 +462,7 @@ namespace ExternalGraphicsManager
                     // A section has one entry: of two rows with the same section name, the later
                     // one is kept. The trend name is passed as the constructor's fname argument.
                     // The new entry has no stream open.
-                    OneGraphicManagerDataStrust item = new OneGraphicManagerDataStrust(graph, xaxis, yaxis, scalevalue);
+                    OneGraphicManagerDataStruct item = new OneGraphicManagerDataStruct(graph, xaxis, yaxis, scalevalue);
                     // Only writes to the section made after this point are recorded.
                     item._SectionPtr = MemoryMap.GetSectionPtr(sect);
                     ManagerGraphicMap[sect] = item;
@@ -475,7 +475,7 @@ namespace ExternalGraphicsManager
                 foreach (DictionaryEntry de in ManagerGraphicMap)
                 {
                 	string SectionName = de.Key as string;
-                	OneGraphicManagerDataStrust value = de.Value as OneGraphicManagerDataStrust;
+                	OneGraphicManagerDataStruct value = de.Value as OneGraphicManagerDataStruct;
                     if (value != null)
                     {
                         value.FlushData();

@@ -153,12 +153,12 @@ namespace ExternalGraphicsManager
                 _bStartWasStopped = true;
 
                 String ItemKey;
-                ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust Item;
+                ExternalGraphicsManagerSettings.OneGraphicManagerDataStruct Item;
 
                 foreach (DictionaryEntry de in _Settings.ManagerGraphicMap)
                 {
                     ItemKey = de.Key as String;
-                    Item = _Settings.ManagerGraphicMap[ItemKey] as ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust;
+                    Item = _Settings.ManagerGraphicMap[ItemKey] as ExternalGraphicsManagerSettings.OneGraphicManagerDataStruct;
                     Item.FlushAndCloseStream();
                 }
 
@@ -181,7 +181,7 @@ namespace ExternalGraphicsManager
             {
                 if (MemoryMap.GetSectionIndex(de.Key as String) != SectionIndex)
                     continue;
-                ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust Item = de.Value as ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust;
+                ExternalGraphicsManagerSettings.OneGraphicManagerDataStruct Item = de.Value as ExternalGraphicsManagerSettings.OneGraphicManagerDataStruct;
                 Item._DataBuffer.Add(App.Date2Milliseconds(DateTime.Now));
                 Item._DataBuffer.Add(MemoryMap.GetUInt16(SectionIndex, 0));
             }
@@ -206,13 +206,13 @@ namespace ExternalGraphicsManager
                 return;
 
             String ItemKey;
-            ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust Item;
+            ExternalGraphicsManagerSettings.OneGraphicManagerDataStruct Item;
 
             foreach (DictionaryEntry de in _Settings.ManagerGraphicMap)
             {
 
                 ItemKey = de.Key as String;
-                Item = _Settings.ManagerGraphicMap[ItemKey] as ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust;
+                Item = _Settings.ManagerGraphicMap[ItemKey] as ExternalGraphicsManagerSettings.OneGraphicManagerDataStruct;
 
                 // сбросить на диск информацию если она приведена
                 if (Item._DataBuffer.Count != 0)

@@ -143,7 +143,7 @@ namespace TrendsManager.Tests
             {
                 Assert.Equal(2, list.Items.Count);
                 Click(page, "ApplyButton");
-                Assert.Equal("F2", ((ExternalGraphicsManagerSettings.OneGraphicManagerDataStrust)page.ManagerGraphicMap["Flow"])._FileName);
+                Assert.Equal("F2", ((ExternalGraphicsManagerSettings.OneGraphicManagerDataStruct)page.ManagerGraphicMap["Flow"])._FileName);
             });
         }
 
