@@ -549,25 +549,25 @@ namespace ExternalGraphicsManager
 
             try
             {
-                using (StreamReader sw = new StreamReader(FileName))
+                using (StreamReader sr = new StreamReader(FileName))
                 {
                     // All records are read into lists before the ListView is touched. A file that
                     // fails to parse leaves the current rows as they were.
-                    while (!sw.EndOfStream)
+                    while (!sr.EndOfStream)
                     {
                     	string key;
                     	string sectionName;
-                    	string line = sw.ReadLine(); 	
+                    	string line = sr.ReadLine(); 	
                     	CSCADAApp.GetSParams(line, out key, out sectionName);
                         // An empty section name throws into the catch, so no row from the file is
                         // loaded.
                         if (sectionName == null || sectionName == "")
                             throw new ApplicationException();
                     	sectList.Add(sectionName);
-                        grafList.Add(sw.ReadLine());
-                        xAxisList.Add(sw.ReadLine());
-                        yAxisList.Add(sw.ReadLine());
-                        scalevalueList.Add(sw.ReadLine());
+                        grafList.Add(sr.ReadLine());
+                        xAxisList.Add(sr.ReadLine());
+                        yAxisList.Add(sr.ReadLine());
+                        scalevalueList.Add(sr.ReadLine());
                     }
                    
                 }
