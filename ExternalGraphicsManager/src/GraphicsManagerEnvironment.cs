@@ -282,7 +282,7 @@ namespace ExternalGraphicsManager
             // and method.
             App.DBManager.UserChanged -= new MainDataBase.UserChangedDelegate(OnUserChanged);
             if (_Settings != null)
-                (_Settings as IDisposable).Dispose();
+                _Settings.Dispose();
         }
     }
 }
