@@ -13,7 +13,7 @@ using System.Windows;
 
 namespace GraphicUa
 {
-	public class GraphicView1_2 : GraphXControl
+	public class GraphicViewUa : GraphXControl
 	{
 		private System.ComponentModel.IContainer components;
 
@@ -62,7 +62,7 @@ namespace GraphicUa
         /// <summary>
         /// Конструктор класса
         /// </summary>
-		public GraphicView1_2()
+		public GraphicViewUa()
 		{
             _SectionName = "GraphBuffer7";
             first = true;
@@ -438,8 +438,8 @@ namespace GraphicUa
         }
         public override System.Type GetViewType()
         {
-            // This view attribute creates a GraphicView1_2 window.
-            return typeof(GraphicView1_2);
+            // This view attribute creates a GraphicViewUa window.
+            return typeof(GraphicViewUa);
         }
         public override string GetName()
         {

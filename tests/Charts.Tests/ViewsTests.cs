@@ -41,7 +41,7 @@ namespace Charts.Tests
 
 		[Theory]
 		[InlineData("InfoPanel", typeof(InfoPanel.InfoPanelForm), "InfoPanel")]
-		[InlineData("Trend№7", typeof(GraphicUa.GraphicView1_2), "Trend№7")]
+		[InlineData("Trend№7", typeof(GraphicUa.GraphicViewUa), "Trend№7")]
 		[InlineData("Trends", typeof(nsMainGraph.MainGraphView), null)]
 		public void ExternalViewMenuOpensView(string name, Type viewType, string frameTitle)
 		{
