@@ -130,7 +130,7 @@ namespace nsMainGraph
                     for (int j = 0; j < MemoryMap.SectionSize(index) / 8; j++)
                     {
                         ulong picket = MemoryMap.GetUlong64(index, (uint)(j * 8));
-                        double short_picket = picket;
+                        double dPicket = picket;
 
                         if (ms_inverted)
                         {
@@ -138,7 +138,7 @@ namespace nsMainGraph
                             // msFilter are indexed by the section's position in the list. If two
                             // positions hold the same section index, IndexOf returns the first, so
                             // both share one scale factor and one filter slot.
-                            ar.Add(short_picket * ScaleValue[_SectionIndexes.IndexOf(index)]);
+                            ar.Add(dPicket * ScaleValue[_SectionIndexes.IndexOf(index)]);
                             ms_inverted = false;
                         }
                         else
@@ -149,21 +149,21 @@ namespace nsMainGraph
                             // every pass only compares against the stored entries.
                             if (first)
                             {
-                                msFilter[_SectionIndexes.IndexOf(index)] = short_picket;
+                                msFilter[_SectionIndexes.IndexOf(index)] = dPicket;
                                 first = false;
                             }
                             // This keeps time from going backwards. A time below the last accepted
                             // one becomes that last time + 10, and the result becomes the new
                             // reference. With a last time of 500, reads of 480 then 505 give 510
                             // then 520.
-                            if (short_picket < msFilter[_SectionIndexes.IndexOf(index)])
+                            if (dPicket < msFilter[_SectionIndexes.IndexOf(index)])
                             {
-                                short_picket = msFilter[_SectionIndexes.IndexOf(index)] +10 ;
+                                dPicket = msFilter[_SectionIndexes.IndexOf(index)] +10 ;
                             }
                             // msFilter keeps its entries between updates, so the first time of
                             // each pass is compared with the last time of the previous pass.
-                            msFilter[_SectionIndexes.IndexOf(index)] = short_picket;
-                            ar.Add(short_picket);
+                            msFilter[_SectionIndexes.IndexOf(index)] = dPicket;
+                            ar.Add(dPicket);
                             ms_inverted = true;
                         }
                     }
