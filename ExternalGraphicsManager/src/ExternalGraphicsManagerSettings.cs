@@ -291,7 +291,7 @@ namespace ExternalGraphicsManager
                 return;
             foreach (DictionaryEntry de in ManagerGraphicMap)
             {
-                OneGraphicManagerDataStrust value = de.Value as OneGraphicManagerDataStrust;
+                OneGraphicManagerDataStruct value = de.Value as OneGraphicManagerDataStruct;
                 int index = MemoryMap.GetSectionIndex(de.Key as string);
                 if (index < 0 || !MemoryMap.IsSectionWasUpdated(index, value._SectionPtr))
                     continue;
@@ -364,7 +364,7 @@ namespace ExternalGraphicsManager
         }
 
         /// <summary>
-        /// Keyed by section name. Each value is a OneGraphicManagerDataStrust built from one
+        /// Keyed by section name. Each value is a OneGraphicManagerDataStruct built from one
         /// ListView row.
         /// </summary>
         public Hashtable  ManagerGraphicMap
@@ -376,9 +376,9 @@ namespace ExternalGraphicsManager
         /// Holds one trend's axis names, its scale text, a buffer of X/Y points and the stream they
         /// are written to.
         /// </summary>
-        public class OneGraphicManagerDataStrust
+        public class OneGraphicManagerDataStruct
         {
-            public OneGraphicManagerDataStrust(string fname,string xAxisName, string yAxisName, string scalevalue)
+            public OneGraphicManagerDataStruct(string fname,string xAxisName, string yAxisName, string scalevalue)
             {
                 _FileName = fname;
                 _XAxisName = xAxisName;
@@ -386,7 +386,7 @@ namespace ExternalGraphicsManager
                 _ScaleValue = scalevalue;
             }
 
-            public OneGraphicManagerDataStrust()
+            public OneGraphicManagerDataStruct()
             {
                 
             }
@@ -462,7 +462,7 @@ namespace ExternalGraphicsManager
                     // A section has one entry: of two rows with the same section name, the later
                     // one is kept. The trend name is passed as the constructor's fname argument.
                     // The new entry has no stream open.
-                    OneGraphicManagerDataStrust item = new OneGraphicManagerDataStrust(graph, xaxis, yaxis, scalevalue);
+                    OneGraphicManagerDataStruct item = new OneGraphicManagerDataStruct(graph, xaxis, yaxis, scalevalue);
                     // Only writes to the section made after this point are recorded.
                     item._SectionPtr = MemoryMap.GetSectionPtr(sect);
                     ManagerGraphicMap[sect] = item;
@@ -475,7 +475,7 @@ namespace ExternalGraphicsManager
                 foreach (DictionaryEntry de in ManagerGraphicMap)
                 {
                 	string SectionName = de.Key as string;
-                	OneGraphicManagerDataStrust value = de.Value as OneGraphicManagerDataStrust;
+                	OneGraphicManagerDataStruct value = de.Value as OneGraphicManagerDataStruct;
                     if (value != null)
                     {
                         value.FlushData();
@@ -549,25 +549,25 @@ namespace ExternalGraphicsManager
 
             try
             {
-                using (StreamReader sw = new StreamReader(FileName))
+                using (StreamReader sr = new StreamReader(FileName))
                 {
                     // All records are read into lists before the ListView is touched. A file that
                     // fails to parse leaves the current rows as they were.
-                    while (!sw.EndOfStream)
+                    while (!sr.EndOfStream)
                     {
                     	string key;
                     	string sectionName;
-                    	string line = sw.ReadLine(); 	
+                    	string line = sr.ReadLine(); 	
                     	CSCADAApp.GetSParams(line, out key, out sectionName);
                         // An empty section name throws into the catch, so no row from the file is
                         // loaded.
                         if (sectionName == null || sectionName == "")
                             throw new ApplicationException();
                     	sectList.Add(sectionName);
-                        grafList.Add(sw.ReadLine());
-                        xAxisList.Add(sw.ReadLine());
-                        yAxisList.Add(sw.ReadLine());
-                        scalevalueList.Add(sw.ReadLine());
+                        grafList.Add(sr.ReadLine());
+                        xAxisList.Add(sr.ReadLine());
+                        yAxisList.Add(sr.ReadLine());
+                        scalevalueList.Add(sr.ReadLine());
                     }
                    
                 }

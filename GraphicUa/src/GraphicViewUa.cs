@@ -13,7 +13,7 @@ using System.Windows;
 
 namespace GraphicUa
 {
-	public class GraphicView1_2 : GraphXControl
+	public class GraphicViewUa : GraphXControl
 	{
 		private System.ComponentModel.IContainer components;
 
@@ -62,7 +62,7 @@ namespace GraphicUa
         /// <summary>
         /// Конструктор класса
         /// </summary>
-		public GraphicView1_2()
+		public GraphicViewUa()
 		{
             _SectionName = "GraphBuffer7";
             first = true;
@@ -228,8 +228,8 @@ namespace GraphicUa
                         line.WriteLine("BACKGROUND_COLOR=" + BackGroundColor.ToArgb().ToString());
                         line.WriteLine("BORDER_COLOR=" + BorderColor.ToArgb().ToString());
                         line.WriteLine("BORDER_WIDTH=" + ((int)BorderWidth).ToString());
-                        line.WriteLine("GRID_COLOR=" + GreedColor.ToArgb().ToString());
-                        line.WriteLine("GRID_WIDTH=" + ((int)GreedWidth).ToString());
+                        line.WriteLine("GRID_COLOR=" + GridColor.ToArgb().ToString());
+                        line.WriteLine("GRID_WIDTH=" + ((int)GridWidth).ToString());
                         line.WriteLine("TEXT_FONT_NAME=" + TextFont.Name.ToString());
                         line.WriteLine("TEXT_FONT_SIZE=" + TextFont.Size.ToString());
                         line.WriteLine("TEXT_FONT_STYLE=2");
@@ -329,11 +329,11 @@ namespace GraphicUa
                             }
                             if (Left == "GRID_COLOR")
                             {
-                                GreedColor = Color.FromArgb(int.Parse(val));
+                                GridColor = Color.FromArgb(int.Parse(val));
                             }
                             if (Left == "GRID_WIDTH")
                             {
-                                GreedWidth = float.Parse(val);
+                                GridWidth = float.Parse(val);
                             }
                             if (Left == "TEXT_FONT_NAME")
                             {
@@ -438,8 +438,8 @@ namespace GraphicUa
         }
         public override System.Type GetViewType()
         {
-            // This view attribute creates a GraphicView1_2 window.
-            return typeof(GraphicView1_2);
+            // This view attribute creates a GraphicViewUa window.
+            return typeof(GraphicViewUa);
         }
         public override string GetName()
         {

@@ -41,7 +41,7 @@ namespace Charts.Tests
 
 		[Theory]
 		[InlineData("InfoPanel", typeof(InfoPanel.InfoPanelForm), "InfoPanel")]
-		[InlineData("Trend№7", typeof(GraphicUa.GraphicView1_2), "Trend№7")]
+		[InlineData("Trend№7", typeof(GraphicUa.GraphicViewUa), "Trend№7")]
 		[InlineData("Trends", typeof(nsMainGraph.MainGraphView), null)]
 		public void ExternalViewMenuOpensView(string name, Type viewType, string frameTitle)
 		{
@@ -184,7 +184,7 @@ namespace Charts.Tests
 				Assert.Equal("P, bar", g.AxisY);
 				Assert.Equal(Color.Navy.ToArgb(), g.BackGroundColor.ToArgb());
 				Assert.Equal(Color.Yellow.ToArgb(), g.TextColor.ToArgb());
-				Assert.Equal(2F, g.GreedWidth);
+				Assert.Equal(2F, g.GridWidth);
 				Assert.Equal(20F, g.TitleFont.Size);
 				Assert.Equal(GraphicsUnit.Pixel, g.TitleFont.Unit);
 				Assert.Equal(FontStyle.Italic, g.TitleFont.Style);
