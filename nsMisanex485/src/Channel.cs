@@ -8,12 +8,12 @@ using SCADATools;
 namespace nsMisanex485
 {
   /// <summary>
-  /// The base class does nothing. DoRecieve is empty, IsConfigured is false, there is no button,
+  /// The base class does nothing. DoReceive is empty, IsConfigured is false, there is no button,
   /// and the device number is -1.
   /// </summary>
   public abstract class Channel
   {
-    public virtual void DoRecieve() { }
+    public virtual void DoReceive() { }
 
     public virtual ulong Idle(Object o) { return 0; }
 

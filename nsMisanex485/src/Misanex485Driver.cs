@@ -174,8 +174,8 @@ namespace nsMisanex485
 
             // запускаем функцию приема и передачи информации в дополнительном потоке
             DrvCore._DirectoryPath = path;
-            // Recive loops until Terminate is set. Channels are polled only on this thread.
-            DrvCoreThread = new Thread(new ThreadStart(DrvCore.Recive));
+            // Receive loops until Terminate is set. Channels are polled only on this thread.
+            DrvCoreThread = new Thread(new ThreadStart(DrvCore.Receive));
             DrvCoreThread.Start();
             while (DrvCoreThread.IsAlive == false);   // ожидать запуска потока
 
@@ -233,7 +233,7 @@ namespace nsMisanex485
 		protected DockedControlButton _RunSPKBtn;   // указатель на кнопку SPK. 
 		protected DockedControlButton _COMSettings; // указатель на кнопку Settings. 
 
-		public Misanex485DriverCore DrvCore; // объект, подпрограмма Recive() которого будет запущена в дополнительном потоке
+		public Misanex485DriverCore DrvCore; // объект, подпрограмма Receive() которого будет запущена в дополнительном потоке
 		private Form TestForm;
 		private Thread     DrvCoreThread;
 

@@ -12,7 +12,7 @@ namespace nsMisanex485
 	{
         public Misanex485DriverCore(Misanex485Driver ref2DrvComponent)
 		{
-            // The slave channel is added before the master, so each Recive pass polls them in that
+            // The slave channel is added before the master, so each Receive pass polls them in that
             // order.
             ModbusMainSlaveChannel slaveChannel = new ModbusMainSlaveChannel();
             ModbusMainMasterChannel masterChannel = new ModbusMainMasterChannel();
@@ -122,12 +122,12 @@ namespace nsMisanex485
         }
 
         // этот метод компонента ТОЛЬКО выполняется драйвером в ДОПОЛНИТЕЛЬНОМ потоке
-        public void Recive()
+        public void Receive()
         {
             bool IsAnyChannelConfigured = false;
 
             // Terminate is checked only at the top of each pass. A pass already running finishes
-            // its DoRecieve calls first.
+            // its DoReceive calls first.
             while(true == true)
             {
                 // The flag is reset on each pass, so a channel that becomes configured or
@@ -140,12 +140,12 @@ namespace nsMisanex485
                     IsAnyChannelConfigured = IsAnyChannelConfigured || (_CM.Channels[i] as Channel).IsConfigured();
 
                 // When no channel is configured, the loop sleeps 500 ms per pass instead of
-                // spinning. DoRecieve is still called on every channel.
+                // spinning. DoReceive is still called on every channel.
                 if (!IsAnyChannelConfigured)
                     System.Threading.Thread.Sleep(500);
 
                 for (int i = 0; i < _CM.Channels.Count; i++)
-                    (_CM.Channels[i] as Channel).DoRecieve();
+                    (_CM.Channels[i] as Channel).DoReceive();
             }
 
             // This is reached only when Terminate breaks the loop. It does not run if Abort lands

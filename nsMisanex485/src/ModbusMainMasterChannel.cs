@@ -226,7 +226,7 @@ namespace nsMisanex485
 
 						// запомним новые настройки
 						_DevStruct = ts;						
-						// Setting this flag makes DoRecieve apply the new settings to the port on
+						// Setting this flag makes DoReceive apply the new settings to the port on
 						// its next call.
 						_DevStruct.SettingsHasBeenChanged = true;						
 					}
@@ -292,7 +292,7 @@ namespace nsMisanex485
 		/// Метод вызывает сохранение параметров в связанных системных тегах
 		/// Вызывается для соответвующего события: истечения тайм-аута приема, прихода байт в конец принимающей очереди
 		/// </summary>
-		public override unsafe void DoRecieve()
+		public override unsafe void DoReceive()
 		{
 			try
 			{
@@ -348,10 +348,10 @@ namespace nsMisanex485
 						switch (Mode)
 						{
 							case 0:					
-								// Reqest currently returns only true; a failure comes back as an
+								// Request currently returns only true; a failure comes back as an
 								// exception. The false branches skip to the next step without
 								// waiting for an answer.
-								if (Reqest(2, 4, 0, 43) == false)
+								if (Request(2, 4, 0, 43) == false)
 								{
 									Mode++;
 									return;
@@ -360,7 +360,7 @@ namespace nsMisanex485
 								RecieveStady  = enmRecieveStadies.ReadAnswer;
 								return;
 							case 1:					
-								if (Reqest(2, 4, 128, 125) == false)
+								if (Request(2, 4, 128, 125) == false)
 								{
 									Mode++;
 									return;
@@ -369,7 +369,7 @@ namespace nsMisanex485
 								RecieveStady  = enmRecieveStadies.ReadAnswer;
 								return;
 							case 2:					
-								if (Reqest(2, 3, 16, 32) == false)
+								if (Request(2, 3, 16, 32) == false)
 								{
 									Mode++;
 									return;
@@ -380,7 +380,7 @@ namespace nsMisanex485
 							case 3:
 								if (DevCount > 0)
 								{
-									if (Reqest(4, 3, 6100, 123) == false)
+									if (Request(4, 3, 6100, 123) == false)
 									{
 										Mode++;
 										return;
@@ -393,7 +393,7 @@ namespace nsMisanex485
 							case 4:
 								if (DevCount == 2)
 								{
-									if (Reqest(6, 3, 6100, 123) == false)
+									if (Request(6, 3, 6100, 123) == false)
 									{
 										Mode++;
 										return;
@@ -404,7 +404,7 @@ namespace nsMisanex485
 								}
 								return;
 							case 5:
-								if (WriteComand())
+								if (WriteCommand())
 								{
 									// The slave echoes the write; the echo is read before the
 									// next request is sent.
@@ -763,7 +763,7 @@ namespace nsMisanex485
 		//посылка запроса слейву
 		//формат посылки
 		//--адрес слейва, код запроса, 2 байта начального адреса, 2 байта количества регистров,контрольная сумма
-		private bool Reqest(byte adress, byte code, ushort firstparam, ushort numberparam)
+		private bool Request(byte address, byte code, ushort firstparam, ushort numberparam)
 		{
 			if (TransmitBuffer == null)
 			{
@@ -773,7 +773,7 @@ namespace nsMisanex485
 				ExternalTransmitBuf = new byte[TransmitBuffer.Length];
 			}
 
-			TransmitBuffer[0] = adress;
+			TransmitBuffer[0] = address;
 			TransmitBuffer[1] = code;
 
 			TransmitBuffer[2] = (byte)(firstparam >> 8);
@@ -797,7 +797,7 @@ namespace nsMisanex485
 		//Посылка команды слейву
 		//формат посылки
 		//--адрес слейва, код запроса, 2 байта  номер записываемого параметра, 2 байта -- записываемое значение, контрольная сумма
-		private void WriteComand(byte address, byte code, ushort paramnumber, ushort value)
+		private void WriteCommand(byte address, byte code, ushort paramnumber, ushort value)
 		{
 			try
 			{
@@ -806,7 +806,7 @@ namespace nsMisanex485
 				//и передать его
 				if (App.TransmitStruct.Need2Transmit)
 				{
-					Reqest(address, code, paramnumber, value);
+					Request(address, code, paramnumber, value);
 				}
 				App.TransmitStruct.Need2Transmit = false;
 			}
@@ -817,7 +817,7 @@ namespace nsMisanex485
 		//попытка записи команды слейву
 		//формат посылки
 		//--адрес слейва, код запроса, 2 байта  номер записываемого параметра, 2 байта -- записываемое значение, контрольная сумма
-		private bool WriteComand()
+		private bool WriteCommand()
 		{
 			try
 			{
@@ -825,7 +825,7 @@ namespace nsMisanex485
 				{
 					// The operator's write goes to slave 3 with function 6. The pending flag is
 					// cleared only after the frame has been sent.
-					if (Reqest(03, 6, App.TransmitStruct.ParamAddress, App.TransmitStruct.Value) == false)
+					if (Request(03, 6, App.TransmitStruct.ParamAddress, App.TransmitStruct.Value) == false)
 					{
 						return false;
 					}

@@ -141,7 +141,7 @@ namespace nsMisanex485
 		}
 
 
-		public override void DoRecieve()
+		public override void DoReceive()
 		{
 			try
 			{

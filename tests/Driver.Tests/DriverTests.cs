@@ -23,7 +23,7 @@ namespace Driver.Tests
 
         private static bool Poll(Channel ch, Func<bool> cond, int ms)
         {
-            return DriverFixture.WaitFor(() => { ch.DoRecieve(); return cond(); }, ms);
+            return DriverFixture.WaitFor(() => { ch.DoReceive(); return cond(); }, ms);
         }
 
         private bool HasMessage(int code)
@@ -234,7 +234,7 @@ namespace Driver.Tests
             {
                 Press(ch.GetAdjustmentButton());
                 bool shown = false;
-                WorkDialog(() => ch.DoRecieve(), form =>
+                WorkDialog(() => ch.DoReceive(), form =>
                 {
                     shown = true;
                     Find<TextBox>(form, "Pause3Textbox").Text = "25";
@@ -272,7 +272,7 @@ namespace Driver.Tests
             try
             {
                 Press(ch.GetAdjustmentButton());
-                WorkDialog(() => ch.DoRecieve(), form =>
+                WorkDialog(() => ch.DoReceive(), form =>
                 {
                     ComboBox combo = Find<ComboBox>(form, "DeviceCombo");
                     Assert.Contains(2, combo.Items.Cast<int>());
@@ -281,7 +281,7 @@ namespace Driver.Tests
                 });
                 Assert.True(ch.IsConfigured());
                 Assert.DoesNotContain(2, MISANEX485_DEVICE.GetFreeDevicesList());
-                ch.DoRecieve();
+                ch.DoReceive();
             }
             finally
             {
