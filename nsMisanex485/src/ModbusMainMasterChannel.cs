@@ -92,7 +92,7 @@ namespace nsMisanex485
 
 			// создание кнопки, которая будет показывать диалог настроек
 			_AdjButton = new GarraLio.DockedControlButton("","Настройка основного MASTER канала",img, 0) ;
-			_AdjButton.Click +=new EventHandler(this.OnRunSlaveSettings);
+			_AdjButton.Click +=new EventHandler(this.OnRunMasterSettings);
 
 			_DevStruct.Baud = 3;										// скорость по умолчанию			
 			_DevStruct.Even = 0;										// четность выключена
@@ -125,7 +125,7 @@ namespace nsMisanex485
 		/// <summary>
 		/// Запрос на выполнение настроек. Вызывается в UI-потоке
 		/// </summary>
-		protected void OnRunSlaveSettings(object sender, System.EventArgs ea)
+		protected void OnRunMasterSettings(object sender, System.EventArgs ea)
 		{
 			// выполнение диалога настроек в следующей итерации
 			_bRunSettings = true ; 
@@ -134,7 +134,7 @@ namespace nsMisanex485
 		/// <summary>
 		/// Запуск диалога настроек порта.
 		/// </summary>
-		protected void RunSlaveSettingsInDriverThread() 
+		protected void RunMasterSettingsInDriverThread() 
 		{
 			// создание диалога настроек
 			PortSettingsForm dialog = new PortSettingsForm("ModbusMainMasterChannel",_DevStruct);
@@ -301,7 +301,7 @@ namespace nsMisanex485
 				{
 					// The settings dialog runs here, in the driver thread. The button handler only
 					// sets a flag, so the port is never set up again in the middle of an exchange.
-					RunSlaveSettingsInDriverThread() ;
+					RunMasterSettingsInDriverThread() ;
 					_bRunSettings = false;
 				}
 	
@@ -513,7 +513,7 @@ namespace nsMisanex485
 				#region if (RecieveStady == enmRecieveStadies.HandlingPackage)
 				if (RecieveStady == enmRecieveStadies.HandlingPackage)
 				{
-					SCADATools.FXMemoryMap m4pM;
+					SCADATools.FXMemoryMap memoryMap;
 
 					//обрабатываем посылку
 				
@@ -524,15 +524,15 @@ namespace nsMisanex485
 						// matched to its memory-map section.
 						if (Mode == 0)
 						{
-							m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-							lock(m4pM)
+							memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+							lock(memoryMap)
 							{
 								// The byte count handed on is bufferIndex - 1, so the last
 								// collapsed byte is left out of the swap and of the copy. The
 								// memory map is locked while it is being filled, since it is
 								// shared with the rest of the application.
 								SCADATools.FXMemoryMap.XCHG_BYTES_IN_WORDS(ptr, bufferIndex - 1);
-								m4pM.FillMemMapByArrayFromSection("NOTP",ReceiveBuffer,bufferIndex - 1);
+								memoryMap.FillMemMapByArrayFromSection("NOTP",ReceiveBuffer,bufferIndex - 1);
 							}
 
 							RecieveStady = enmRecieveStadies.MakeReqest;
@@ -541,11 +541,11 @@ namespace nsMisanex485
 						}	
 						else if (Mode == 1)
 						{
-							m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-							lock(m4pM)
+							memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+							lock(memoryMap)
 							{
 								SCADATools.FXMemoryMap.XCHG_BYTES_IN_WORDS(ptr, bufferIndex - 1);
-								m4pM.FillMemMapByArrayFromSection("NewPointer",ReceiveBuffer,bufferIndex - 1);
+								memoryMap.FillMemMapByArrayFromSection("NewPointer",ReceiveBuffer,bufferIndex - 1);
 							}
 
 							RecieveStady = enmRecieveStadies.MakeReqest;
@@ -554,11 +554,11 @@ namespace nsMisanex485
 						}	
 						else if (Mode == 2)
 						{
-							m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-							lock(m4pM)
+							memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+							lock(memoryMap)
 							{
 								SCADATools.FXMemoryMap.XCHG_BYTES_IN_WORDS(ptr, bufferIndex - 1);
-								m4pM.FillMemMapByArrayFromSection("м1ш",ReceiveBuffer,bufferIndex - 1);
+								memoryMap.FillMemMapByArrayFromSection("м1ш",ReceiveBuffer,bufferIndex - 1);
 							}
 
 							RecieveStady = enmRecieveStadies.MakeReqest;
@@ -627,14 +627,14 @@ namespace nsMisanex485
 							// published and are overwritten later.
 							if (index >= NumberPoints2Draw)
 							{
-								m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-								lock(m4pM)
+								memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+								lock(memoryMap)
 								{
 									for (int Chan = 0; Chan < 6; Chan++)
 									{
 										byte[] Bytes = new byte[NumberPoints2Draw * 8];
 										Buffer.BlockCopy((ulong[])buffers[Chan], 0, Bytes, 0, Bytes.Length);
-										m4pM.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 1).ToString(), Bytes, NumberPoints2Draw * 8);
+										memoryMap.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 1).ToString(), Bytes, NumberPoints2Draw * 8);
 									}
 								}
 								index = 0;
@@ -687,14 +687,14 @@ namespace nsMisanex485
 							// and index. It publishes to GraphBuffer7..12.
 							if (index2 >= NumberPoints2Draw)
 							{
-								m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-								lock(m4pM)
+								memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+								lock(memoryMap)
 								{
 									for (int Chan = 0; Chan < 6; Chan++)
 									{
 										byte[] Bytes = new byte[NumberPoints2Draw * 8];
 										Buffer.BlockCopy((ulong[])buffers2[Chan], 0, Bytes, 0, Bytes.Length);
-										m4pM.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 7).ToString(), Bytes, NumberPoints2Draw * 8);
+										memoryMap.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 7).ToString(), Bytes, NumberPoints2Draw * 8);
 									}
 								}
 								index2 = 0;
