@@ -135,7 +135,7 @@ namespace nsMisanex485
             _COMSettings.Click += new EventHandler(OnCOMSettings);  // регистрация обработчика поьзовательских событий на нажатие кнопки _COMSettings
 
             _AdjBar.Add (new DockedControlButton [] {_RunSPKBtn, _COMSettings});
-            ((DalreVia.CWinApp)App).MainWnd.AddControl2ToolStripContainer(_AdjBar, enmDockSite.Bottom, new Guid("0d3ef8ee-db9b-43ae-b376-664199f8063a"));
+            App.MainWnd.AddControl2ToolStripContainer(_AdjBar, enmDockSite.Bottom, new Guid("0d3ef8ee-db9b-43ae-b376-664199f8063a"));
         }
 
         // permation - номер пермиссии текущего пользователя. ее описание можно найти в DataBase\Permissions

@@ -164,7 +164,7 @@ namespace nsMisanex485
 		/// </summary>
 		private DalreVia.CDirectoryManager DirMan
 		{
-			get { return ((DalreVia.CWinApp)App).DirectoryManager ; }
+			get { return App.DirectoryManager ; }
 		}
 		private void SaveSettings()
 		{
