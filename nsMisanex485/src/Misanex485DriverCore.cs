@@ -21,12 +21,12 @@ namespace nsMisanex485
             _CM.AddChannel(slaveChannel);
             _CM.AddChannel(masterChannel);
 
-            GarraLio.DockedControlButton Btn1 = slaveChannel.GetAdjustmentButton();
-            GarraLio.DockedControlButton Btn2 = masterChannel.GetAdjustmentButton();
+            GarraLio.DockedControlButton slaveButton = slaveChannel.GetAdjustmentButton();
+            GarraLio.DockedControlButton masterButton = masterChannel.GetAdjustmentButton();
             // Channels without an adjustment button return null and add nothing. This needs the
             // parent's toolbar to already exist.
-            if (Btn1 != null) ref2DrvComponent.AdjustmentsBar.Add(new GarraLio.DockedControlButton[] {Btn1} ) ;
-            if (Btn2 != null) ref2DrvComponent.AdjustmentsBar.Add(new GarraLio.DockedControlButton[] {Btn2} ) ;
+            if (slaveButton != null) ref2DrvComponent.AdjustmentsBar.Add(new GarraLio.DockedControlButton[] {slaveButton} ) ;
+            if (masterButton != null) ref2DrvComponent.AdjustmentsBar.Add(new GarraLio.DockedControlButton[] {masterButton} ) ;
 		}
 
         private void WatchConnectionTimerTick(object sender, EventArgs e)
