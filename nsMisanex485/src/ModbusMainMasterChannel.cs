@@ -733,8 +733,7 @@ namespace nsMisanex485
 		{
 			// This counts only the time of day, so the value goes back to zero at midnight. The
 			// date is not part of the result.
-			double D = 0;
-			D = dt.Hour * 60 * 60 * 1000;
+			double D = dt.Hour * 60 * 60 * 1000;
 			D = D + dt.Minute * 60 * 1000;
 			D = D + dt.Second * 1000;
 			D = D + dt.Millisecond;

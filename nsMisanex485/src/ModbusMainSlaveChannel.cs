@@ -126,7 +126,6 @@ namespace nsMisanex485
 		private int CopyByType(byte[] src, int offs_src, byte[] dst, int offs_dst)
 		{
 			int num = 0;
-			num = 0;
 			// Copies (src[offs_src] + 1) * 2 bytes including the length byte itself; a length byte
 			// of 3 copies 8 bytes. Returns the next free offset in dst.
 			while (num < (int)checked(src[offs_src] + 1) * 2)
@@ -187,9 +186,8 @@ namespace nsMisanex485
 
 		public double DateTime2Milliseconds(DateTime dt)
 		{
-			double result = 0.0;
 			// Milliseconds since midnight, ignoring the date; 01:02:03.004 gives 3723004.
-			result = checked(dt.Hour * 3600000);
+			double result = checked(dt.Hour * 3600000);
 			result += (double)checked(dt.Minute * 60000);
 			result += (double)checked(dt.Second * 1000);
 			result += (double)dt.Millisecond;
@@ -247,13 +245,12 @@ namespace nsMisanex485
 		}
 
 		/// <summary>
-		/// Unused by the methods shown; its sum also folds the address and code in on top of the
+		/// Unused; its sum also folds the address and code in on top of the
 		/// 0xC0 seed and the buffer bytes.
 		/// </summary>
 		private byte CalcCheckSum(ref byte[] buffer, int number, byte address, byte code)
 		{
-			byte result = 0;
-			result = 0xC0;
+			byte result = 0xC0;
 			result += address;
 			result += code;
 
@@ -271,8 +268,7 @@ namespace nsMisanex485
 		/// </summary>
 		private byte CalcCheckSum(ref byte[] buffer, int number)
 		{
-			byte result = 0;
-			result = 0xC0;
+			byte result = 0xC0;
 
 			for (int i = 0; i < number; i++)
 			{
