@@ -99,16 +99,15 @@ namespace nsMisanex485
             {
                 return;
             }
-            RadioButton[] buttonArray1 = new RadioButton[] { this.Radio1, this.Radio2, this.Radio3, this.Radio4 };
-            RadioButton[] buttonArray = buttonArray1;
+            RadioButton[] buttonArray = new RadioButton[] { this.Radio1, this.Radio2, this.Radio3, this.Radio4 };
             // Baud is an index from 0 to 3 into the four buttons. Checking one fires its handler,
             // which copies the same index into _SaveParams.
             buttonArray[this._ref2Settings.Baud].Checked = true;
             // Only min(4, SpeedList.Count) captions are rewritten. With three speeds, Radio4 keeps
             // its old caption.
-            int num = System.Math.Min(buttonArray.Length, devs.SpeedList.Count) - 1;
+            int lastIndex = System.Math.Min(buttonArray.Length, devs.SpeedList.Count) - 1;
             int index = 0;
-            while (index <= num)
+            while (index <= lastIndex)
             {
                 buttonArray[index].Text = devs.SpeedList[index].ToString();
                 index = unchecked(index + 1);
@@ -125,9 +124,9 @@ namespace nsMisanex485
             if (!MISANEX485_DEVICE.IsDevicePresent(this._SaveParams.DevNumber))
             {
                 List<int> FreeDevicesList = MISANEX485_DEVICE.GetFreeDevicesList();
-                int num = FreeDevicesList.Count - 1;
+                int lastIndex = FreeDevicesList.Count - 1;
                 int index = 0;
-                while (index <= num)
+                while (index <= lastIndex)
                 {
                     this.DeviceCombo.Items.Add(FreeDevicesList[index]);
                     index = unchecked(index + 1);
@@ -267,21 +266,21 @@ namespace nsMisanex485
 
             TextBox[] boxes = new TextBox[] { this.Pause1Textbox, this.Pause2Textbox, this.Pause3Textbox, this.Pause4Textbox };
             int[] values = new int[] { this._SaveParams.Pause1, this._SaveParams.Pause2, this._SaveParams.Pause3, this._SaveParams.Pause4 };
-            bool flag1 = false;
-            int num3 = values.Length - 1;
+            bool valueAltered = false;
+            int lastIndex = values.Length - 1;
             int index = 0;
-            while (index <= num3)
+            while (index <= lastIndex)
             {
                 // Any value the device altered is written back into its box and the check fails.
                 // Entering 5 where the device returns 10 shows 10; pressing again then passes.
                 if (values[index] != list[index])
                 {
-                    flag1 = true;
+                    valueAltered = true;
                     boxes[index].Text = list[index].ToString();
                 }
                 index = unchecked(index + 1);
             }
-            if (!(flag1))
+            if (!(valueAltered))
             {
                 return true;
             }
@@ -312,7 +311,6 @@ namespace nsMisanex485
         {
             // From here on only the timer refreshes the device list, even if the form stays open.
             MISANEX485_DEVICE.FreeDeviceListChanged -= new MISANEX485_DEVICE.FreeDeviceListChangedDelegate(this.UpdateDeviceList);
-            this.GetType();
             if (this._SaveParams.IsEqual(this._ref2Settings))
             {
                 // A modal form closes with Cancel when nothing changed and the pause check fails.
