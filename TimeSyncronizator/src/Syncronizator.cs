@@ -149,7 +149,7 @@ namespace TimeSyncronizator
             }
         }
         /// <summary>
-        /// «агружаем нужные параметры из файла
+        /// Загружаем нужные параметры из файла
         /// </summary>
         protected void LoadFromFile()
         {
@@ -224,7 +224,7 @@ namespace TimeSyncronizator
 			ApplySettings(); //включим таймер при необходимости.
         }
         /// <summary>
-        /// —охран€ем нужные параметры в файл
+        /// Сохраняем нужные параметры в файл
         /// </summary>
         protected void SaveToFile()
         {
