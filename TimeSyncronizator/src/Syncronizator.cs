@@ -50,7 +50,7 @@ namespace TimeSyncronizator
 			ComponentResourceManager sysres = new ComponentResourceManager(typeof(SyncronizatorSettings));
 			System.Drawing.Image btnIcon=((Icon)(sysres.GetObject("$this.clock"))).ToBitmap();
 			
-			_SyncButton=new DockedControlButton("",(string)("Синхронизация времени"),btnIcon,0);
+			_SyncButton=new DockedControlButton("","Синхронизация времени",btnIcon,0);
 			_SyncButton.Click+=new EventHandler(this.OnSyncronizeClick);
 			_SyncButton.Enabled=true;
 
@@ -99,11 +99,11 @@ namespace TimeSyncronizator
 
 		public override bool PostInitialize()
 		{
-			DockedControl tst=((CWinApp)App).MainWnd.GetDockedControlByGuid(new Guid("5CD8D2FE-F86D-4d15-84D9-2C4BFCFFDD21")) as DockedControl;
-			if(tst!=null) {
+			DockedControl topBar=App.MainWnd.GetDockedControlByGuid(new Guid("5CD8D2FE-F86D-4d15-84D9-2C4BFCFFDD21")) as DockedControl;
+			if(topBar!=null) {
 				// The button is added only if the docked toolbar with this Guid exists; otherwise
 				// it is never shown.
-				tst.Add(new DockedControlButton[] { _SyncButton });
+				topBar.Add(new DockedControlButton[] { _SyncButton });
 			}
 		    return base.PostInitialize();
 		}
@@ -145,7 +145,7 @@ namespace TimeSyncronizator
         {
             get
             {
-                return ((CWinApp)(App)).DirectoryManager;
+                return App.DirectoryManager;
             }
         }
         /// <summary>
