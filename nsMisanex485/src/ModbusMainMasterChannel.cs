@@ -92,7 +92,7 @@ namespace nsMisanex485
 
 			// создание кнопки, которая будет показывать диалог настроек
 			_AdjButton = new GarraLio.DockedControlButton("","Настройка основного MASTER канала",img, 0) ;
-			_AdjButton.Click +=new EventHandler(this.OnRunSlaveSettings);
+			_AdjButton.Click +=new EventHandler(this.OnRunMasterSettings);
 
 			_DevStruct.Baud = 3;										// скорость по умолчанию			
 			_DevStruct.Even = 0;										// четность выключена
@@ -125,7 +125,7 @@ namespace nsMisanex485
 		/// <summary>
 		/// Запрос на выполнение настроек. Вызывается в UI-потоке
 		/// </summary>
-		protected void OnRunSlaveSettings(object sender, System.EventArgs ea)
+		protected void OnRunMasterSettings(object sender, System.EventArgs ea)
 		{
 			// выполнение диалога настроек в следующей итерации
 			_bRunSettings = true ; 
@@ -134,7 +134,7 @@ namespace nsMisanex485
 		/// <summary>
 		/// Запуск диалога настроек порта.
 		/// </summary>
-		protected void RunSlaveSettingsInDriverThread() 
+		protected void RunMasterSettingsInDriverThread() 
 		{
 			// создание диалога настроек
 			PortSettingsForm dialog = new PortSettingsForm("ModbusMainMasterChannel",_DevStruct);
@@ -164,7 +164,7 @@ namespace nsMisanex485
 		/// </summary>
 		private DalreVia.CDirectoryManager DirMan
 		{
-			get { return ((DalreVia.CWinApp)App).DirectoryManager ; }
+			get { return App.DirectoryManager ; }
 		}
 		private void SaveSettings()
 		{
@@ -226,7 +226,7 @@ namespace nsMisanex485
 
 						// запомним новые настройки
 						_DevStruct = ts;						
-						// Setting this flag makes DoRecieve apply the new settings to the port on
+						// Setting this flag makes DoReceive apply the new settings to the port on
 						// its next call.
 						_DevStruct.SettingsHasBeenChanged = true;						
 					}
@@ -292,7 +292,7 @@ namespace nsMisanex485
 		/// Метод вызывает сохранение параметров в связанных системных тегах
 		/// Вызывается для соответвующего события: истечения тайм-аута приема, прихода байт в конец принимающей очереди
 		/// </summary>
-		public override unsafe void DoRecieve()
+		public override unsafe void DoReceive()
 		{
 			try
 			{
@@ -301,7 +301,7 @@ namespace nsMisanex485
 				{
 					// The settings dialog runs here, in the driver thread. The button handler only
 					// sets a flag, so the port is never set up again in the middle of an exchange.
-					RunSlaveSettingsInDriverThread() ;
+					RunMasterSettingsInDriverThread() ;
 					_bRunSettings = false;
 				}
 	
@@ -348,10 +348,10 @@ namespace nsMisanex485
 						switch (Mode)
 						{
 							case 0:					
-								// Reqest currently returns only true; a failure comes back as an
+								// Request currently returns only true; a failure comes back as an
 								// exception. The false branches skip to the next step without
 								// waiting for an answer.
-								if (Reqest(2, 4, 0, 43) == false)
+								if (Request(2, 4, 0, 43) == false)
 								{
 									Mode++;
 									return;
@@ -360,7 +360,7 @@ namespace nsMisanex485
 								RecieveStady  = enmRecieveStadies.ReadAnswer;
 								return;
 							case 1:					
-								if (Reqest(2, 4, 128, 125) == false)
+								if (Request(2, 4, 128, 125) == false)
 								{
 									Mode++;
 									return;
@@ -369,7 +369,7 @@ namespace nsMisanex485
 								RecieveStady  = enmRecieveStadies.ReadAnswer;
 								return;
 							case 2:					
-								if (Reqest(2, 3, 16, 32) == false)
+								if (Request(2, 3, 16, 32) == false)
 								{
 									Mode++;
 									return;
@@ -380,7 +380,7 @@ namespace nsMisanex485
 							case 3:
 								if (DevCount > 0)
 								{
-									if (Reqest(4, 3, 6100, 123) == false)
+									if (Request(4, 3, 6100, 123) == false)
 									{
 										Mode++;
 										return;
@@ -393,7 +393,7 @@ namespace nsMisanex485
 							case 4:
 								if (DevCount == 2)
 								{
-									if (Reqest(6, 3, 6100, 123) == false)
+									if (Request(6, 3, 6100, 123) == false)
 									{
 										Mode++;
 										return;
@@ -404,7 +404,7 @@ namespace nsMisanex485
 								}
 								return;
 							case 5:
-								if (WriteComand())
+								if (WriteCommand())
 								{
 									// The slave echoes the write; the echo is read before the
 									// next request is sent.
@@ -513,7 +513,7 @@ namespace nsMisanex485
 				#region if (RecieveStady == enmRecieveStadies.HandlingPackage)
 				if (RecieveStady == enmRecieveStadies.HandlingPackage)
 				{
-					SCADATools.FXMemoryMap m4pM;
+					SCADATools.FXMemoryMap memoryMap;
 
 					//обрабатываем посылку
 				
@@ -524,15 +524,15 @@ namespace nsMisanex485
 						// matched to its memory-map section.
 						if (Mode == 0)
 						{
-							m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-							lock(m4pM)
+							memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+							lock(memoryMap)
 							{
 								// The byte count handed on is bufferIndex - 1, so the last
 								// collapsed byte is left out of the swap and of the copy. The
 								// memory map is locked while it is being filled, since it is
 								// shared with the rest of the application.
 								SCADATools.FXMemoryMap.XCHG_BYTES_IN_WORDS(ptr, bufferIndex - 1);
-								m4pM.FillMemMapByArrayFromSection("NOTP",ReceiveBuffer,bufferIndex - 1);
+								memoryMap.FillMemMapByArrayFromSection("NOTP",ReceiveBuffer,bufferIndex - 1);
 							}
 
 							RecieveStady = enmRecieveStadies.MakeReqest;
@@ -541,11 +541,11 @@ namespace nsMisanex485
 						}	
 						else if (Mode == 1)
 						{
-							m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-							lock(m4pM)
+							memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+							lock(memoryMap)
 							{
 								SCADATools.FXMemoryMap.XCHG_BYTES_IN_WORDS(ptr, bufferIndex - 1);
-								m4pM.FillMemMapByArrayFromSection("NewPointer",ReceiveBuffer,bufferIndex - 1);
+								memoryMap.FillMemMapByArrayFromSection("NewPointer",ReceiveBuffer,bufferIndex - 1);
 							}
 
 							RecieveStady = enmRecieveStadies.MakeReqest;
@@ -554,11 +554,11 @@ namespace nsMisanex485
 						}	
 						else if (Mode == 2)
 						{
-							m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-							lock(m4pM)
+							memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+							lock(memoryMap)
 							{
 								SCADATools.FXMemoryMap.XCHG_BYTES_IN_WORDS(ptr, bufferIndex - 1);
-								m4pM.FillMemMapByArrayFromSection("м1ш",ReceiveBuffer,bufferIndex - 1);
+								memoryMap.FillMemMapByArrayFromSection("м1ш",ReceiveBuffer,bufferIndex - 1);
 							}
 
 							RecieveStady = enmRecieveStadies.MakeReqest;
@@ -627,14 +627,14 @@ namespace nsMisanex485
 							// published and are overwritten later.
 							if (index >= NumberPoints2Draw)
 							{
-								m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-								lock(m4pM)
+								memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+								lock(memoryMap)
 								{
 									for (int Chan = 0; Chan < 6; Chan++)
 									{
 										byte[] Bytes = new byte[NumberPoints2Draw * 8];
 										Buffer.BlockCopy((ulong[])buffers[Chan], 0, Bytes, 0, Bytes.Length);
-										m4pM.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 1).ToString(), Bytes, NumberPoints2Draw * 8);
+										memoryMap.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 1).ToString(), Bytes, NumberPoints2Draw * 8);
 									}
 								}
 								index = 0;
@@ -687,14 +687,14 @@ namespace nsMisanex485
 							// and index. It publishes to GraphBuffer7..12.
 							if (index2 >= NumberPoints2Draw)
 							{
-								m4pM = SCADATools.CSCADAApp.App.MemoryMap;
-								lock(m4pM)
+								memoryMap = SCADATools.CSCADAApp.App.MemoryMap;
+								lock(memoryMap)
 								{
 									for (int Chan = 0; Chan < 6; Chan++)
 									{
 										byte[] Bytes = new byte[NumberPoints2Draw * 8];
 										Buffer.BlockCopy((ulong[])buffers2[Chan], 0, Bytes, 0, Bytes.Length);
-										m4pM.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 7).ToString(), Bytes, NumberPoints2Draw * 8);
+										memoryMap.FillMemMapByArrayFromSection("GraphBuffer" + (Chan + 7).ToString(), Bytes, NumberPoints2Draw * 8);
 									}
 								}
 								index2 = 0;
@@ -733,8 +733,7 @@ namespace nsMisanex485
 		{
 			// This counts only the time of day, so the value goes back to zero at midnight. The
 			// date is not part of the result.
-			double D = 0;
-			D = dt.Hour * 60 * 60 * 1000;
+			double D = dt.Hour * 60 * 60 * 1000;
 			D = D + dt.Minute * 60 * 1000;
 			D = D + dt.Second * 1000;
 			D = D + dt.Millisecond;
@@ -763,7 +762,7 @@ namespace nsMisanex485
 		//посылка запроса слейву
 		//формат посылки
 		//--адрес слейва, код запроса, 2 байта начального адреса, 2 байта количества регистров,контрольная сумма
-		private bool Reqest(byte adress, byte code, ushort firstparam, ushort numberparam)
+		private bool Request(byte address, byte code, ushort firstparam, ushort numberparam)
 		{
 			if (TransmitBuffer == null)
 			{
@@ -773,7 +772,7 @@ namespace nsMisanex485
 				ExternalTransmitBuf = new byte[TransmitBuffer.Length];
 			}
 
-			TransmitBuffer[0] = adress;
+			TransmitBuffer[0] = address;
 			TransmitBuffer[1] = code;
 
 			TransmitBuffer[2] = (byte)(firstparam >> 8);
@@ -797,7 +796,7 @@ namespace nsMisanex485
 		//Посылка команды слейву
 		//формат посылки
 		//--адрес слейва, код запроса, 2 байта  номер записываемого параметра, 2 байта -- записываемое значение, контрольная сумма
-		private void WriteComand(byte address, byte code, ushort paramnumber, ushort value)
+		private void WriteCommand(byte address, byte code, ushort paramnumber, ushort value)
 		{
 			try
 			{
@@ -806,7 +805,7 @@ namespace nsMisanex485
 				//и передать его
 				if (App.TransmitStruct.Need2Transmit)
 				{
-					Reqest(address, code, paramnumber, value);
+					Request(address, code, paramnumber, value);
 				}
 				App.TransmitStruct.Need2Transmit = false;
 			}
@@ -817,7 +816,7 @@ namespace nsMisanex485
 		//попытка записи команды слейву
 		//формат посылки
 		//--адрес слейва, код запроса, 2 байта  номер записываемого параметра, 2 байта -- записываемое значение, контрольная сумма
-		private bool WriteComand()
+		private bool WriteCommand()
 		{
 			try
 			{
@@ -825,7 +824,7 @@ namespace nsMisanex485
 				{
 					// The operator's write goes to slave 3 with function 6. The pending flag is
 					// cleared only after the frame has been sent.
-					if (Reqest(03, 6, App.TransmitStruct.ParamAddress, App.TransmitStruct.Value) == false)
+					if (Request(03, 6, App.TransmitStruct.ParamAddress, App.TransmitStruct.Value) == false)
 					{
 						return false;
 					}
