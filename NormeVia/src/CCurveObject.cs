@@ -293,7 +293,7 @@ namespace NormeVia
       int i = 0;
       // Every point is shifted by the same offset, which keeps the shape while moving it.
       for (i = 0; i < ref2Points.Count; i++)
-        ps.Add((CDragablePoint)ref2Points[i]);
+        ps.Add(ref2Points[i]);
 
       List<LogicalPoint> pns = new List<LogicalPoint>();
       for (i = 0; i < ref2Points.Count; i++)

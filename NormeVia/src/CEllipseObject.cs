@@ -63,10 +63,10 @@ namespace NormeVia
 		/// </Param>
         protected override void LocatePoints(LogicalPoint CurPnt)
 		{			
-			(ref2Points[0] as CDragablePoint).point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[1] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
-			(ref2Points[2] as CDragablePoint).point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[3] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
+			ref2Points[0].point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[1].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
+			ref2Points[2].point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[3].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
 
 			this.CalcRect();
 		}//END protected override void LocatePoints(LogicalPoint CurPnt)
@@ -91,10 +91,10 @@ namespace NormeVia
 				AddPoint(new PointF(CurPoint.X,CurPoint.Y),enmDraggingDirection.ddAlways);
 				AddPoint(new PointF(CurPoint.X,CurPoint.Y),enmDraggingDirection.ddAlways);
 
-				CDragablePoint   pl = (CDragablePoint)ref2Points[0];
-				CDragablePoint   pt = (CDragablePoint)ref2Points[1];
-				CDragablePoint   pr = (CDragablePoint)ref2Points[2];
-				CDragablePoint   pb = (CDragablePoint)ref2Points[3];                
+				CDragablePoint   pl = ref2Points[0];
+				CDragablePoint   pt = ref2Points[1];
+				CDragablePoint   pr = ref2Points[2];
+				CDragablePoint   pb = ref2Points[3];                
 				// Side handles move only sideways and top and bottom handles only up and down, so
 				// the ellipse stays lined up with its bounding rect.
 				pl.DraggingDirecton = enmDraggingDirection.ddLeftRight;
@@ -147,10 +147,10 @@ namespace NormeVia
 
 			// These directions repeat the ones already passed to AddPoint, so the handles keep
 			// their single-axis movement.
-			CDragablePoint   pl = (CDragablePoint)ref2Points[0];
-			CDragablePoint   pt = (CDragablePoint)ref2Points[1];
-			CDragablePoint   pr = (CDragablePoint)ref2Points[2];
-			CDragablePoint   pb = (CDragablePoint)ref2Points[3];
+			CDragablePoint   pl = ref2Points[0];
+			CDragablePoint   pt = ref2Points[1];
+			CDragablePoint   pr = ref2Points[2];
+			CDragablePoint   pb = ref2Points[3];
             
 			pl.DraggingDirecton = enmDraggingDirection.ddLeftRight;
 			pt.DraggingDirecton = enmDraggingDirection.ddTopBottom;
@@ -258,10 +258,10 @@ namespace NormeVia
 		{
 			CDragablePoint pt,pt2,pt3,pt4;			
 
-			pt= (CDragablePoint)ref2Points[0];
-			pt2= (CDragablePoint)ref2Points[1];
-			pt3= (CDragablePoint)ref2Points[2];
-			pt4= (CDragablePoint)ref2Points[3];			
+			pt= ref2Points[0];
+			pt2= ref2Points[1];
+			pt3= ref2Points[2];
+			pt4= ref2Points[3];			
 			
 			RectangleF r= this.ObjectRectangle;		
 
@@ -356,10 +356,10 @@ namespace NormeVia
 			// The handles are read before the count check, so fewer than four points fails with an
 			// exception before the check is reached.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)this.ref2Points[0];
-			p2 =(CDragablePoint)this.ref2Points[1];
-			p3 =(CDragablePoint)this.ref2Points[2];
-			p4 =(CDragablePoint)this.ref2Points[3];
+			p1 =this.ref2Points[0];
+			p2 =this.ref2Points[1];
+			p3 =this.ref2Points[2];
+			p4 =this.ref2Points[3];
 
 			if(ref2Points.Count!=4)return;
 			CDragablePoint temp;		
@@ -398,10 +398,10 @@ namespace NormeVia
 			// These handles are read before DoNormalize, so after a swap they may no longer match
 			// the indexes below.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)ref2Points[0];
-			p2 =(CDragablePoint)ref2Points[1];
-			p3 =(CDragablePoint)ref2Points[2];
-			p4 =(CDragablePoint)ref2Points[3];
+			p1 =ref2Points[0];
+			p2 =ref2Points[1];
+			p3 =ref2Points[2];
+			p4 =ref2Points[3];
 			
 			DoNormalize();			
 			

@@ -925,28 +925,28 @@ namespace NormeVia
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).SplinedCurve = true;
+                    (go as CCurveObject).SplinedCurve = true;
             Parent.Invalidate();
         }
         private void OnMakeCurvePolylined(object sender, EventArgs e)
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).SplinedCurve = false;
+                    (go as CCurveObject).SplinedCurve = false;
             Parent.Invalidate();
         }
         private void OnCloseCurve(object sender, EventArgs e)
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).Closed = true;
+                    (go as CCurveObject).Closed = true;
             Parent.Invalidate();
         }
         private void OnUnCloseCurve(object sender, EventArgs e)
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).Closed = false;
+                    (go as CCurveObject).Closed = false;
             Parent.Invalidate();
         }
         private void OnDoGroup(object sender, EventArgs e)

@@ -405,9 +405,8 @@ namespace NormeVia
                 if (m_bSelect)
                 {
                     m_CurrPen.Color = SelectColor;
-                    foreach (CDragablePoint m in ref2Points)
+                    foreach (CDragablePoint dp in ref2Points)
                     {
-                        CDragablePoint dp = (CDragablePoint)m;
                         dp.Select = true;
                     }
                     //Если кисти должны только показываться при выборе - показываем их
@@ -415,18 +414,16 @@ namespace NormeVia
                         if (FillBrush.ShowBrushOnSelect) FillBrush.Visible = true;
                     if (ShapeBrush != null)
                         if (ShapeBrush.ShowBrushOnSelect) ShapeBrush.Visible = true;
-                    foreach (CDragablePoint m2 in ref2Points)
+                    foreach (CDragablePoint dp in ref2Points)
                     {
-                        CDragablePoint dp = (CDragablePoint)m2;
                         dp.Visible = true;
                     }
                 }
                 else
                 {
                     m_CurrPen.Color = ForeColor;
-                    foreach (CDragablePoint m3 in ref2Points)
+                    foreach (CDragablePoint dp in ref2Points)
                     {
-                        CDragablePoint dp = (CDragablePoint)m3;
                         dp.Select = false;
                         dp.Visible = false;
                     }
@@ -760,9 +757,8 @@ namespace NormeVia
                 drp2 = ref2Points[1];
                 g.DrawLine(m_CurrPen, drp.point, drp2.point);
 
-                foreach (CDragablePoint m3 in ref2Points)
+                foreach (CDragablePoint dp in ref2Points)
                 {
-                    CDragablePoint dp = (CDragablePoint)m3;
                     dp.Draw(g);
                 }
                 m_CurrPen.Width = fPenThickness_;
@@ -786,9 +782,8 @@ namespace NormeVia
 
             if ((m_FillMode & enmFillMode.fmWire) == enmFillMode.fmWire || (m_FillMode & enmFillMode.fmSolid) == enmFillMode.fmSolid)
             {
-                foreach (CDragablePoint m3 in ref2Points)
+                foreach (CDragablePoint dp in ref2Points)
                 {
-                    CDragablePoint dp = (CDragablePoint)m3;
                     dp.Draw(g);
                 }
             }
@@ -807,14 +802,12 @@ namespace NormeVia
             set
             {
                 m_bVisible = value;
-                CDragablePoint drp; CGraphicObject go;
                 // Hiding skips shared points that CanHideThisPoint refuses to hide, so another
                 // visible object keeps its points.
                 if (!m_bVisible)
                 {
-                    foreach (CDragablePoint dpz in ref2Points)
+                    foreach (CDragablePoint drp in ref2Points)
                     {
-                        drp = (CDragablePoint)dpz;
                         if (drp.CanHideThisPoint(this))
                             drp.Visible = false;
                     }
@@ -822,22 +815,19 @@ namespace NormeVia
                         FillBrush.Visible = false;
                     if (ShapeBrush != null)
                         ShapeBrush.Visible = false;
-                    foreach (CGraphicObject gopr in ChildsList)
+                    foreach (CGraphicObject go in ChildsList)
                     {
-                        go = (CGraphicObject)gopr;
                         go.Visible = false;
                     }
                 }
                 else
                 {
-                    foreach (CDragablePoint dpz in ref2Points)
+                    foreach (CDragablePoint drp in ref2Points)
                     {
-                        drp = (CDragablePoint)dpz;
                         drp.Visible = true;
                     }
-                    foreach (CGraphicObject gopr in ChildsList)
+                    foreach (CGraphicObject go in ChildsList)
                     {
-                        go = (CGraphicObject)gopr;
                         go.Visible = true;
                     }
                     // When shown, brushes marked ShowBrushOnSelect stay hidden; Select shows them.
@@ -1351,8 +1341,6 @@ namespace NormeVia
             // registration in place.
             if (Killer == Manager || OwnerObject == Killer)
             {
-                CDragablePoint drp;
-                CGraphicObject go;
                 // A top-level object, or one whose owner is the killer, fully removes itself.
                 // Children are disposed with this object as Killer, so they take this same branch.
                 // This branch never removes a child from its owner's ChildsList, so the foreach
@@ -1361,9 +1349,8 @@ namespace NormeVia
                 {
                     //Вы - хозяин
                     Manager.RemoveObject(this);
-                    foreach (CDragablePoint dpz in ref2Points)
+                    foreach (CDragablePoint drp in ref2Points)
                     {
-                        drp = (CDragablePoint)dpz;
                         // A point shared with another object is left registered and docked, so the
                         // other object keeps it. Only points with fewer than two owners are
                         // unregistered from AllPoints and detached.
@@ -1376,9 +1363,8 @@ namespace NormeVia
                         }
                     }
                     ref2Points.Clear();
-                    foreach (CGraphicObject gopr in ChildsList)
+                    foreach (CGraphicObject go in ChildsList)
                     {
-                        go = (CGraphicObject)gopr;
                         go.ExitInstance();
                         go.Dispose(this);
                     }
@@ -1397,9 +1383,8 @@ namespace NormeVia
                         // Any other owned object first leaves its owner's child list and then
                         // cleans up the same way as a top-level object.
                         OwnerObject.ChildsList.Remove(this);
-                        foreach (CDragablePoint dpz in ref2Points)
+                        foreach (CDragablePoint drp in ref2Points)
                         {
-                            drp = (CDragablePoint)dpz;
                             if (drp.NumberOfOwners < 2)
                             {
                                 CGraphObjectsManager.AllPoints.Remove(drp);
@@ -1410,9 +1395,8 @@ namespace NormeVia
                         }
 
                         ref2Points.Clear();
-                        foreach (CGraphicObject gopr in ChildsList)
+                        foreach (CGraphicObject go in ChildsList)
                         {
-                            go = (CGraphicObject)gopr;
                             go.ExitInstance();
                             go.Dispose(this);
                         }

@@ -133,7 +133,7 @@ namespace NormeVia
       // (100,30) that is moved to (0,0) ends up at (20,10).
       for (int i=0; i< ChildsList.Count; i++)
       {
-        CGraphicObject o = (CGraphicObject)ChildsList[i];
+        CGraphicObject o = ChildsList[i];
         RectangleF rc = o.ObjectRectangle;
         o.MoveTo(new LogicalPoint((rc.Left - r1.Left) + p.X, (rc.Top - r1.Top) + p.Y));
       }

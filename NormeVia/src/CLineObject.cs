@@ -65,8 +65,8 @@ namespace NormeVia
 		/// </Param>
 		protected override void LocatePoints(LogicalPoint CurPnt)
 		{
-			(ref2Points[0] as CDragablePoint).point = _StartPoint;
-			(ref2Points[1] as CDragablePoint).point = CurPnt;
+			ref2Points[0].point = _StartPoint;
+			ref2Points[1].point = CurPnt;
 			this.CalcRect();
 		}
 
@@ -171,8 +171,8 @@ namespace NormeVia
 			// (70,70).
 			CDragablePoint pt,pt2;			
 
-			pt= (CDragablePoint)ref2Points[0];
-			pt2= (CDragablePoint)ref2Points[1];						
+			pt= ref2Points[0];
+			pt2= ref2Points[1];						
 			
 			RectangleF r= this.ObjectRectangle;		
 

@@ -62,10 +62,10 @@ namespace NormeVia
 		/// </Param>
         protected override void LocatePoints(LogicalPoint CurPnt)
 		{			
-			(ref2Points[0] as CDragablePoint).point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[1] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
-			(ref2Points[2] as CDragablePoint).point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[3] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
+			ref2Points[0].point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[1].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
+			ref2Points[2].point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[3].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
 
 			this.CalcRect();
 		}//END protected override void LocatePoints(LogicalPoint CurPnt)
@@ -135,10 +135,10 @@ namespace NormeVia
 			// AddPoint already receives these directions; setting them again keeps left and right
 			// handles moving only sideways and top and bottom handles only up and down.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint) this.ref2Points[0];				
-			p2 =(CDragablePoint) this.ref2Points[1];				
-			p3 =(CDragablePoint) this.ref2Points[2];				
-			p4 =(CDragablePoint) this.ref2Points[3];	
+			p1 =this.ref2Points[0];				
+			p2 =this.ref2Points[1];				
+			p3 =this.ref2Points[2];				
+			p4 =this.ref2Points[3];	
             
 			p1.DraggingDirecton = enmDraggingDirection.ddLeftRight;
 			p2.DraggingDirecton = enmDraggingDirection.ddTopBottom;
@@ -238,10 +238,10 @@ namespace NormeVia
 		{
 			CDragablePoint pt,pt2,pt3,pt4;			
 
-			pt= (CDragablePoint)ref2Points[0];
-			pt2= (CDragablePoint)ref2Points[1];
-			pt3= (CDragablePoint)ref2Points[2];
-			pt4= (CDragablePoint)ref2Points[3];			
+			pt= ref2Points[0];
+			pt2= ref2Points[1];
+			pt3= ref2Points[2];
+			pt4= ref2Points[3];			
 			
 			RectangleF r= this.ObjectRectangle;		
 
@@ -271,10 +271,10 @@ namespace NormeVia
 		private void DoNormalize()
 		{
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)this.ref2Points[0];
-			p2 =(CDragablePoint)this.ref2Points[1];
-			p3 =(CDragablePoint)this.ref2Points[2];
-			p4 =(CDragablePoint)this.ref2Points[3];
+			p1 =this.ref2Points[0];
+			p2 =this.ref2Points[1];
+			p3 =this.ref2Points[2];
+			p4 =this.ref2Points[3];
 
 			// This check comes after the four handles have already been read.
 			if(ref2Points.Count!=4)return;
@@ -312,10 +312,10 @@ namespace NormeVia
 			// These handles are read before DoNormalize, so after a swap they may no longer match
 			// the indexes below.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)ref2Points[0];
-			p2 =(CDragablePoint)ref2Points[1];
-			p3 =(CDragablePoint)ref2Points[2];
-			p4 =(CDragablePoint)ref2Points[3];			
+			p1 =ref2Points[0];
+			p2 =ref2Points[1];
+			p3 =ref2Points[2];
+			p4 =ref2Points[3];			
 			
 			DoNormalize();			
             RectangleF rect;
