@@ -49,7 +49,7 @@ namespace NormeVia
             get { return _Unsplitable; }
             set { _Unsplitable = value; }
         }
-        public enmDraggingDirection DraggingDirecton // Can be horizontal/vertical move or obe point in various connections if DraggingDirection is dd_Always
+        public enmDraggingDirection DraggingDirection // Can be horizontal/vertical move or obe point in various connections if DraggingDirection is dd_Always
         {
             get { return m_DraggingDirection; }
             set { m_DraggingDirection = value; }
@@ -130,17 +130,17 @@ namespace NormeVia
         {
             foreach (CGraphicObject obj in pt.DockedAlwaysGraphicObjects)
             {
-                DockGraphicObject(obj, this.DraggingDirecton);
+                DockGraphicObject(obj, this.DraggingDirection);
                 obj.ReplacePoint(pt, this);
             }
             foreach (CGraphicObject obj in pt.DockedLeftRightGraphicObjects)
             {
-                DockGraphicObject(obj, this.DraggingDirecton);
+                DockGraphicObject(obj, this.DraggingDirection);
                 obj.ReplacePoint(pt, this);
             }
             foreach (CGraphicObject obj in pt.DockedTopBottomGraphicObjects)
             {
-                DockGraphicObject(obj, this.DraggingDirecton);
+                DockGraphicObject(obj, this.DraggingDirection);
                 obj.ReplacePoint(pt, this);
             }
             CGraphObjectsManager.AllPoints.Remove(pt);
@@ -219,7 +219,7 @@ namespace NormeVia
             // not copied either, so the copy starts undocked.
             ForeColor = System.Drawing.Color.FromArgb(255, 255, 0);
             Parent = obj.Parent;
-            DraggingDirecton = obj.DraggingDirecton;
+            DraggingDirection = obj.DraggingDirection;
             Visible = obj.Visible;
         }
         public CDragablePoint()
@@ -240,7 +240,7 @@ namespace NormeVia
             : this(pt)
         {
             Parent = parent;
-            DockGraphicObject(parent, DraggingDirecton);
+            DockGraphicObject(parent, DraggingDirection);
         }
         public CDragablePoint(float x, float y, CGraphicObject parent)
             : this()
@@ -261,7 +261,7 @@ namespace NormeVia
         {
             point = dp.point;
             Parent = dp.Parent;
-            DraggingDirecton = dp.DraggingDirecton;
+            DraggingDirection = dp.DraggingDirection;
             ForeColor = dp.ForeColor;
             PointSize = dp.PointSize;
             Unsplitable = dp.Unsplitable;
@@ -355,7 +355,7 @@ namespace NormeVia
         /// </summary>
         public void MoveTo(LogicalPoint newPt)
         {
-            if (this.DraggingDirecton == enmDraggingDirection.ddNone)
+            if (this.DraggingDirection == enmDraggingDirection.ddNone)
                 return;
             LogicalPoint oldPt = m_point;
             m_point.Y = newPt.Y;

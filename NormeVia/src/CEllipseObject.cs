@@ -97,10 +97,10 @@ namespace NormeVia
 				CDragablePoint   pb = ref2Points[3];                
 				// Side handles move only sideways and top and bottom handles only up and down, so
 				// the ellipse stays lined up with its bounding rect.
-				pl.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-				pt.DraggingDirecton = enmDraggingDirection.ddTopBottom;
-				pr.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-				pb.DraggingDirecton = enmDraggingDirection.ddTopBottom;
+				pl.DraggingDirection = enmDraggingDirection.ddLeftRight;
+				pt.DraggingDirection = enmDraggingDirection.ddTopBottom;
+				pr.DraggingDirection = enmDraggingDirection.ddLeftRight;
+				pb.DraggingDirection = enmDraggingDirection.ddTopBottom;
 			}			
 		}//END protected override void CreatePoints(LogicalPoint CurPoint)
         
@@ -152,10 +152,10 @@ namespace NormeVia
 			CDragablePoint   pr = ref2Points[2];
 			CDragablePoint   pb = ref2Points[3];
             
-			pl.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			pt.DraggingDirecton = enmDraggingDirection.ddTopBottom;
-			pr.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			pb.DraggingDirecton = enmDraggingDirection.ddTopBottom;
+			pl.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			pt.DraggingDirection = enmDraggingDirection.ddTopBottom;
+			pr.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			pb.DraggingDirection = enmDraggingDirection.ddTopBottom;
 			
 			// The points are added before Initialize, so the base setup sees the finished shape;
 			// Closed is set after Initialize because the base setup could change it.

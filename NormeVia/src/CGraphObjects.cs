@@ -211,7 +211,7 @@ namespace NormeVia
                 BrushType = br.BrushType;
                 if (br._UsingBrush is LinearGradientBrush)
                 {
-                    UpateLinearBrushPointsList(_BrushPoints);
+                    UpdateLinearBrushPointsList(_BrushPoints);
 
                 }
             }
@@ -235,7 +235,7 @@ namespace NormeVia
                 Visible = br.Visible;
                 if (br._UsingBrush is LinearGradientBrush)
                 {
-                    UpateLinearBrushPointsList(_BrushPoints);
+                    UpdateLinearBrushPointsList(_BrushPoints);
 
                 }
             }
@@ -351,7 +351,7 @@ namespace NormeVia
             /// Copies the list and rescales its positions so the lowest becomes 0 and the highest
             /// 1; for example 0.2, 0.5 and 1.0 turn into 0, 0.375 and 1.
             /// </summary>
-            public void UpateLinearBrushPointsList(List<CBrushPoint> bplist)
+            public void UpdateLinearBrushPointsList(List<CBrushPoint> bplist)
             {
                 // Если элементов в полученном списке больше, увеличиваем кол-во в текущем
                 if (bplist.Count > _BrushPoints.Count)
@@ -638,7 +638,7 @@ namespace NormeVia
 
                 // Positions are rescaled to 0..1 after loading, because the file may hold any
                 // range.
-                if (_UsingBrush is LinearGradientBrush) UpateLinearBrushPointsList(_BrushPoints);
+                if (_UsingBrush is LinearGradientBrush) UpdateLinearBrushPointsList(_BrushPoints);
 
                 Update();
                 return true;

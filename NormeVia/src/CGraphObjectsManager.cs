@@ -133,7 +133,7 @@ namespace NormeVia
         private ToolTip _ElementToolTip = new ToolTip();
         private bool __TipIsOnScreen = false;
         private object __TippedObject = null;
-        protected bool m_bShowGrig = true;
+        protected bool m_bShowGrid = true;
         public int GridStep
         {
             [DebuggerStepThrough()]
@@ -241,12 +241,12 @@ namespace NormeVia
             [DebuggerStepThrough()]
             get
             {
-                return m_bShowGrig;
+                return m_bShowGrid;
             }
             [DebuggerStepThrough()]
             set
             {
-                m_bShowGrig = value;
+                m_bShowGrid = value;
             }
         }
         private static List<CDragablePoint> _AllPoints = new List<CDragablePoint>();

@@ -994,7 +994,7 @@ namespace NormeVia
                 // The comma separates the coordinates, so they are written with the invariant
                 // culture's decimal point, whatever the current culture.
                 sw.WriteLine("X,Y=" + drp.point.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + drp.point.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                sw.WriteLine("DraggingDirecton=" + drp.DraggingDirecton);
+                sw.WriteLine("DraggingDirecton=" + drp.DraggingDirection);
             }
 
 
@@ -1132,10 +1132,10 @@ namespace NormeVia
                     CDragablePoint drap = ref2Points[ref2Points.Count - 1]; 
                     switch (sValue)
                     {
-                        case "ddLeftRight": drap.DraggingDirecton = enmDraggingDirection.ddLeftRight; break;
-                        case "ddTopBottom": drap.DraggingDirecton = enmDraggingDirection.ddTopBottom; break;
-                        case "ddAlways": drap.DraggingDirecton = enmDraggingDirection.ddAlways; break;
-                        case "ddNone": drap.DraggingDirecton = enmDraggingDirection.ddNone; break;
+                        case "ddLeftRight": drap.DraggingDirection = enmDraggingDirection.ddLeftRight; break;
+                        case "ddTopBottom": drap.DraggingDirection = enmDraggingDirection.ddTopBottom; break;
+                        case "ddAlways": drap.DraggingDirection = enmDraggingDirection.ddAlways; break;
+                        case "ddNone": drap.DraggingDirection = enmDraggingDirection.ddNone; break;
                     }
                     break;
                 case "#GUID":
@@ -1241,13 +1241,13 @@ namespace NormeVia
             Update();
             if (FillBrush != null)
             {
-                FillBrush.UpateLinearBrushPointsList(FillBrush.BrushPoints);
+                FillBrush.UpdateLinearBrushPointsList(FillBrush.BrushPoints);
                 FillBrush.Update();
                 FillBrush.CalcRect();
             }
             if (ShapeBrush != null)
             {
-                ShapeBrush.UpateLinearBrushPointsList(ShapeBrush.BrushPoints);
+                ShapeBrush.UpdateLinearBrushPointsList(ShapeBrush.BrushPoints);
                 ShapeBrush.Update();
                 ShapeBrush.CalcRect();
             }

@@ -140,10 +140,10 @@ namespace NormeVia
 			p3 =this.ref2Points[2];				
 			p4 =this.ref2Points[3];	
             
-			p1.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			p2.DraggingDirecton = enmDraggingDirection.ddTopBottom;
-			p3.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			p4.DraggingDirecton = enmDraggingDirection.ddTopBottom;
+			p1.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			p2.DraggingDirection = enmDraggingDirection.ddTopBottom;
+			p3.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			p4.DraggingDirection = enmDraggingDirection.ddTopBottom;
 
 			// The points are added before Initialize, so the base setup sees the finished shape;
 			// Closed is set after Initialize because the base setup could change it.

@@ -106,7 +106,7 @@ namespace NormeVia
       // The anchor point of the label. It cannot be dragged and is not drawn, so the label is
       // moved as a whole through MoveTo.
       CDragablePoint p = new CDragablePoint(rect.Left, rect.Top, this);
-      p.DraggingDirecton = enmDraggingDirection.ddNone; //не перетаскивается
+      p.DraggingDirection = enmDraggingDirection.ddNone; //не перетаскивается
       p.Visible = false; //не рисуется
       ref2Points.Add(p);
 

@@ -120,20 +120,20 @@ namespace NormeVia.DoingDiscriber
         /// The static field is shared by all instances, so activating one element deactivates any
         /// other.
         /// </summary>
-        private static CDoingDiscriber _ActiveDiscrber = null;//активный дискриминатор. если null - значит к графическому процессору не прикреплен ни один дискриминатор
+        private static CDoingDiscriber _ActiveDiscriber = null;//активный дискриминатор. если null - значит к графическому процессору не прикреплен ни один дискриминатор
 
         public static CDoingDiscriber ActiveDiscriber
         {
-            get { return CDoingDiscriber._ActiveDiscrber; }
+            get { return CDoingDiscriber._ActiveDiscriber; }
         }
 
         public static void Activate(CDoingDiscriber dd)
         {
-            _ActiveDiscrber = dd;
+            _ActiveDiscriber = dd;
         }
         public void Activate()
         {
-            _ActiveDiscrber = this;
+            _ActiveDiscriber = this;
         }
         #region ReadWriteToTextFile
 
