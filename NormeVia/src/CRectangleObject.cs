@@ -246,17 +246,17 @@ namespace NormeVia
 			RectangleF r= this.ObjectRectangle;		
 
 			// Every handle moves by the offset that brings the rect's top-left corner to p.
-			// Despite the names, the four points are the left, top, right and bottom mid-edge
+			// The four points are the left, top, right and bottom mid-edge
 			// handles.
-			LogicalPoint leftTop = new LogicalPoint(pt.point.X - r.Left + p.X,pt.point.Y - r.Top+p.Y);
-			LogicalPoint rightTop = new LogicalPoint(pt2.point.X - r.Left + p.X,pt2.point.Y- r.Top + p.Y);
-			LogicalPoint rightBottom = new LogicalPoint(pt3.point.X - r.Left + p.X,pt3.point.Y -r.Top + p.Y);
-			LogicalPoint leftBottom = new LogicalPoint(pt4.point.X - r.Left + p.X,pt4.point.Y - r.Top + p.Y);
+			LogicalPoint left = new LogicalPoint(pt.point.X - r.Left + p.X,pt.point.Y - r.Top+p.Y);
+			LogicalPoint top = new LogicalPoint(pt2.point.X - r.Left + p.X,pt2.point.Y- r.Top + p.Y);
+			LogicalPoint right = new LogicalPoint(pt3.point.X - r.Left + p.X,pt3.point.Y -r.Top + p.Y);
+			LogicalPoint bottom = new LogicalPoint(pt4.point.X - r.Left + p.X,pt4.point.Y - r.Top + p.Y);
 			
-			pt.point=leftTop;
-			pt2.point=rightTop;
-			pt3.point=rightBottom;
-			pt4.point=leftBottom;			
+			pt.point=left;
+			pt2.point=top;
+			pt3.point=right;
+			pt4.point=bottom;			
 
 			this.CalcRect();			
 			base.MoveTo(p);
