@@ -185,7 +185,7 @@ namespace NormeVia
         /// Shared by every instance of every subclass. It is the next ObjectNumber to hand out.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
-        protected static int _Numcopy = 5000;
+        protected static int _NextObjectNumber = 5000;
 
         /// <summary>
         /// Добавить точку в объект
@@ -570,8 +570,8 @@ namespace NormeVia
         }
         public static int StartObjectsNumber
         {
-            get { return _Numcopy; }
-            set { _Numcopy = value; }
+            get { return _NextObjectNumber; }
+            set { _NextObjectNumber = value; }
         }
         /// <summary>
         /// Производит копирование атрибутов объекта
