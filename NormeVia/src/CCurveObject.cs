@@ -95,7 +95,6 @@ namespace NormeVia
 
         string fileName = System.Windows.Forms.Application.ExecutablePath;
         int idx = fileName.LastIndexOf(string.Format("{0}", Path.DirectorySeparatorChar));
-        int slen = fileName.Length;
         fileName = fileName.Substring(0, idx);
         fileName = fileName + string.Format("{0}Pictures{0}CurveLine.png", Path.DirectorySeparatorChar);
 

@@ -566,7 +566,6 @@ namespace NormeVia
                 // only leaves its button without a picture.
                 string ExePath = System.Windows.Forms.Application.ExecutablePath;
                 int index = ExePath.LastIndexOf(string.Format("{0}", Path.DirectorySeparatorChar));
-                int l = ExePath.Length;
                 ExePath = ExePath.Substring(0, index);
                 string ResPath = ExePath;
                 ExePath = ResPath +

@@ -34,7 +34,6 @@ namespace NormeVia
 				// The icon is looked up in a Pictures folder next to the executable; cutting at
 				// the last separator drops the file name from the path.
 				int iLastSlashPos=strPath.LastIndexOf(string.Format("{0}",Path.DirectorySeparatorChar));
-				int iLen=strPath.Length;
 				strPath=strPath.Substring(0,iLastSlashPos);
 				strPath=strPath+string.Format("{0}Pictures{0}Line.png",Path.DirectorySeparatorChar);
 				try

@@ -33,7 +33,6 @@ namespace NormeVia
 				string strPath=System.Windows.Forms.Application.ExecutablePath;
                 
 				int iLastSlashPos=strPath.LastIndexOf(string.Format("{0}",Path.DirectorySeparatorChar));
-				int iLen=strPath.Length;
 				strPath=strPath.Substring(0,iLastSlashPos);
 				strPath=strPath+string.Format("{0}Pictures{0}Rectangle.png",Path.DirectorySeparatorChar);
 				try

@@ -143,7 +143,6 @@ namespace NormeVia
         // The icon path is built from the folder of the executable plus a Pictures subfolder.
         string fileName = System.Windows.Forms.Application.ExecutablePath;
         int idx = fileName.LastIndexOf(string.Format("{0}", Path.DirectorySeparatorChar));
-        int slen = fileName.Length;
         fileName = fileName.Substring(0, idx);
         fileName = fileName + string.Format("{0}Pictures{0}Text.png", Path.DirectorySeparatorChar);
 
