@@ -33,8 +33,8 @@ namespace NormeVia
 		private SolidBrush PointBrush = new SolidBrush(Color.Black);
 		private Pen PointFramePenBlack = new Pen(Color.Black, 1);
 		private Pen PointFramePenWhite = new Pen(Color.White, 1);
-		private CScale W2PhScaller = new CScale();
-		private CScale Ph2LogicalScaller = new CScale();
+		private CScale W2PhScaler = new CScale();
+		private CScale Ph2LogicalScaler = new CScale();
 		public List<CBrushPoint> BrushPoints
         {
             get { return _BrushPoints; }
@@ -65,7 +65,7 @@ namespace NormeVia
             set
             {
                 _TranslatePoint = value;
-                UpdateScallers();
+                UpdateScalers();
             }
         }
 
@@ -78,7 +78,7 @@ namespace NormeVia
             set
             {
                 _Scale = value;
-                UpdateScallers();
+                UpdateScalers();
             }
 	    }
 
@@ -190,7 +190,7 @@ namespace NormeVia
         public void Draw(Graphics g)
         {
             if (_BrushPoints == null) return;
-            UpdateScallers();
+            UpdateScalers();
             if (_Brush != null)
             {
 				_Brush.ResetTransform();
@@ -333,30 +333,30 @@ namespace NormeVia
         /// Width*Scale pixels. At width 500, scale 3 and offset 200, window x 100 is physical 300
         /// and logical 0.2.
         /// </summary>
-        private void UpdateScallers()
+        private void UpdateScalers()
         {
-            W2PhScaller.Init(TranslatePoint, TranslatePoint + _ParentCtrl.Width, 0, _ParentCtrl.Width);
-            Ph2LogicalScaller.Init(0, 1, 0, _ParentCtrl.Width * Scale);
+            W2PhScaler.Init(TranslatePoint, TranslatePoint + _ParentCtrl.Width, 0, _ParentCtrl.Width);
+            Ph2LogicalScaler.Init(0, 1, 0, _ParentCtrl.Width * Scale);
         }
 
         public double Wnd2Ph(double wnd)
         {
-            return W2PhScaller.DP2LP(wnd);
+            return W2PhScaler.DP2LP(wnd);
         }
 
         public double Wnd2LP(double wnd)
         {
-            return Ph2LogicalScaller.DP2LP(Wnd2Ph(wnd));
+            return Ph2LogicalScaler.DP2LP(Wnd2Ph(wnd));
         }
 
         public double Ph2Wnd(double ph)
         {
-            return W2PhScaller.LP2DP(ph);
+            return W2PhScaler.LP2DP(ph);
         }
 
         public double LP2Ph(double lp)
         {
-            return Ph2LogicalScaller.LP2DP(lp);
+            return Ph2LogicalScaler.LP2DP(lp);
         }
 
         public double LP2Wnd(double lp)
