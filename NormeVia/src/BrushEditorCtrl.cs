@@ -44,7 +44,7 @@ public partial class BrushEditorCtrl : UserControl
 	}
 	private CBrush _ref2Brush = null;
     private CBrushPointsManager _BrushManager = new CBrushPointsManager();
-    private PictureForm frm1 = new PictureForm();
+    private PictureForm _HintForm = new PictureForm();
 	/// <summary>
 	/// Initialize must run before the panel handlers are attached, since painting and mouse
 	/// handling need the manager's parent control and default stops.
@@ -70,31 +70,31 @@ public partial class BrushEditorCtrl : UserControl
 		EditorHScrollBar.Maximum = 100;
         // The label form is shown at zero opacity rather than hidden, so that entering the panel
         // only has to raise its opacity.
-        frm1.BackColor = Color.DarkOrange;
-        frm1.ForeColor = Color.Black;
+        _HintForm.BackColor = Color.DarkOrange;
+        _HintForm.ForeColor = Color.Black;
         Label picture = new Label();
-        frm1.Opacity = 0.0;
-        frm1.Visible = true;
+        _HintForm.Opacity = 0.0;
+        _HintForm.Visible = true;
         picture.Visible = true;
         picture.Dock = DockStyle.Fill;
-        frm1.Controls.Add(picture);
-        frm1.TopMost = true;
-        frm1.FormBorderStyle = FormBorderStyle.None;
-        frm1.ShowInTaskbar = false;
-        frm1.DoSetStyle(ControlStyles.UserPaint, true);
-        frm1.DoSetStyle(ControlStyles.AllPaintingInWmPaint, true);
-        frm1.DoSetStyle(ControlStyles.DoubleBuffer, true);
-        frm1.DoSetStyle(ControlStyles.ResizeRedraw, true);
+        _HintForm.Controls.Add(picture);
+        _HintForm.TopMost = true;
+        _HintForm.FormBorderStyle = FormBorderStyle.None;
+        _HintForm.ShowInTaskbar = false;
+        _HintForm.DoSetStyle(ControlStyles.UserPaint, true);
+        _HintForm.DoSetStyle(ControlStyles.AllPaintingInWmPaint, true);
+        _HintForm.DoSetStyle(ControlStyles.DoubleBuffer, true);
+        _HintForm.DoSetStyle(ControlStyles.ResizeRedraw, true);
 	}
 
     private void DrawBrushPanel_MouseLeave(object sender, EventArgs e)
     {
-       frm1.Opacity = 0;
+       _HintForm.Opacity = 0;
     }
 
     private void DrawBrushPanel_MouseEnter(object sender, EventArgs e)
     {
-        frm1.Opacity =0.9;
+        _HintForm.Opacity =0.9;
     }
 
     private void DrawBrushPanel_MouseUp(object sender, MouseEventArgs e)
@@ -115,14 +115,14 @@ public partial class BrushEditorCtrl : UserControl
     {
         Point p = e.Location;
         p.Offset(20, 20);
-        frm1.Location = PointToScreen(p);
+        _HintForm.Location = PointToScreen(p);
         // The size is measured without the "%" that is appended to the label text.
-        Graphics picture = Graphics.FromHwnd(frm1.Handle);
-        SizeF size = picture.MeasureString(_BrushManager.Wnd2LP(e.Location.X).ToString(), frm1.Font);
-        picture.Dispose();
-        frm1.Width = (int) size.Width;
-        frm1.Height = (int) size.Height;
-        frm1.Controls[0].Text = _BrushManager.Wnd2LP(e.Location.X).ToString() + "%";
+        Graphics hintGraphics = Graphics.FromHwnd(_HintForm.Handle);
+        SizeF size = hintGraphics.MeasureString(_BrushManager.Wnd2LP(e.Location.X).ToString(), _HintForm.Font);
+        hintGraphics.Dispose();
+        _HintForm.Width = (int) size.Width;
+        _HintForm.Height = (int) size.Height;
+        _HintForm.Controls[0].Text = _BrushManager.Wnd2LP(e.Location.X).ToString() + "%";
         // Forwarded last, after the label is placed, so a drag repaint does not delay the label.
         _BrushManager.OnMouseMove(sender, e);
     }
@@ -152,12 +152,12 @@ public partial class BrushEditorCtrl : UserControl
         {
             for (int y = 0; y < num; y++)
             {
-                int faski_fack = num*y + x;
+                int cellIndex = num*y + x;
                 // Flipping parity on even rows offsets alternate rows so the squares alternate in
                 // both directions.
-                if (y%2 == 0) faski_fack++;
+                if (y%2 == 0) cellIndex++;
 
-                if(faski_fack%2==0)
+                if(cellIndex%2==0)
                 e.Graphics.FillRectangle(brushblack, new Rectangle((int) (x*x_factor), (int) (y*y_factor),
                     (int) ((x + 1)*x_factor), (int) ((y + 1)*y_factor)));
                 else
