@@ -1461,9 +1461,8 @@ namespace NormeVia
                         {
                             foreach (object o in pp)
                             {
-                                object p1 = o;
-                                if (!SelectedObjects.Contains(p1))
-                                    SelectedObjects.Add(p1);
+                                if (!SelectedObjects.Contains(o))
+                                    SelectedObjects.Add(o);
                             }
                             for (int i = 0; i < SelectedObjects.Count; i++)
                                 if (SelectedObjects[i] is CGraphicObject)
@@ -1654,7 +1653,7 @@ namespace NormeVia
 		}
         private ArrayList GetObjectsByRect(RectangleF rect)
         {
-            ArrayList aa = new ArrayList();
+            ArrayList objectsInRect = new ArrayList();
             // A band dragged up or left has a negative width or height; it is taken with its
             // corners swapped.
             rect = RectangleF.FromLTRB(Math.Min(rect.Left, rect.Right), Math.Min(rect.Top, rect.Bottom), Math.Max(rect.Left, rect.Right), Math.Max(rect.Top, rect.Bottom));
@@ -1664,10 +1663,10 @@ namespace NormeVia
                 if (go.IsObjectInRect(rect) && !rect.IsEmpty)
                 {
                     //Галка на выделение
-                    aa.Add(go);
+                    objectsInRect.Add(go);
                 }
             }
-            return aa;
+            return objectsInRect;
         }
 		public void StopDragOperation()
 		{
@@ -1709,9 +1708,9 @@ namespace NormeVia
                 object oo = go.IsPointInObject(pt);
                 if (oo != null)
                 {
-                    ArrayList lele = new ArrayList();
-                    lele.Add(oo);
-                    return lele;
+                    ArrayList result = new ArrayList();
+                    result.Add(oo);
+                    return result;
                 }
             }
             return null;
