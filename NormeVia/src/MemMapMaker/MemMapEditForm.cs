@@ -49,7 +49,7 @@ namespace NormeVia.MemMapMaker
             }
         }
         private bool _bSaveDataFlag = true;
-        CGraphObjectsManager _re2Manager = null;
+        CGraphObjectsManager _ref2Manager = null;
         string _MemMapFileName = "";
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace NormeVia.MemMapMaker
             if (manager == null)
                 throw new System.ArgumentException();
 
-            _re2Manager = manager;
+            _ref2Manager = manager;
 
 			//
 			// Required for Windows Form Designer support
@@ -98,7 +98,7 @@ namespace NormeVia.MemMapMaker
             // Saving to the project stays disabled until the map has a file name, set by Open or
             // Save As.
             SaveToProjectBtn.Enabled = false;
-            if (_re2Manager.MemMapSectionsInfo.Count == 0)
+            if (_ref2Manager.MemMapSectionsInfo.Count == 0)
                 LoadFromProjectBtn.Enabled = false;
             else
                 LoadFromProjectBtn.Enabled = true;
@@ -378,12 +378,12 @@ namespace NormeVia.MemMapMaker
                     {
                         while (!sr.EndOfStream)
                         {
-                            string a = sr.ReadLine();
+                            string line = sr.ReadLine();
                             // Lines shorter than 5 characters are skipped as blank. Lines with no
                             // '=' or ',' throw, and the whole load fails.
-                            if (a.Length < 5) // все строки должны иметь миним 5 символов
+                            if (line.Length < 5) // все строки должны иметь миним 5 символов
                                 continue;
-                            GetSParams(a, out sParam, out sName);
+                            GetSParams(line, out sParam, out sName);
                             if (sParam.Length > 0)
                                 for (;
                                     ((sParam[0] == ' ') || (sParam[0] == '\t')) && sParam.Length > 0;
@@ -396,8 +396,7 @@ namespace NormeVia.MemMapMaker
                                     string bytesS = sName.Substring(0, index);
                             sName = sName.Remove(0, index + 1);
                             int bytes = int.Parse(bytesS);
-                            string tmp = sName;
-                            int buffers = int.Parse(tmp);
+                            int buffers = int.Parse(sName);
                             ListViewItem memMapListItem = new ListViewItem((SectionsList.Items.Count + 1).ToString(), -1);
                             memMapListItem.UseItemStyleForSubItems = true;
                             memMapListItem.SubItems.Add(sParam);
@@ -498,15 +497,15 @@ namespace NormeVia.MemMapMaker
         /// </summary>
         void SaveToProject_Click(System.Object sender, System.EventArgs e)
         {
-            _re2Manager.MemMapSectionsInfo.Clear();
-            _re2Manager.MemMapFileName = _MemMapFileName;
+            _ref2Manager.MemMapSectionsInfo.Clear();
+            _ref2Manager.MemMapFileName = _MemMapFileName;
             for (int i = 0; i < SectionsList.Items.Count; i++)
             {
                 SECTIONSTRUCT ss = new SECTIONSTRUCT();
                 ss.RegName = SectionsList.Items[i].SubItems[1].Text;
                 ss.BytesQuantity = int.Parse(SectionsList.Items[i].SubItems[2].Text);
                 ss.BuffQuantity = int.Parse(SectionsList.Items[i].SubItems[3].Text);
-                _re2Manager.MemMapSectionsInfo.Add(ss);
+                _ref2Manager.MemMapSectionsInfo.Add(ss);
             }
         }
 
@@ -520,16 +519,16 @@ namespace NormeVia.MemMapMaker
                 if (MessageBox.Show(CLanguageSupport._G("MemMapNotSaved2"), CLanguageSupport._G("Attention"), MessageBoxButtons.YesNo) == DialogResult.No)
                     return;
 
-            _MemMapFileName = _re2Manager.MemMapFileName;
+            _MemMapFileName = _ref2Manager.MemMapFileName;
             this.Text = _CaptionText + "[" + _MemMapFileName + "]";
             SectionsList.Items.Clear();
-            for (int i = 0; i < _re2Manager.MemMapSectionsInfo.Count; i++)
+            for (int i = 0; i < _ref2Manager.MemMapSectionsInfo.Count; i++)
             {
                 ListViewItem memMapListItem = new ListViewItem((i + 1).ToString(), -1);
                 memMapListItem.UseItemStyleForSubItems = true;
-                memMapListItem.SubItems.Add(_re2Manager.MemMapSectionsInfo[i].RegName);
-                memMapListItem.SubItems.Add(_re2Manager.MemMapSectionsInfo[i].BytesQuantity.ToString());
-                memMapListItem.SubItems.Add(_re2Manager.MemMapSectionsInfo[i].BuffQuantity.ToString());
+                memMapListItem.SubItems.Add(_ref2Manager.MemMapSectionsInfo[i].RegName);
+                memMapListItem.SubItems.Add(_ref2Manager.MemMapSectionsInfo[i].BytesQuantity.ToString());
+                memMapListItem.SubItems.Add(_ref2Manager.MemMapSectionsInfo[i].BuffQuantity.ToString());
                 SectionsList.Items.Add(memMapListItem);
             }
             RefreshSectionsList();
