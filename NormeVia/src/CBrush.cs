@@ -507,11 +507,11 @@ namespace NormeVia
                 // the shape when it is resized or moved; an owner with zero width or height gives
                 // infinite or NaN fractions.
                 OwnerObject.CalcRect();
-                _persentOffsPoint[0].Width = (float)(ref2Points[0].point.X - OwnerObject.ObjectRectangle.X) / (float)OwnerObject.ObjectRectangle.Width;
-                _persentOffsPoint[0].Height = (float)(ref2Points[0].point.Y - OwnerObject.ObjectRectangle.Y) / (float)OwnerObject.ObjectRectangle.Height;
+                _persentOffsPoint[0].Width = (ref2Points[0].point.X - OwnerObject.ObjectRectangle.X) / OwnerObject.ObjectRectangle.Width;
+                _persentOffsPoint[0].Height = (ref2Points[0].point.Y - OwnerObject.ObjectRectangle.Y) / OwnerObject.ObjectRectangle.Height;
 
-                _persentOffsPoint[1].Width = (float)(ref2Points[1].point.X - OwnerObject.ObjectRectangle.X) / (float)OwnerObject.ObjectRectangle.Width;
-                _persentOffsPoint[1].Height = (float)(ref2Points[1].point.Y - OwnerObject.ObjectRectangle.Y) / (float)OwnerObject.ObjectRectangle.Height;
+                _persentOffsPoint[1].Width = (ref2Points[1].point.X - OwnerObject.ObjectRectangle.X) / OwnerObject.ObjectRectangle.Width;
+                _persentOffsPoint[1].Height = (ref2Points[1].point.Y - OwnerObject.ObjectRectangle.Y) / OwnerObject.ObjectRectangle.Height;
 
             }
 

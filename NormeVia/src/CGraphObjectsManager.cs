@@ -1552,8 +1552,7 @@ namespace NormeVia
                             if (pp[0] is CGraphicObject)
                             {
                                 CGraphicObject go = pp[0] as CGraphicObject;
-                                bool b = go.ShowPoints;
-                                go.ShowPoints = !b;
+                                go.ShowPoints = !go.ShowPoints;
                                 Parent.Invalidate();
                             }
                         }

@@ -474,12 +474,11 @@ namespace NormeVia
             get { return _DashPattern; }
             set
             {
-                float[] fl = value;
                 // A null pattern is ignored. Reassigning DashPatternScale to itself pushes the new
                 // pattern into the pen.
-                if (fl != null)
+                if (value != null)
                 {
-                    _DashPattern = (float[])fl.Clone();
+                    _DashPattern = (float[])value.Clone();
                     DashPatternScale = DashPatternScale;
                 }
             }

@@ -175,7 +175,7 @@ namespace NormeVia
       if (ref2Points.Count == 0)
       {
         //Добавляем в объект точки
-        AddPoint(new PointF((float)CurPoint.X, (float)CurPoint.Y), enmDraggingDirection.ddAlways);
+        AddPoint(new PointF(CurPoint.X, CurPoint.Y), enmDraggingDirection.ddAlways);
       }
     }
 
@@ -389,7 +389,7 @@ namespace NormeVia
       sf.FormatFlags = StringFormatFlags.NoClip;
 
       _ccTextFont = new Font(TextFont.FontFamily, TextFont.Size, TextFont.Style);
-      gp.AddString(Text, TextFont.FontFamily, (int)TextFont.Style, (float)TextFont.Size,
+      gp.AddString(Text, TextFont.FontFamily, (int)TextFont.Style, TextFont.Size,
         prect, sf);
 
       ObjectRegion = new Region(gp);
