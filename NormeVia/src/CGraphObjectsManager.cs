@@ -1335,7 +1335,7 @@ namespace NormeVia
                 {
                     //Трансляция канвы в пространстве
                     PointF OfsTranslatePt = CoordDetector.GetMovement("TranslatePoint");
-                    PointF MouseDeltaMove = CoordDetector.GetMovementPt_val("MouseTranslateClickCoordinate", ms).ToPointF();  //получаем дельта-смещение курсора
+                    PointF MouseDeltaMove = CoordDetector.GetMovementDelta("MouseTranslateClickCoordinate", ms).ToPointF();  //получаем дельта-смещение курсора
                     MouseDeltaMove = APPLY_MATRIX_CONVERSION(MouseDeltaMove, __copyOfDP2LP);
                     // Mapping the origin and subtracting it removes the translation from the
                     // converted delta, so only its scaled size is kept.

@@ -42,7 +42,7 @@ namespace NormeVia
         /// <summary>
         /// How far current lies from the stored reference point of key.
         /// </summary>
-        public SizeF GetMovementPt_val(string key, PointF current)
+        public SizeF GetMovementDelta(string key, PointF current)
         {
             PointF pt = GetMovement(key);
             return new SizeF(current.X - pt.X, current.Y - pt.Y);
