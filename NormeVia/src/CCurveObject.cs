@@ -95,7 +95,6 @@ namespace NormeVia
 
         string fileName = System.Windows.Forms.Application.ExecutablePath;
         int idx = fileName.LastIndexOf(string.Format("{0}", Path.DirectorySeparatorChar));
-        int slen = fileName.Length;
         fileName = fileName.Substring(0, idx);
         fileName = fileName + string.Format("{0}Pictures{0}CurveLine.png", Path.DirectorySeparatorChar);
 
@@ -293,7 +292,7 @@ namespace NormeVia
       int i = 0;
       // Every point is shifted by the same offset, which keeps the shape while moving it.
       for (i = 0; i < ref2Points.Count; i++)
-        ps.Add((CDragablePoint)ref2Points[i]);
+        ps.Add(ref2Points[i]);
 
       List<LogicalPoint> pns = new List<LogicalPoint>();
       for (i = 0; i < ref2Points.Count; i++)

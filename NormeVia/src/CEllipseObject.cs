@@ -34,7 +34,6 @@ namespace NormeVia
 				string strPath=System.Windows.Forms.Application.ExecutablePath;
                 
 				int iLastSlashPos=strPath.LastIndexOf(string.Format("{0}",Path.DirectorySeparatorChar));
-				int iLen=strPath.Length;
 				strPath=strPath.Substring(0,iLastSlashPos);
 				strPath=strPath+string.Format("{0}Pictures{0}Circle.png",Path.DirectorySeparatorChar);
 				try
@@ -63,10 +62,10 @@ namespace NormeVia
 		/// </Param>
         protected override void LocatePoints(LogicalPoint CurPnt)
 		{			
-			(ref2Points[0] as CDragablePoint).point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[1] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
-			(ref2Points[2] as CDragablePoint).point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[3] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
+			ref2Points[0].point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[1].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
+			ref2Points[2].point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[3].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
 
 			this.CalcRect();
 		}//END protected override void LocatePoints(LogicalPoint CurPnt)
@@ -91,16 +90,16 @@ namespace NormeVia
 				AddPoint(new PointF(CurPoint.X,CurPoint.Y),enmDraggingDirection.ddAlways);
 				AddPoint(new PointF(CurPoint.X,CurPoint.Y),enmDraggingDirection.ddAlways);
 
-				CDragablePoint   pl = (CDragablePoint)ref2Points[0];
-				CDragablePoint   pt = (CDragablePoint)ref2Points[1];
-				CDragablePoint   pr = (CDragablePoint)ref2Points[2];
-				CDragablePoint   pb = (CDragablePoint)ref2Points[3];                
+				CDragablePoint   pl = ref2Points[0];
+				CDragablePoint   pt = ref2Points[1];
+				CDragablePoint   pr = ref2Points[2];
+				CDragablePoint   pb = ref2Points[3];                
 				// Side handles move only sideways and top and bottom handles only up and down, so
 				// the ellipse stays lined up with its bounding rect.
-				pl.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-				pt.DraggingDirecton = enmDraggingDirection.ddTopBottom;
-				pr.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-				pb.DraggingDirecton = enmDraggingDirection.ddTopBottom;
+				pl.DraggingDirection = enmDraggingDirection.ddLeftRight;
+				pt.DraggingDirection = enmDraggingDirection.ddTopBottom;
+				pr.DraggingDirection = enmDraggingDirection.ddLeftRight;
+				pb.DraggingDirection = enmDraggingDirection.ddTopBottom;
 			}			
 		}//END protected override void CreatePoints(LogicalPoint CurPoint)
         
@@ -147,15 +146,15 @@ namespace NormeVia
 
 			// These directions repeat the ones already passed to AddPoint, so the handles keep
 			// their single-axis movement.
-			CDragablePoint   pl = (CDragablePoint)ref2Points[0];
-			CDragablePoint   pt = (CDragablePoint)ref2Points[1];
-			CDragablePoint   pr = (CDragablePoint)ref2Points[2];
-			CDragablePoint   pb = (CDragablePoint)ref2Points[3];
+			CDragablePoint   pl = ref2Points[0];
+			CDragablePoint   pt = ref2Points[1];
+			CDragablePoint   pr = ref2Points[2];
+			CDragablePoint   pb = ref2Points[3];
             
-			pl.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			pt.DraggingDirecton = enmDraggingDirection.ddTopBottom;
-			pr.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			pb.DraggingDirecton = enmDraggingDirection.ddTopBottom;
+			pl.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			pt.DraggingDirection = enmDraggingDirection.ddTopBottom;
+			pr.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			pb.DraggingDirection = enmDraggingDirection.ddTopBottom;
 			
 			// The points are added before Initialize, so the base setup sees the finished shape;
 			// Closed is set after Initialize because the base setup could change it.
@@ -258,24 +257,24 @@ namespace NormeVia
 		{
 			CDragablePoint pt,pt2,pt3,pt4;			
 
-			pt= (CDragablePoint)ref2Points[0];
-			pt2= (CDragablePoint)ref2Points[1];
-			pt3= (CDragablePoint)ref2Points[2];
-			pt4= (CDragablePoint)ref2Points[3];			
+			pt= ref2Points[0];
+			pt2= ref2Points[1];
+			pt3= ref2Points[2];
+			pt4= ref2Points[3];			
 			
 			RectangleF r= this.ObjectRectangle;		
 
 			// Every handle moves by the offset that brings the rect's top-left corner to p, so the
 			// size of the ellipse stays the same.
-			LogicalPoint leftTop = new LogicalPoint(pt.point.X - r.Left + p.X,pt.point.Y - r.Top+p.Y);
-			LogicalPoint rightTop = new LogicalPoint(pt2.point.X - r.Left + p.X,pt2.point.Y- r.Top + p.Y);
-			LogicalPoint rightBottom = new LogicalPoint(pt3.point.X - r.Left + p.X,pt3.point.Y -r.Top + p.Y);
-			LogicalPoint leftBottom = new LogicalPoint(pt4.point.X - r.Left + p.X,pt4.point.Y - r.Top + p.Y);
+			LogicalPoint left = new LogicalPoint(pt.point.X - r.Left + p.X,pt.point.Y - r.Top+p.Y);
+			LogicalPoint top = new LogicalPoint(pt2.point.X - r.Left + p.X,pt2.point.Y- r.Top + p.Y);
+			LogicalPoint right = new LogicalPoint(pt3.point.X - r.Left + p.X,pt3.point.Y -r.Top + p.Y);
+			LogicalPoint bottom = new LogicalPoint(pt4.point.X - r.Left + p.X,pt4.point.Y - r.Top + p.Y);
 			
-			pt.point=leftTop;
-			pt2.point=rightTop;
-			pt3.point=rightBottom;
-			pt4.point=leftBottom;			
+			pt.point=left;
+			pt2.point=top;
+			pt3.point=right;
+			pt4.point=bottom;			
 
 			this.CalcRect();			
 			base.MoveTo(p);
@@ -356,10 +355,10 @@ namespace NormeVia
 			// The handles are read before the count check, so fewer than four points fails with an
 			// exception before the check is reached.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)this.ref2Points[0];
-			p2 =(CDragablePoint)this.ref2Points[1];
-			p3 =(CDragablePoint)this.ref2Points[2];
-			p4 =(CDragablePoint)this.ref2Points[3];
+			p1 =this.ref2Points[0];
+			p2 =this.ref2Points[1];
+			p3 =this.ref2Points[2];
+			p4 =this.ref2Points[3];
 
 			if(ref2Points.Count!=4)return;
 			CDragablePoint temp;		
@@ -398,10 +397,10 @@ namespace NormeVia
 			// These handles are read before DoNormalize, so after a swap they may no longer match
 			// the indexes below.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)ref2Points[0];
-			p2 =(CDragablePoint)ref2Points[1];
-			p3 =(CDragablePoint)ref2Points[2];
-			p4 =(CDragablePoint)ref2Points[3];
+			p1 =ref2Points[0];
+			p2 =ref2Points[1];
+			p3 =ref2Points[2];
+			p4 =ref2Points[3];
 			
 			DoNormalize();			
 			

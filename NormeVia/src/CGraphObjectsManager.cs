@@ -133,7 +133,7 @@ namespace NormeVia
         private ToolTip _ElementToolTip = new ToolTip();
         private bool __TipIsOnScreen = false;
         private object __TippedObject = null;
-        protected bool m_bShowGrig = true;
+        protected bool m_bShowGrid = true;
         public int GridStep
         {
             [DebuggerStepThrough()]
@@ -241,12 +241,12 @@ namespace NormeVia
             [DebuggerStepThrough()]
             get
             {
-                return m_bShowGrig;
+                return m_bShowGrid;
             }
             [DebuggerStepThrough()]
             set
             {
-                m_bShowGrig = value;
+                m_bShowGrid = value;
             }
         }
         private static List<CDragablePoint> _AllPoints = new List<CDragablePoint>();
@@ -566,7 +566,6 @@ namespace NormeVia
                 // only leaves its button without a picture.
                 string ExePath = System.Windows.Forms.Application.ExecutablePath;
                 int index = ExePath.LastIndexOf(string.Format("{0}", Path.DirectorySeparatorChar));
-                int l = ExePath.Length;
                 ExePath = ExePath.Substring(0, index);
                 string ResPath = ExePath;
                 ExePath = ResPath +
@@ -925,28 +924,28 @@ namespace NormeVia
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).SplinedCurve = true;
+                    (go as CCurveObject).SplinedCurve = true;
             Parent.Invalidate();
         }
         private void OnMakeCurvePolylined(object sender, EventArgs e)
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).SplinedCurve = false;
+                    (go as CCurveObject).SplinedCurve = false;
             Parent.Invalidate();
         }
         private void OnCloseCurve(object sender, EventArgs e)
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).Closed = true;
+                    (go as CCurveObject).Closed = true;
             Parent.Invalidate();
         }
         private void OnUnCloseCurve(object sender, EventArgs e)
         {
             foreach (CGraphicObject go in SelectedObjects)
                 if (go is CCurveObject)
-                    ((go as CCurveObject) as CCurveObject).Closed = false;
+                    (go as CCurveObject).Closed = false;
             Parent.Invalidate();
         }
         private void OnDoGroup(object sender, EventArgs e)
@@ -1336,7 +1335,7 @@ namespace NormeVia
                 {
                     //Трансляция канвы в пространстве
                     PointF OfsTranslatePt = CoordDetector.GetMovement("TranslatePoint");
-                    PointF MouseDeltaMove = CoordDetector.GetMovementPt_val("MouseTranslateClickCoordinate", ms).ToPointF();  //получаем дельта-смещение курсора
+                    PointF MouseDeltaMove = CoordDetector.GetMovementDelta("MouseTranslateClickCoordinate", ms).ToPointF();  //получаем дельта-смещение курсора
                     MouseDeltaMove = APPLY_MATRIX_CONVERSION(MouseDeltaMove, __copyOfDP2LP);
                     // Mapping the origin and subtracting it removes the translation from the
                     // converted delta, so only its scaled size is kept.
@@ -1462,9 +1461,8 @@ namespace NormeVia
                         {
                             foreach (object o in pp)
                             {
-                                object p1 = o;
-                                if (!SelectedObjects.Contains(p1))
-                                    SelectedObjects.Add(p1);
+                                if (!SelectedObjects.Contains(o))
+                                    SelectedObjects.Add(o);
                             }
                             for (int i = 0; i < SelectedObjects.Count; i++)
                                 if (SelectedObjects[i] is CGraphicObject)
@@ -1554,8 +1552,7 @@ namespace NormeVia
                             if (pp[0] is CGraphicObject)
                             {
                                 CGraphicObject go = pp[0] as CGraphicObject;
-                                bool b = go.ShowPoints;
-                                go.ShowPoints = !b;
+                                go.ShowPoints = !go.ShowPoints;
                                 Parent.Invalidate();
                             }
                         }
@@ -1655,7 +1652,7 @@ namespace NormeVia
 		}
         private ArrayList GetObjectsByRect(RectangleF rect)
         {
-            ArrayList aa = new ArrayList();
+            ArrayList objectsInRect = new ArrayList();
             // A band dragged up or left has a negative width or height; it is taken with its
             // corners swapped.
             rect = RectangleF.FromLTRB(Math.Min(rect.Left, rect.Right), Math.Min(rect.Top, rect.Bottom), Math.Max(rect.Left, rect.Right), Math.Max(rect.Top, rect.Bottom));
@@ -1665,10 +1662,10 @@ namespace NormeVia
                 if (go.IsObjectInRect(rect) && !rect.IsEmpty)
                 {
                     //Галка на выделение
-                    aa.Add(go);
+                    objectsInRect.Add(go);
                 }
             }
-            return aa;
+            return objectsInRect;
         }
 		public void StopDragOperation()
 		{
@@ -1710,9 +1707,9 @@ namespace NormeVia
                 object oo = go.IsPointInObject(pt);
                 if (oo != null)
                 {
-                    ArrayList lele = new ArrayList();
-                    lele.Add(oo);
-                    return lele;
+                    ArrayList result = new ArrayList();
+                    result.Add(oo);
+                    return result;
                 }
             }
             return null;

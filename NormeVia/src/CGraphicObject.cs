@@ -185,7 +185,7 @@ namespace NormeVia
         /// Shared by every instance of every subclass. It is the next ObjectNumber to hand out.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
-        protected static int _Numcopy = 5000;
+        protected static int _NextObjectNumber = 5000;
 
         /// <summary>
         /// Добавить точку в объект
@@ -405,9 +405,8 @@ namespace NormeVia
                 if (m_bSelect)
                 {
                     m_CurrPen.Color = SelectColor;
-                    foreach (CDragablePoint m in ref2Points)
+                    foreach (CDragablePoint dp in ref2Points)
                     {
-                        CDragablePoint dp = (CDragablePoint)m;
                         dp.Select = true;
                     }
                     //Если кисти должны только показываться при выборе - показываем их
@@ -415,18 +414,16 @@ namespace NormeVia
                         if (FillBrush.ShowBrushOnSelect) FillBrush.Visible = true;
                     if (ShapeBrush != null)
                         if (ShapeBrush.ShowBrushOnSelect) ShapeBrush.Visible = true;
-                    foreach (CDragablePoint m2 in ref2Points)
+                    foreach (CDragablePoint dp in ref2Points)
                     {
-                        CDragablePoint dp = (CDragablePoint)m2;
                         dp.Visible = true;
                     }
                 }
                 else
                 {
                     m_CurrPen.Color = ForeColor;
-                    foreach (CDragablePoint m3 in ref2Points)
+                    foreach (CDragablePoint dp in ref2Points)
                     {
-                        CDragablePoint dp = (CDragablePoint)m3;
                         dp.Select = false;
                         dp.Visible = false;
                     }
@@ -477,12 +474,11 @@ namespace NormeVia
             get { return _DashPattern; }
             set
             {
-                float[] fl = value;
                 // A null pattern is ignored. Reassigning DashPatternScale to itself pushes the new
                 // pattern into the pen.
-                if (fl != null)
+                if (value != null)
                 {
-                    _DashPattern = (float[])fl.Clone();
+                    _DashPattern = (float[])value.Clone();
                     DashPatternScale = DashPatternScale;
                 }
             }
@@ -573,8 +569,8 @@ namespace NormeVia
         }
         public static int StartObjectsNumber
         {
-            get { return _Numcopy; }
-            set { _Numcopy = value; }
+            get { return _NextObjectNumber; }
+            set { _NextObjectNumber = value; }
         }
         /// <summary>
         /// Производит копирование атрибутов объекта
@@ -760,9 +756,8 @@ namespace NormeVia
                 drp2 = ref2Points[1];
                 g.DrawLine(m_CurrPen, drp.point, drp2.point);
 
-                foreach (CDragablePoint m3 in ref2Points)
+                foreach (CDragablePoint dp in ref2Points)
                 {
-                    CDragablePoint dp = (CDragablePoint)m3;
                     dp.Draw(g);
                 }
                 m_CurrPen.Width = fPenThickness_;
@@ -786,9 +781,8 @@ namespace NormeVia
 
             if ((m_FillMode & enmFillMode.fmWire) == enmFillMode.fmWire || (m_FillMode & enmFillMode.fmSolid) == enmFillMode.fmSolid)
             {
-                foreach (CDragablePoint m3 in ref2Points)
+                foreach (CDragablePoint dp in ref2Points)
                 {
-                    CDragablePoint dp = (CDragablePoint)m3;
                     dp.Draw(g);
                 }
             }
@@ -807,14 +801,12 @@ namespace NormeVia
             set
             {
                 m_bVisible = value;
-                CDragablePoint drp; CGraphicObject go;
                 // Hiding skips shared points that CanHideThisPoint refuses to hide, so another
                 // visible object keeps its points.
                 if (!m_bVisible)
                 {
-                    foreach (CDragablePoint dpz in ref2Points)
+                    foreach (CDragablePoint drp in ref2Points)
                     {
-                        drp = (CDragablePoint)dpz;
                         if (drp.CanHideThisPoint(this))
                             drp.Visible = false;
                     }
@@ -822,22 +814,19 @@ namespace NormeVia
                         FillBrush.Visible = false;
                     if (ShapeBrush != null)
                         ShapeBrush.Visible = false;
-                    foreach (CGraphicObject gopr in ChildsList)
+                    foreach (CGraphicObject go in ChildsList)
                     {
-                        go = (CGraphicObject)gopr;
                         go.Visible = false;
                     }
                 }
                 else
                 {
-                    foreach (CDragablePoint dpz in ref2Points)
+                    foreach (CDragablePoint drp in ref2Points)
                     {
-                        drp = (CDragablePoint)dpz;
                         drp.Visible = true;
                     }
-                    foreach (CGraphicObject gopr in ChildsList)
+                    foreach (CGraphicObject go in ChildsList)
                     {
-                        go = (CGraphicObject)gopr;
                         go.Visible = true;
                     }
                     // When shown, brushes marked ShowBrushOnSelect stay hidden; Select shows them.
@@ -1004,7 +993,7 @@ namespace NormeVia
                 // The comma separates the coordinates, so they are written with the invariant
                 // culture's decimal point, whatever the current culture.
                 sw.WriteLine("X,Y=" + drp.point.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + drp.point.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                sw.WriteLine("DraggingDirecton=" + drp.DraggingDirecton);
+                sw.WriteLine("DraggingDirecton=" + drp.DraggingDirection);
             }
 
 
@@ -1142,10 +1131,10 @@ namespace NormeVia
                     CDragablePoint drap = ref2Points[ref2Points.Count - 1]; 
                     switch (sValue)
                     {
-                        case "ddLeftRight": drap.DraggingDirecton = enmDraggingDirection.ddLeftRight; break;
-                        case "ddTopBottom": drap.DraggingDirecton = enmDraggingDirection.ddTopBottom; break;
-                        case "ddAlways": drap.DraggingDirecton = enmDraggingDirection.ddAlways; break;
-                        case "ddNone": drap.DraggingDirecton = enmDraggingDirection.ddNone; break;
+                        case "ddLeftRight": drap.DraggingDirection = enmDraggingDirection.ddLeftRight; break;
+                        case "ddTopBottom": drap.DraggingDirection = enmDraggingDirection.ddTopBottom; break;
+                        case "ddAlways": drap.DraggingDirection = enmDraggingDirection.ddAlways; break;
+                        case "ddNone": drap.DraggingDirection = enmDraggingDirection.ddNone; break;
                     }
                     break;
                 case "#GUID":
@@ -1251,13 +1240,13 @@ namespace NormeVia
             Update();
             if (FillBrush != null)
             {
-                FillBrush.UpateLinearBrushPointsList(FillBrush.BrushPoints);
+                FillBrush.UpdateLinearBrushPointsList(FillBrush.BrushPoints);
                 FillBrush.Update();
                 FillBrush.CalcRect();
             }
             if (ShapeBrush != null)
             {
-                ShapeBrush.UpateLinearBrushPointsList(ShapeBrush.BrushPoints);
+                ShapeBrush.UpdateLinearBrushPointsList(ShapeBrush.BrushPoints);
                 ShapeBrush.Update();
                 ShapeBrush.CalcRect();
             }
@@ -1351,8 +1340,6 @@ namespace NormeVia
             // registration in place.
             if (Killer == Manager || OwnerObject == Killer)
             {
-                CDragablePoint drp;
-                CGraphicObject go;
                 // A top-level object, or one whose owner is the killer, fully removes itself.
                 // Children are disposed with this object as Killer, so they take this same branch.
                 // This branch never removes a child from its owner's ChildsList, so the foreach
@@ -1361,9 +1348,8 @@ namespace NormeVia
                 {
                     //Вы - хозяин
                     Manager.RemoveObject(this);
-                    foreach (CDragablePoint dpz in ref2Points)
+                    foreach (CDragablePoint drp in ref2Points)
                     {
-                        drp = (CDragablePoint)dpz;
                         // A point shared with another object is left registered and docked, so the
                         // other object keeps it. Only points with fewer than two owners are
                         // unregistered from AllPoints and detached.
@@ -1376,9 +1362,8 @@ namespace NormeVia
                         }
                     }
                     ref2Points.Clear();
-                    foreach (CGraphicObject gopr in ChildsList)
+                    foreach (CGraphicObject go in ChildsList)
                     {
-                        go = (CGraphicObject)gopr;
                         go.ExitInstance();
                         go.Dispose(this);
                     }
@@ -1397,9 +1382,8 @@ namespace NormeVia
                         // Any other owned object first leaves its owner's child list and then
                         // cleans up the same way as a top-level object.
                         OwnerObject.ChildsList.Remove(this);
-                        foreach (CDragablePoint dpz in ref2Points)
+                        foreach (CDragablePoint drp in ref2Points)
                         {
-                            drp = (CDragablePoint)dpz;
                             if (drp.NumberOfOwners < 2)
                             {
                                 CGraphObjectsManager.AllPoints.Remove(drp);
@@ -1410,9 +1394,8 @@ namespace NormeVia
                         }
 
                         ref2Points.Clear();
-                        foreach (CGraphicObject gopr in ChildsList)
+                        foreach (CGraphicObject go in ChildsList)
                         {
-                            go = (CGraphicObject)gopr;
                             go.ExitInstance();
                             go.Dispose(this);
                         }

@@ -34,7 +34,6 @@ namespace NormeVia
 				// The icon is looked up in a Pictures folder next to the executable; cutting at
 				// the last separator drops the file name from the path.
 				int iLastSlashPos=strPath.LastIndexOf(string.Format("{0}",Path.DirectorySeparatorChar));
-				int iLen=strPath.Length;
 				strPath=strPath.Substring(0,iLastSlashPos);
 				strPath=strPath+string.Format("{0}Pictures{0}Line.png",Path.DirectorySeparatorChar);
 				try
@@ -65,8 +64,8 @@ namespace NormeVia
 		/// </Param>
 		protected override void LocatePoints(LogicalPoint CurPnt)
 		{
-			(ref2Points[0] as CDragablePoint).point = _StartPoint;
-			(ref2Points[1] as CDragablePoint).point = CurPnt;
+			ref2Points[0].point = _StartPoint;
+			ref2Points[1].point = CurPnt;
 			this.CalcRect();
 		}
 
@@ -171,8 +170,8 @@ namespace NormeVia
 			// (70,70).
 			CDragablePoint pt,pt2;			
 
-			pt= (CDragablePoint)ref2Points[0];
-			pt2= (CDragablePoint)ref2Points[1];						
+			pt= ref2Points[0];
+			pt2= ref2Points[1];						
 			
 			RectangleF r= this.ObjectRectangle;		
 

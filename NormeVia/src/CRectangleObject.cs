@@ -33,7 +33,6 @@ namespace NormeVia
 				string strPath=System.Windows.Forms.Application.ExecutablePath;
                 
 				int iLastSlashPos=strPath.LastIndexOf(string.Format("{0}",Path.DirectorySeparatorChar));
-				int iLen=strPath.Length;
 				strPath=strPath.Substring(0,iLastSlashPos);
 				strPath=strPath+string.Format("{0}Pictures{0}Rectangle.png",Path.DirectorySeparatorChar);
 				try
@@ -62,10 +61,10 @@ namespace NormeVia
 		/// </Param>
         protected override void LocatePoints(LogicalPoint CurPnt)
 		{			
-			(ref2Points[0] as CDragablePoint).point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[1] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
-			(ref2Points[2] as CDragablePoint).point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
-			(ref2Points[3] as CDragablePoint).point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
+			ref2Points[0].point=new LogicalPoint(this._StartPoint.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[1].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,this._StartPoint.Y);
+			ref2Points[2].point=new LogicalPoint(CurPnt.X,(CurPnt.Y+this._StartPoint.Y)/2);
+			ref2Points[3].point=new LogicalPoint((CurPnt.X+this._StartPoint.X)/2,CurPnt.Y);
 
 			this.CalcRect();
 		}//END protected override void LocatePoints(LogicalPoint CurPnt)
@@ -135,15 +134,15 @@ namespace NormeVia
 			// AddPoint already receives these directions; setting them again keeps left and right
 			// handles moving only sideways and top and bottom handles only up and down.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint) this.ref2Points[0];				
-			p2 =(CDragablePoint) this.ref2Points[1];				
-			p3 =(CDragablePoint) this.ref2Points[2];				
-			p4 =(CDragablePoint) this.ref2Points[3];	
+			p1 =this.ref2Points[0];				
+			p2 =this.ref2Points[1];				
+			p3 =this.ref2Points[2];				
+			p4 =this.ref2Points[3];	
             
-			p1.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			p2.DraggingDirecton = enmDraggingDirection.ddTopBottom;
-			p3.DraggingDirecton = enmDraggingDirection.ddLeftRight;
-			p4.DraggingDirecton = enmDraggingDirection.ddTopBottom;
+			p1.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			p2.DraggingDirection = enmDraggingDirection.ddTopBottom;
+			p3.DraggingDirection = enmDraggingDirection.ddLeftRight;
+			p4.DraggingDirection = enmDraggingDirection.ddTopBottom;
 
 			// The points are added before Initialize, so the base setup sees the finished shape;
 			// Closed is set after Initialize because the base setup could change it.
@@ -238,25 +237,25 @@ namespace NormeVia
 		{
 			CDragablePoint pt,pt2,pt3,pt4;			
 
-			pt= (CDragablePoint)ref2Points[0];
-			pt2= (CDragablePoint)ref2Points[1];
-			pt3= (CDragablePoint)ref2Points[2];
-			pt4= (CDragablePoint)ref2Points[3];			
+			pt= ref2Points[0];
+			pt2= ref2Points[1];
+			pt3= ref2Points[2];
+			pt4= ref2Points[3];			
 			
 			RectangleF r= this.ObjectRectangle;		
 
 			// Every handle moves by the offset that brings the rect's top-left corner to p.
-			// Despite the names, the four points are the left, top, right and bottom mid-edge
+			// The four points are the left, top, right and bottom mid-edge
 			// handles.
-			LogicalPoint leftTop = new LogicalPoint(pt.point.X - r.Left + p.X,pt.point.Y - r.Top+p.Y);
-			LogicalPoint rightTop = new LogicalPoint(pt2.point.X - r.Left + p.X,pt2.point.Y- r.Top + p.Y);
-			LogicalPoint rightBottom = new LogicalPoint(pt3.point.X - r.Left + p.X,pt3.point.Y -r.Top + p.Y);
-			LogicalPoint leftBottom = new LogicalPoint(pt4.point.X - r.Left + p.X,pt4.point.Y - r.Top + p.Y);
+			LogicalPoint left = new LogicalPoint(pt.point.X - r.Left + p.X,pt.point.Y - r.Top+p.Y);
+			LogicalPoint top = new LogicalPoint(pt2.point.X - r.Left + p.X,pt2.point.Y- r.Top + p.Y);
+			LogicalPoint right = new LogicalPoint(pt3.point.X - r.Left + p.X,pt3.point.Y -r.Top + p.Y);
+			LogicalPoint bottom = new LogicalPoint(pt4.point.X - r.Left + p.X,pt4.point.Y - r.Top + p.Y);
 			
-			pt.point=leftTop;
-			pt2.point=rightTop;
-			pt3.point=rightBottom;
-			pt4.point=leftBottom;			
+			pt.point=left;
+			pt2.point=top;
+			pt3.point=right;
+			pt4.point=bottom;			
 
 			this.CalcRect();			
 			base.MoveTo(p);
@@ -271,10 +270,10 @@ namespace NormeVia
 		private void DoNormalize()
 		{
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)this.ref2Points[0];
-			p2 =(CDragablePoint)this.ref2Points[1];
-			p3 =(CDragablePoint)this.ref2Points[2];
-			p4 =(CDragablePoint)this.ref2Points[3];
+			p1 =this.ref2Points[0];
+			p2 =this.ref2Points[1];
+			p3 =this.ref2Points[2];
+			p4 =this.ref2Points[3];
 
 			// This check comes after the four handles have already been read.
 			if(ref2Points.Count!=4)return;
@@ -312,10 +311,10 @@ namespace NormeVia
 			// These handles are read before DoNormalize, so after a swap they may no longer match
 			// the indexes below.
 			CDragablePoint p1,p2,p3,p4;
-			p1 =(CDragablePoint)ref2Points[0];
-			p2 =(CDragablePoint)ref2Points[1];
-			p3 =(CDragablePoint)ref2Points[2];
-			p4 =(CDragablePoint)ref2Points[3];			
+			p1 =ref2Points[0];
+			p2 =ref2Points[1];
+			p3 =ref2Points[2];
+			p4 =ref2Points[3];			
 			
 			DoNormalize();			
             RectangleF rect;

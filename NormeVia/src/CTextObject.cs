@@ -106,7 +106,7 @@ namespace NormeVia
       // The anchor point of the label. It cannot be dragged and is not drawn, so the label is
       // moved as a whole through MoveTo.
       CDragablePoint p = new CDragablePoint(rect.Left, rect.Top, this);
-      p.DraggingDirecton = enmDraggingDirection.ddNone; //не перетаскивается
+      p.DraggingDirection = enmDraggingDirection.ddNone; //не перетаскивается
       p.Visible = false; //не рисуется
       ref2Points.Add(p);
 
@@ -143,7 +143,6 @@ namespace NormeVia
         // The icon path is built from the folder of the executable plus a Pictures subfolder.
         string fileName = System.Windows.Forms.Application.ExecutablePath;
         int idx = fileName.LastIndexOf(string.Format("{0}", Path.DirectorySeparatorChar));
-        int slen = fileName.Length;
         fileName = fileName.Substring(0, idx);
         fileName = fileName + string.Format("{0}Pictures{0}Text.png", Path.DirectorySeparatorChar);
 
@@ -176,7 +175,7 @@ namespace NormeVia
       if (ref2Points.Count == 0)
       {
         //Добавляем в объект точки
-        AddPoint(new PointF((float)CurPoint.X, (float)CurPoint.Y), enmDraggingDirection.ddAlways);
+        AddPoint(new PointF(CurPoint.X, CurPoint.Y), enmDraggingDirection.ddAlways);
       }
     }
 
@@ -390,7 +389,7 @@ namespace NormeVia
       sf.FormatFlags = StringFormatFlags.NoClip;
 
       _ccTextFont = new Font(TextFont.FontFamily, TextFont.Size, TextFont.Style);
-      gp.AddString(Text, TextFont.FontFamily, (int)TextFont.Style, (float)TextFont.Size,
+      gp.AddString(Text, TextFont.FontFamily, (int)TextFont.Style, TextFont.Size,
         prect, sf);
 
       ObjectRegion = new Region(gp);

@@ -211,7 +211,7 @@ namespace NormeVia
                 BrushType = br.BrushType;
                 if (br._UsingBrush is LinearGradientBrush)
                 {
-                    UpateLinearBrushPointsList(_BrushPoints);
+                    UpdateLinearBrushPointsList(_BrushPoints);
 
                 }
             }
@@ -235,7 +235,7 @@ namespace NormeVia
                 Visible = br.Visible;
                 if (br._UsingBrush is LinearGradientBrush)
                 {
-                    UpateLinearBrushPointsList(_BrushPoints);
+                    UpdateLinearBrushPointsList(_BrushPoints);
 
                 }
             }
@@ -351,7 +351,7 @@ namespace NormeVia
             /// Copies the list and rescales its positions so the lowest becomes 0 and the highest
             /// 1; for example 0.2, 0.5 and 1.0 turn into 0, 0.375 and 1.
             /// </summary>
-            public void UpateLinearBrushPointsList(List<CBrushPoint> bplist)
+            public void UpdateLinearBrushPointsList(List<CBrushPoint> bplist)
             {
                 // Если элементов в полученном списке больше, увеличиваем кол-во в текущем
                 if (bplist.Count > _BrushPoints.Count)
@@ -507,11 +507,11 @@ namespace NormeVia
                 // the shape when it is resized or moved; an owner with zero width or height gives
                 // infinite or NaN fractions.
                 OwnerObject.CalcRect();
-                _persentOffsPoint[0].Width = (float)(ref2Points[0].point.X - OwnerObject.ObjectRectangle.X) / (float)OwnerObject.ObjectRectangle.Width;
-                _persentOffsPoint[0].Height = (float)(ref2Points[0].point.Y - OwnerObject.ObjectRectangle.Y) / (float)OwnerObject.ObjectRectangle.Height;
+                _persentOffsPoint[0].Width = (ref2Points[0].point.X - OwnerObject.ObjectRectangle.X) / OwnerObject.ObjectRectangle.Width;
+                _persentOffsPoint[0].Height = (ref2Points[0].point.Y - OwnerObject.ObjectRectangle.Y) / OwnerObject.ObjectRectangle.Height;
 
-                _persentOffsPoint[1].Width = (float)(ref2Points[1].point.X - OwnerObject.ObjectRectangle.X) / (float)OwnerObject.ObjectRectangle.Width;
-                _persentOffsPoint[1].Height = (float)(ref2Points[1].point.Y - OwnerObject.ObjectRectangle.Y) / (float)OwnerObject.ObjectRectangle.Height;
+                _persentOffsPoint[1].Width = (ref2Points[1].point.X - OwnerObject.ObjectRectangle.X) / OwnerObject.ObjectRectangle.Width;
+                _persentOffsPoint[1].Height = (ref2Points[1].point.Y - OwnerObject.ObjectRectangle.Y) / OwnerObject.ObjectRectangle.Height;
 
             }
 
@@ -638,7 +638,7 @@ namespace NormeVia
 
                 // Positions are rescaled to 0..1 after loading, because the file may hold any
                 // range.
-                if (_UsingBrush is LinearGradientBrush) UpateLinearBrushPointsList(_BrushPoints);
+                if (_UsingBrush is LinearGradientBrush) UpdateLinearBrushPointsList(_BrushPoints);
 
                 Update();
                 return true;
