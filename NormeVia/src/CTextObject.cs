@@ -197,7 +197,7 @@ namespace NormeVia
       SelectColor = Color.FromArgb(255, 0, 0);
       FillMode = enmFillMode.fmSolid;
       Text = "Simple Text";
-      TextFont = new Font("Aryal Cyr", 20);
+      TextFont = new Font("Arial Cyr", 20);
       base.Initialize(manager);
     }
 
