@@ -29,18 +29,18 @@ namespace FTP_Update
 
 
       ComponentResourceManager m_Resources = new ComponentResourceManager(typeof(FTP_Update_Res));
-      System.Drawing.Image m_SqlBtn_Image=null; 
+      System.Drawing.Image ftpBtnImage=null; 
 
       try
       {
         // A missing or non-icon "ftpbtn" resource is swallowed here, and the button is then built
         // with a null image.
-        m_SqlBtn_Image = ((System.Drawing.Icon)m_Resources.GetObject("ftpbtn")).ToBitmap();
+        ftpBtnImage = ((System.Drawing.Icon)m_Resources.GetObject("ftpbtn")).ToBitmap();
       }
       catch
       { }
 
-      _FTPBtn = new DockedControlButton("FTP", "", m_SqlBtn_Image, 0);
+      _FTPBtn = new DockedControlButton("FTP", "", ftpBtnImage, 0);
       _FTPBtn.Enabled = true;
       _FTPBtn.Click+=new EventHandler(FTPBtnClick);
       
@@ -48,23 +48,23 @@ namespace FTP_Update
       // Docks the toolbar under the same Guid that GetGuid returns.
       App.MainWnd.AddControl2ToolStripContainer(this.FTP_Bar, enmDockSite.Top, new System.Guid("6dfd0ca2-ee14-4976-b27e-502afabb19e2"));
     }
-    FTP_Updeter_Form FTP_Updeter_Form_Copy;
+    FTP_Updeter_Form _updaterForm;
     protected void FTPBtnClick(object sender, System.EventArgs e)
     {
       // A new window is created only while no earlier one exists; OnCloseWnd clears the field when
       // that window is disposed, so the next click can open another.
-      if (FTP_Updeter_Form_Copy == null)
+      if (_updaterForm == null)
       {
-        FTP_Updeter_Form_Copy = new FTP_Updeter_Form();
-        FTP_Updeter_Form_Copy.Disposed += new EventHandler(OnCloseWnd);
-        FTP_Updeter_Form_Copy.Opacity = .95;
-        FTP_Updeter_Form_Copy.TopMost = true;
-        FTP_Updeter_Form_Copy.Show();
+        _updaterForm = new FTP_Updeter_Form();
+        _updaterForm.Disposed += new EventHandler(OnCloseWnd);
+        _updaterForm.Opacity = .95;
+        _updaterForm.TopMost = true;
+        _updaterForm.Show();
       }
     }
     protected void OnCloseWnd(object o, EventArgs ea)
     {
-      FTP_Updeter_Form_Copy = null;
+      _updaterForm = null;
     }
     public override string GetName()
     {
