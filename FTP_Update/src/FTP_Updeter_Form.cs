@@ -55,11 +55,11 @@ namespace FTP_Update
 
         string UpdateDir = null;
         string currentfile = "";
-        int _operation_stady = 0;
+        int _operationStage = 0;
         public FTP_Updeter_Form()
         {
-            int bin = System.Windows.Forms.Application.ExecutablePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-            sRootDirectory = Application.ExecutablePath.Substring(0, bin);
+            int lastSeparator = Application.ExecutablePath.LastIndexOf(Path.DirectorySeparatorChar);
+            sRootDirectory = Application.ExecutablePath.Substring(0, lastSeparator);
             InitializeComponent();
         }
 
@@ -85,7 +85,7 @@ namespace FTP_Update
         }
 
 
-        private bool CheckAuthFilds()
+        private bool CheckAuthFields()
         {
             return true;
         }
@@ -473,25 +473,25 @@ namespace FTP_Update
             else return File.GetCreationTime(file);
         }
 
-        static int GetFileIndex(string finded_file, string[] fnames)
+        static int GetFileIndex(string fileName, string[] fnames)
         {
             if (fnames != null)
             {
                 for (int i = 0; i < fnames.Length; i++)
                 {
-                    if (fnames[i].ToLower() == finded_file.ToLower()) return i;
+                    if (fnames[i].ToLower() == fileName.ToLower()) return i;
                 }
             }
             return -1;
         }
 
-        static int GetDirectoryIndex(string finded_Directory, string[] Dirs)
+        static int GetDirectoryIndex(string directoryName, string[] Dirs)
         {
             if (Dirs != null)
             {
                 for (int i = 0; i < Dirs.Length; i++)
                 {
-                    if (Dirs[i].ToLower() == finded_Directory.ToLower()) return i;
+                    if (Dirs[i].ToLower() == directoryName.ToLower()) return i;
                 }
             }
             return -1;
@@ -505,7 +505,7 @@ namespace FTP_Update
                 currentSize = 0;
                 label10.Text = "0 %";
                 label10.Update();
-                _operation_stady = 0;
+                _operationStage = 0;
                 UpdateDir = (App.DirectoryManager.Get("UpdatesDir"));
 
                 bkgndWorker = new BackgroundWorker();
@@ -521,7 +521,7 @@ namespace FTP_Update
 
         private void bkgndWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            switch (_operation_stady)
+            switch (_operationStage)
             {
                 case 0: OperationLabel2.Text = CLanguageSupport._G("CalculatingDownloadSize");
                     break;
@@ -578,22 +578,22 @@ namespace FTP_Update
                 return;
             }
 
-            _operation_stady = 0;
+            _operationStage = 0;
             worker.ReportProgress(0);
             totalSize = FTPSummation("", sRootDirectory, 0);
             
-            _operation_stady = 2;
+            _operationStage = 2;
             bool res = FTPUpdate("", sRootDirectory, UpdateDir, worker);
             if (res)
             {
                 File.Create(UpdateDir + Path.DirectorySeparatorChar + "update_complete.end").Close();
                 Thread.Sleep(2000);
-                _operation_stady = 3;
+                _operationStage = 3;
                 worker.ReportProgress(0);
             }
             else
             {
-                _operation_stady = 4;
+                _operationStage = 4;
                 worker.ReportProgress(0);
             }
 
