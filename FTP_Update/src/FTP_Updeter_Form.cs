@@ -93,7 +93,7 @@ namespace FTP_Update
 
         private string AdjustDir(string path)
         {
-            return ((path.StartsWith("/")) ? "" : "/").ToString() + path;
+            return ((path.StartsWith("/")) ? "" : "/") + path;
         }
 
 
@@ -217,8 +217,7 @@ namespace FTP_Update
                 URI = this.CurrentDirectory + sourceFilename;
             }
 
-            string URI2 = Hostname + URI;
-            var ftp = GetRequest(URI2);
+            var ftp = GetRequest(Hostname + URI);
 
             //Set request to download a file in binary mode
             ftp.Method = WebRequestMethods.Ftp.DownloadFile;
@@ -529,7 +528,7 @@ namespace FTP_Update
                     break;
                 case 2: 
                     OperationLabel2.Text = CLanguageSupport._G("FTPFile") + ": " + currentfile;
-                    progressBar1.Value = (int)(((float)currentSize / totalSize) * 100);
+                    progressBar1.Value = (int)((currentSize / totalSize) * 100);
                     label10.Text = progressBar1.Value.ToString()+" %";
                     label10.Update();
                     break;
