@@ -25,7 +25,7 @@ namespace nsFxDataBaseManager
 		private Button OKBtn;
 		private TextBox LoginTextBox;
 		private TextBox PasswordTextBox;
-		private Label q231232;
+		private Label LoginLabel;
 		private Label label1;
 		private Label label2;
 		private System.ComponentModel.IContainer components = null;
@@ -137,7 +137,7 @@ namespace nsFxDataBaseManager
 			OKBtn = new System.Windows.Forms.Button();
 			LoginTextBox = new System.Windows.Forms.TextBox();
 			PasswordTextBox = new System.Windows.Forms.TextBox();
-			q231232 = new System.Windows.Forms.Label();
+			LoginLabel = new System.Windows.Forms.Label();
 			label1 = new System.Windows.Forms.Label();
 			label2 = new System.Windows.Forms.Label();
 			SuspendLayout();
@@ -185,16 +185,16 @@ namespace nsFxDataBaseManager
 			PasswordTextBox.Size = new System.Drawing.Size(199, 20);
 			PasswordTextBox.TabIndex = 0;
 			// 
-			// q231232
+			// LoginLabel
 			// 
-			q231232.BackColor = System.Drawing.Color.Transparent;
-			q231232.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			q231232.ForeColor = System.Drawing.SystemColors.Menu;
-			q231232.Location = new System.Drawing.Point(62, 62);
-			q231232.Name = "q231232";
-			q231232.Size = new System.Drawing.Size(41, 13);
-			q231232.TabIndex = 4;
-			q231232.Text = CLanguageSupport._G("Nickname");
+			LoginLabel.BackColor = System.Drawing.Color.Transparent;
+			LoginLabel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			LoginLabel.ForeColor = System.Drawing.SystemColors.Menu;
+			LoginLabel.Location = new System.Drawing.Point(62, 62);
+			LoginLabel.Name = "LoginLabel";
+			LoginLabel.Size = new System.Drawing.Size(41, 13);
+			LoginLabel.TabIndex = 4;
+			LoginLabel.Text = CLanguageSupport._G("Nickname");
 			// 
 			// label1
 			// 
@@ -225,7 +225,7 @@ namespace nsFxDataBaseManager
 			ClientSize = new System.Drawing.Size(317, 254);
 			Controls.Add(label1);
 			Controls.Add(label2);
-			Controls.Add(q231232);
+			Controls.Add(LoginLabel);
 			Controls.Add(PasswordTextBox);
 			Controls.Add(LoginTextBox);
 			Controls.Add(OKBtn);
