@@ -34,12 +34,12 @@ public class Admin
     private NewUserForm            _NewUserForm;
     private LockUserForm           _LockUserForm;
     private DeleteUserForm         _DeleteUserForm;
-    private AutorizationForm       _AutorizationForm;
+    private AutorizationForm       _AuthorizationForm;
     protected DockedControl        _SelfToolBar;
     protected DockedControlButton  _ViewUsersBtn;
     protected DockedControlButton  _LockUserBtn;
     protected DockedControlButton  _DeleteUserBtn;    
-    protected DockedControlButton  _AutorizationBtn;    
+    protected DockedControlButton  _AuthorizationBtn;    
     
     private CSCADAApp App { get {return (CSCADAApp)CWinApp.App;} }
              
@@ -114,8 +114,8 @@ public class Admin
         // level 0 or 1 signs in; a cancelled dialog or a lower-privileged login leaves them
         // blocked.
         AutorizationForm.DisableTaskKeys(1,1);
-        _AutorizationForm = new AutorizationForm(DBManager);
-        DialogResult res = _AutorizationForm.ShowDialog();
+        _AuthorizationForm = new AutorizationForm(DBManager);
+        DialogResult res = _AuthorizationForm.ShowDialog();
         if(res==DialogResult.OK)
         {
             // Only the unblock call depends on this test; the user-changed event below fires on
@@ -141,31 +141,31 @@ public class Admin
         ToolStripBar.ForeColor = System.Drawing.Color.White;
         // Each button reuses the icon of the form it opens, read from that form's resources, so
         // the icon is only present if the form defines one.
-        Icon _ImageSize = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(NewUserForm))).GetObject("$this.Icon");
-        _ViewUsersBtn = new DockedControlButton("",CLanguageSupport._G("CreateNewUser"),_ImageSize.ToBitmap(),0);
+        Icon btnIcon = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(NewUserForm))).GetObject("$this.Icon");
+        _ViewUsersBtn = new DockedControlButton("",CLanguageSupport._G("CreateNewUser"),btnIcon.ToBitmap(),0);
         ToolStripBar.Add(_ViewUsersBtn); 
         _ViewUsersBtn.Click += new System.EventHandler(OnShowNewUserForm);
         _ViewUsersBtn.Enabled = false;           
         
-        _ImageSize = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(LockUserForm))).GetObject("$this.Icon");
-        _LockUserBtn = new DockedControlButton("",CLanguageSupport._G("DisableUser"),_ImageSize.ToBitmap(),0);
+        btnIcon = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(LockUserForm))).GetObject("$this.Icon");
+        _LockUserBtn = new DockedControlButton("",CLanguageSupport._G("DisableUser"),btnIcon.ToBitmap(),0);
         ToolStripBar.Add(_LockUserBtn); 
         _LockUserBtn.Click += new System.EventHandler(OnShowLockUserForm);
         _LockUserBtn.Enabled = false;
 
-        _ImageSize = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(DeleteUserForm))).GetObject("$this.Icon");
-        _DeleteUserBtn = new DockedControlButton("",CLanguageSupport._G("RemoveUser"),_ImageSize.ToBitmap(),0);
+        btnIcon = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(DeleteUserForm))).GetObject("$this.Icon");
+        _DeleteUserBtn = new DockedControlButton("",CLanguageSupport._G("RemoveUser"),btnIcon.ToBitmap(),0);
         ToolStripBar.Add(_DeleteUserBtn); 
         _DeleteUserBtn.Click += new System.EventHandler(OnShowDeleteUserForm);
         _DeleteUserBtn.Enabled = false;
 
-        _ImageSize = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(AutorizationForm))).GetObject("$this.Icon");
-        _AutorizationBtn = new DockedControlButton("",CLanguageSupport._G("ChangeUser"),_ImageSize.ToBitmap(),0);
-        ToolStripBar.Add(_AutorizationBtn); 
-        _AutorizationBtn.Click += new System.EventHandler(OnShowAutorizationForm);
+        btnIcon = (Icon)(new System.ComponentModel.ComponentResourceManager(typeof(AutorizationForm))).GetObject("$this.Icon");
+        _AuthorizationBtn = new DockedControlButton("",CLanguageSupport._G("ChangeUser"),btnIcon.ToBitmap(),0);
+        ToolStripBar.Add(_AuthorizationBtn); 
+        _AuthorizationBtn.Click += new System.EventHandler(OnShowAutorizationForm);
         // Switching user stays available at every access level, so a lower-privileged operator can
         // always hand over to an administrator.
-        _AutorizationBtn.Enabled = true;
+        _AuthorizationBtn.Enabled = true;
         
         switch(AccessLevel)
         {
