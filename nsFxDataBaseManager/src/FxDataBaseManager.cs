@@ -36,7 +36,7 @@ namespace nsFxDataBaseManager
 			get{ return App.DirectoryManager; }
 		}
 
-		private string ConectString
+		private string ConnectString
 		{
 			get
 			{
@@ -173,7 +173,7 @@ namespace nsFxDataBaseManager
 		}
 
 		public override CreateUserError CreateNewUser( string nickname, 
-			string pass, string fio, int AccsessLevel, object Tag)
+			string pass, string fio, int accessLevel, object Tag)
 		{
 			if(_DataSet == null)
 				return CreateUserError.DATABASE_ERROR;
@@ -197,7 +197,7 @@ namespace nsFxDataBaseManager
 				row["FIO"] = "unnamed";
 			else
 				row["FIO"] = fio;
-			row["ACCESSLEVEL"] = AccsessLevel;
+			row["ACCESSLEVEL"] = accessLevel;
 			row["LOCKED"] = 0;
 
 			try
