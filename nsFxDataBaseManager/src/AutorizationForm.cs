@@ -103,7 +103,7 @@ namespace nsFxDataBaseManager
 		{
 			this.DialogResult = DialogResult.Cancel;
 			AutorizationForm.DisableTaskKeys(0, 0);
-			((CWinApp)this.App).Exit();
+			this.App.Exit();
 		}
 		protected override void OnPaint(PaintEventArgs e)
 		{

@@ -209,8 +209,7 @@ namespace nsFxDataBaseManager
 				return CreateUserError.ALREADY_EXISTS;
 			}
 
-			bool bl = Refresh();
-			if(!bl)
+			if(!Refresh())
 			{
 				LoadFromBase();
 				return CreateUserError.DATABASE_ERROR;
@@ -226,7 +225,7 @@ namespace nsFxDataBaseManager
 			DateTime time,
 			object Tag)
 		{
-			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
+			string FileSpec = App.DirectoryManager.FilePath(
 				"DBDir",
 				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
@@ -272,7 +271,7 @@ namespace nsFxDataBaseManager
 		public void CreateNewStringMessage(string code, string user, 
 			DateTime time, int color)
 		{
-			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
+			string FileSpec = App.DirectoryManager.FilePath(
 				"DBDir",
 				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
@@ -330,7 +329,7 @@ namespace nsFxDataBaseManager
 		{
 			Process.Start(
 				"iexplore.exe",
-				((CWinApp)App).DirectoryManager.FilePath("ReportsDir", "report.html"));
+				App.DirectoryManager.FilePath("ReportsDir", "report.html"));
 		}
 
 		public override bool LoadFromBase()
@@ -538,7 +537,7 @@ namespace nsFxDataBaseManager
 			sMessage = "";
 			Clr = Color.Black;
 
-			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
+			string FileSpec = App.DirectoryManager.FilePath(
 				"DBDir",
 				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
