@@ -69,9 +69,9 @@ namespace MessageView
 
             rc = new System.ComponentModel.ComponentResourceManager(typeof(MessageView.MsgView));
             bmp_icon = ((System.Drawing.Icon)(rc.GetObject("$this.AdobeFolder"))).ToBitmap();
-            _KvitationButton = new DockedControlButton(CLanguageSupport._G("Confirmation"), CLanguageSupport._G("ConfirmAllMessages"), bmp_icon, 0);
-            _KvitationButton.ToolTipText = CLanguageSupport._G("ConfirmAllMessages");
-            MainWnd.MainStatusStrip.Add(new Control[] { _KvitationButton });
+            _ConfirmationButton = new DockedControlButton(CLanguageSupport._G("Confirmation"), CLanguageSupport._G("ConfirmAllMessages"), bmp_icon, 0);
+            _ConfirmationButton.ToolTipText = CLanguageSupport._G("ConfirmAllMessages");
+            MainWnd.MainStatusStrip.Add(new Control[] { _ConfirmationButton });
 
 
 
@@ -131,7 +131,7 @@ namespace MessageView
         //=======================================================================
 
         private DockedControlButton _DropDownListButton;
-        private DockedControlButton _KvitationButton;
+        private DockedControlButton _ConfirmationButton;
 
 
         public override Image GetImage()
@@ -173,14 +173,14 @@ namespace MessageView
                 return;
             }
 
-            DataTable MessagsTable = App.DBManager.Data_Set.Tables[s_TableName];
-            if (MessagsTable == null) return;
+            DataTable MessagesTable = App.DBManager.Data_Set.Tables[s_TableName];
+            if (MessagesTable == null) return;
             condition = "CODE='" + (code ?? "").Replace("'", "''") + "'";
-            DataRow[] DataRows_Measur = MessagsTable.Select(condition);
+            DataRow[] MessageRows = MessagesTable.Select(condition);
 
-            if (DataRows_Measur.Length > 0)
+            if (MessageRows.Length > 0)
             {
-                SmpRow = DataRows_Measur[0];
+                SmpRow = MessageRows[0];
                 sMessage = SmpRow["MESSAG"].ToString();
                 string s_Colr = "FORECOLOR";
                 // The unboxing cast requires the FORECOLOR column to hold a double. Going through
