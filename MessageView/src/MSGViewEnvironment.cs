@@ -182,11 +182,10 @@ namespace MessageView
             {
                 SmpRow = MessageRows[0];
                 sMessage = SmpRow["MESSAG"].ToString();
-                string s_Colr = "FORECOLOR";
                 // The unboxing cast requires the FORECOLOR column to hold a double. Going through
                 // uint keeps all 32 ARGB bits. For example, 4294901760 becomes 0xFFFF0000, which
                 // is opaque red.
-                double bclr = (double)SmpRow[s_Colr];
+                double bclr = (double)SmpRow["FORECOLOR"];
                 Clr = Color.FromArgb((int)(uint)bclr);
             }
         }

@@ -158,7 +158,7 @@ namespace MessageView
                 _MsgListView.Left = 0;
                 // The list starts 5 pixels down. This leaves the strip that OnPaint draws and that
                 // the mouse drags to resize the panel.
-                _MsgListView.Top = (int)5;
+                _MsgListView.Top = 5;
                 _MsgListView.Width = this.Width - _MsgListView.Left;
                 _MsgListView.Height = this.Height - _MsgListView.Top;
             }
