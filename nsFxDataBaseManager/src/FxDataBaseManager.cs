@@ -36,7 +36,7 @@ namespace nsFxDataBaseManager
 			get{ return App.DirectoryManager; }
 		}
 
-		private string ConectString
+		private string ConnectString
 		{
 			get
 			{
@@ -173,7 +173,7 @@ namespace nsFxDataBaseManager
 		}
 
 		public override CreateUserError CreateNewUser( string nickname, 
-			string pass, string fio, int AccsessLevel, object Tag)
+			string pass, string fio, int accessLevel, object Tag)
 		{
 			if(_DataSet == null)
 				return CreateUserError.DATABASE_ERROR;
@@ -197,7 +197,7 @@ namespace nsFxDataBaseManager
 				row["FIO"] = "unnamed";
 			else
 				row["FIO"] = fio;
-			row["ACCESSLEVEL"] = AccsessLevel;
+			row["ACCESSLEVEL"] = accessLevel;
 			row["LOCKED"] = 0;
 
 			try
@@ -209,8 +209,7 @@ namespace nsFxDataBaseManager
 				return CreateUserError.ALREADY_EXISTS;
 			}
 
-			bool bl = Refresh();
-			if(!bl)
+			if(!Refresh())
 			{
 				LoadFromBase();
 				return CreateUserError.DATABASE_ERROR;
@@ -226,7 +225,7 @@ namespace nsFxDataBaseManager
 			DateTime time,
 			object Tag)
 		{
-			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
+			string FileSpec = App.DirectoryManager.FilePath(
 				"DBDir",
 				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
@@ -272,7 +271,7 @@ namespace nsFxDataBaseManager
 		public void CreateNewStringMessage(string code, string user, 
 			DateTime time, int color)
 		{
-			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
+			string FileSpec = App.DirectoryManager.FilePath(
 				"DBDir",
 				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
@@ -330,7 +329,7 @@ namespace nsFxDataBaseManager
 		{
 			Process.Start(
 				"iexplore.exe",
-				((CWinApp)App).DirectoryManager.FilePath("ReportsDir", "report.html"));
+				App.DirectoryManager.FilePath("ReportsDir", "report.html"));
 		}
 
 		public override bool LoadFromBase()
@@ -538,7 +537,7 @@ namespace nsFxDataBaseManager
 			sMessage = "";
 			Clr = Color.Black;
 
-			string FileSpec = ((CWinApp)App).DirectoryManager.FilePath(
+			string FileSpec = App.DirectoryManager.FilePath(
 				"DBDir",
 				DateTime.Today.ToString("dd.MM.yyyy") + ".msg");
 
