@@ -38,8 +38,8 @@ namespace SCADATools
         {
             // The current scheme lives on the settings form, so reading or setting it goes through
             // that form.
-            get { return this.SoundForm.CurrentSoundShemaName; }
-            set { this.SoundForm.CurrentSoundShemaName = value; }
+            get { return this.SoundForm.CurrentSoundSchemaName; }
+            set { this.SoundForm.CurrentSoundSchemaName = value; }
         }
         #endregion
 
@@ -52,7 +52,7 @@ namespace SCADATools
         {
             // The settings form is created once per manager and reused for every dialog and sound
             // change.
-            this.SoundForm = new SoundsAdjustmensForm();
+            this.SoundForm = new SoundsAdjustmentsForm();
         }
         #endregion
 
@@ -83,15 +83,15 @@ namespace SCADATools
             if (this.SoundForm.ShowDialog() == DialogResult.OK)
             {
                 /// NOTE:
-                /// CurrentSoundShemaName обновляется в процессе приминения изменений в 
-                /// SoundsAdjustmensForm, так что данное исключение не несет смысловой нагрузки.
+                /// CurrentSoundSchemaName обновляется в процессе приминения изменений в 
+                /// SoundsAdjustmentsForm, так что данное исключение не несет смысловой нагрузки.
             }
         }
         #endregion
 
         #region Implementation
 
-        private SoundsAdjustmensForm SoundForm = null;
+        private SoundsAdjustmentsForm SoundForm = null;
 
         /// <summary>
         /// Refreshes the form before the base class records the new sound.

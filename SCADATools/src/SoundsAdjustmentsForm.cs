@@ -13,7 +13,7 @@ namespace SCADATools {
 	/// Settings dialog that maps alarm events to sound players held by a ScadaSoundManager and
 	/// saves them as named ".shh" scheme files.
 	/// </summary>
-	public class SoundsAdjustmensForm : System.Windows.Forms.Form {
+	public class SoundsAdjustmentsForm : System.Windows.Forms.Form {
 
 		protected string _CurrentSoundSchemaName;
 
@@ -27,7 +27,7 @@ namespace SCADATools {
 		/// Setting a name not present in the combo box clears both the stored name and the combo
 		/// text, so this only ever holds a listed scheme or an empty string.
 		/// </summary>
-		public string CurrentSoundShemaName {
+		public string CurrentSoundSchemaName {
 			get {
 				return this._CurrentSoundSchemaName;
 			}
@@ -63,7 +63,7 @@ namespace SCADATools {
 		private System.Windows.Forms.ListBox SoundsListBox;
 		private System.Windows.Forms.ComboBox SchemsComboBox;
 
-		public SoundsAdjustmensForm() {
+		public SoundsAdjustmentsForm() {
 			//
 			// Required for Windows Form Designer support
 			//
@@ -90,7 +90,7 @@ namespace SCADATools {
 			
 			UpdateSchemasCombobox();
 			// The refilled list shows the current scheme again, as after saving one.
-			CurrentSoundShemaName = _CurrentSoundSchemaName ?? "";
+			CurrentSoundSchemaName = _CurrentSoundSchemaName ?? "";
 			_NeedNoUpdateCombobox = false;
 			  
 		}
@@ -202,7 +202,7 @@ namespace SCADATools {
 			// Refresh is done with the guard set so reselecting the saved name does not reload the
 			// file just written.
 			UpdateSchemasCombobox();
-			CurrentSoundShemaName = sName;
+			CurrentSoundSchemaName = sName;
 			_NeedNoUpdateCombobox = false;
 
 		}
@@ -254,7 +254,7 @@ namespace SCADATools {
 			/// если она присутуствует - то выделяем ее, 
 			_NeedNoUpdateCombobox = true;
 			UpdateSchemasCombobox();
-			this.CurrentSoundShemaName = "";
+			this.CurrentSoundSchemaName = "";
 			_NeedNoUpdateCombobox = false;
 
 		}
@@ -349,7 +349,7 @@ namespace SCADATools {
 				// Refreshes the path box for the selected event after the players changed.
 				SoundsListBox_SelectedIndexChanged(null,null);
 				_NeedNoUpdateCombobox = true;
-				CurrentSoundShemaName = SchemsComboBox.Text;
+				CurrentSoundSchemaName = SchemsComboBox.Text;
 				_NeedNoUpdateCombobox = false;
 			}
 		}
@@ -550,7 +550,7 @@ namespace SCADATools {
 			this.SchemsComboBox.TabIndex = 16;
 			this.SchemsComboBox.SelectedIndexChanged += new System.EventHandler(this.SchemsComboBox_SelectedIndexChanged);
 			// 
-			// SoundsAdjustmensForm
+			// SoundsAdjustmentsForm
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
