@@ -214,9 +214,9 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
         }
 
         ///<summary>
-        ///SectionAddr函数提供缓冲区域起始地址
+        ///Функция SectionAddr() возвращает начальный адрес секции по её имени.
         ///</summary>
-        ///<param name="name">缓冲区域的名称</param>
+        ///<param name="name">Имя секции</param>
         ///<returns>функция возвращает  начальный адрес секции памяти</returns>
         public UInt32 SectionAddr(String name)
         {
@@ -229,7 +229,7 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
         }
 
         ///<summary>
-        ///TestResults函数提供对帧结算正确的测试度数。
+        ///Функция TestResults() проверяет, что байты секции после наложения маски AndMask равны Results.
         ///</summary>
         ///<param name="AndMask">AndMask</param>
         ///<param name="Results">Results</param>
@@ -242,7 +242,6 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
             // both.
             if (AndMask.Length != Results.Length || SectionSize != AndMask.Length && SectionSize != Results.Length)
                 return false;
-            Byte[] MMBuffer = _MemStream.GetBuffer();
             // Reads start at the section's full-buffer address, an absolute offset into the stream
             // buffer, so each byte i is compared at Start + i.
             uint Start = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
@@ -286,12 +285,12 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
         }
 
         ///<summary>
-        ///GeRealPtr(int SecIndex)
+        ///GetRealPtr(int SecIndex)
         ///вы дает реальное смещение мемориальной секции с начала буфера
         ///</summary>
         ///<param name="SecIndex">номер мемориальной секции</param>
         ///<returns></returns>
-        public int GeRealPtr(int SecIndex)
+        public int GetRealPtr(int SecIndex)
         {
             return GetRealSectionPtr(MemMapIndex, SecIndex);
         }
@@ -394,7 +393,7 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
 
 
         }
-        unsafe public byte GetByte(string SectionName, uint RelitiveByteAddr)
+        unsafe public byte GetByte(string SectionName, uint RelativeByteAddr)
         {
             int SectionIndex = this.GetSectionIndex(SectionName);
             // An unknown section name yields 0 instead of an error, so a 0 result cannot tell a
@@ -407,36 +406,36 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
             {
                 // The checked sum throws OverflowException when the offset passes uint.MaxValue; a
                 // sum above int.MaxValue gives a negative index after the cast.
-                ret = pBuff[(int)checked(IOStart + RelitiveByteAddr)];
+                ret = pBuff[(int)checked(IOStart + RelativeByteAddr)];
 
             }
             return ret;
 
         }
-        unsafe public byte GetByte(int SectionIndex, uint RelitiveByteAddr)
+        unsafe public byte GetByte(int SectionIndex, uint RelativeByteAddr)
         {
             uint IOStart = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
             byte ret = 0;
             fixed (byte* pBuff = _MemStream.GetBuffer())
             {
-                ret = pBuff[(int)checked(IOStart + RelitiveByteAddr)];
+                ret = pBuff[(int)checked(IOStart + RelativeByteAddr)];
 
             }
             return ret;
 
         }
 
-        unsafe public ushort GetUInt16(int SectionIndex, uint RelitiveByteAddr)
+        unsafe public ushort GetUInt16(int SectionIndex, uint RelativeByteAddr)
         {
             uint IOStart = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
             fixed (byte* pBuff = _MemStream.GetBuffer())
-                return *(ushort*)(pBuff + (int)checked(IOStart + RelitiveByteAddr));
+                return *(ushort*)(pBuff + (int)checked(IOStart + RelativeByteAddr));
         }
-        unsafe public ulong GetUlong64(int SectionIndex, uint RelitiveByteAddr)
+        unsafe public ulong GetUlong64(int SectionIndex, uint RelativeByteAddr)
         {
             uint IOStart = GetSectionFullBufferAddr(MemMapIndex, SectionIndex);
             fixed (byte* pBuff = _MemStream.GetBuffer())
-                return *(ulong*)(pBuff + (int)checked(IOStart + RelitiveByteAddr));
+                return *(ulong*)(pBuff + (int)checked(IOStart + RelativeByteAddr));
         }
         /// <summary>
         /// Sets (val != 0) or clears a bit of the buffer being written (PreCopyLastDataBuffer fills it
@@ -512,10 +511,9 @@ private const uint FX_MEMORY_MAP_VERSION = 0x23;
                                 string strLength = sVersion.Substring(0, index);
                                 sVersion = sVersion.Remove(0, index + 1);
                                 int length = int.Parse(strLength);
-                                string sVal = sVersion;
 
 
-                                bufQuantity = int.Parse(sVal);
+                                bufQuantity = int.Parse(sVersion);
                                 this.AddSection(name, length, bufQuantity);
 
                             }
