@@ -531,7 +531,7 @@ namespace SCADATools
       // 2000.
       UInt64 uiSecInCurYear = uiSec - Date2Sec((int)uiFulYears, 1, 1, 0, 0, 0);
       // расчитываем число дней в текущем году 
-      UInt64 uiDaysInCurYear = (UInt64)(uiSecInCurYear / (3600 * 24)) + 1;
+      UInt64 uiDaysInCurYear = uiSecInCurYear / (3600 * 24) + 1;
       // день недели 
       UInt64 uiDayOfWeek = uiDaysInCurYear % 7;
       // Every fourth year from 2000 counts as a leap year; 2100 is treated the same way.
@@ -546,9 +546,7 @@ namespace SCADATools
       }
       // The loop leaves i as a zero-based month, and DateTime needs months 1 to 12.
       i++;
-      DateTime dt = new DateTime((int)uiFulYears + 2000, (int)i, (int)uiDaysInCurYear, (int)uiHours, (int)uiMin, (int)uiSecs);
-
-      return dt;
+      return new DateTime((int)uiFulYears + 2000, (int)i, (int)uiDaysInCurYear, (int)uiHours, (int)uiMin, (int)uiSecs);
     }
 
     /// <summary>
@@ -570,12 +568,11 @@ namespace SCADATools
       Int64 lDaysInCurMonth = (day - 1) * 24L * 3600L;
       Int64 lHoursInCurDay = hour * 3600L;
       Int64 lMinInCurHour = min * 60L;
-      Int64 lSecondsInCurMin = 0;
+      Int64 lSecondsInFullYears = 0;
       for (i = 0; i < year; i++)
-        lSecondsInCurMin += lDayOfYear[i % 4] * 24 * 3600;
+        lSecondsInFullYears += lDayOfYear[i % 4] * 24 * 3600;
 
-      UInt64 UItmp = (UInt64)(lSecondsInCurMin + lDaysInCurYear + lDaysInCurMonth + lHoursInCurDay + lMinInCurHour + (Int64)sec);
-      return UItmp;
+      return (UInt64)(lSecondsInFullYears + lDaysInCurYear + lDaysInCurMonth + lHoursInCurDay + lMinInCurHour + (Int64)sec);
     }
 
     public UInt64 Date2Sec(DateTime dt)
@@ -596,14 +593,13 @@ namespace SCADATools
       Int64 lDaysInCurMonth = (day - 1) * 24L * 3600L;
       Int64 lHoursInCurDay = hour * 3600L;
       Int64 lMinInCurHour = min * 60L;
-      Int64 lSecondsInCurMin = 0;
+      Int64 lSecondsInFullYears = 0;
       for (i = 0; i < year; i++)
-        lSecondsInCurMin += lDayOfYear[i % 4] * 24 * 3600;
+        lSecondsInFullYears += lDayOfYear[i % 4] * 24 * 3600;
 
-      UInt64 UItmp = (UInt64)(lSecondsInCurMin + lDaysInCurYear + lDaysInCurMonth + lHoursInCurDay + lMinInCurHour + (Int64)sec);
+      UInt64 UItmp = (UInt64)(lSecondsInFullYears + lDaysInCurYear + lDaysInCurMonth + lHoursInCurDay + lMinInCurHour + (Int64)sec);
       // Example: 1 second and 250 ms give 1250.
-      UInt64 UImillisec = (UInt64)milliseconds + UItmp * 1000;
-      return UImillisec;
+      return (UInt64)milliseconds + UItmp * 1000;
     }
 
     public UInt64 Date2Milliseconds(DateTime dt)
