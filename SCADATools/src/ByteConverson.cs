@@ -23,7 +23,7 @@ namespace SCADATools
     /// The lengths match sizeof of each type (8, 4, 8, 4, 2), and the copy loops depend on that, so
     /// resizing any array would read or write past the pinned value.
     /// </summary>
-    public static byte[] BytesOfDoulbleConversion = new byte[8];
+    public static byte[] BytesOfDoubleConversion = new byte[8];
     public static byte[] BytesOfUintConversion = new byte[4];
     public static byte[] BytesOfUlongConversion = new byte[8];
     public static byte[] BytesOfFloatConversion = new byte[4];
@@ -34,7 +34,7 @@ namespace SCADATools
     }
 
     /// <summary>
-    /// After the call, BytesOfDoulbleConversion holds the eight bytes of val in machine order.
+    /// After the call, BytesOfDoubleConversion holds the eight bytes of val in machine order.
     /// </summary>
     public static void ConvertDouble2ByteArray(double val)
     {
@@ -44,8 +44,8 @@ namespace SCADATools
         fixed (double* dpSour = _convDouble)
         {
           byte* bpSour = (byte*)dpSour;
-          for (int i = 0; i < BytesOfDoulbleConversion.Length; i++)
-            BytesOfDoulbleConversion[i] = bpSour[i];
+          for (int i = 0; i < BytesOfDoubleConversion.Length; i++)
+            BytesOfDoubleConversion[i] = bpSour[i];
         }
 			}
 		}
@@ -140,8 +140,8 @@ namespace SCADATools
 			fixed(double *upRes = _convDouble)
 			{
         byte* bpRes = (byte*)upRes;
-        for (int i = 0; i < BytesOfDoulbleConversion.Length; i++)
-          bpRes[i] = BytesOfDoulbleConversion[i];
+        for (int i = 0; i < BytesOfDoubleConversion.Length; i++)
+          bpRes[i] = BytesOfDoubleConversion[i];
       }
 			return _convDouble[0];
 		}
