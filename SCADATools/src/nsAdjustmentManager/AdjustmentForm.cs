@@ -81,7 +81,7 @@ namespace nsAdjustmentManager
 				return false;
 
 			TreeNodeCollection nodeCollection = treeView1.Nodes;
-			bool b = false;
+			bool nodeFound = false;
 			foreach ( TreeNode node in nodeCollection)
 			{
 				if ( node.Text == nodeName)
@@ -94,10 +94,10 @@ namespace nsAdjustmentManager
 					// pointing at a dead control.
 					ctl.Disposed += new EventHandler(ctl_Disposed);
 					node.Nodes.Add (sub_node);
-					b = true;
+					nodeFound = true;
 				}
 			}
-			if ( !b )
+			if ( !nodeFound )
 			{
 				TreeNode node = new TreeNode (nodeName);
 				TreeNode sub_node = new TreeNode (nodeName);
@@ -121,7 +121,7 @@ namespace nsAdjustmentManager
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown (e);
-			foreach (TreeNode pair in treeView1.Nodes)  pair.ExpandAll();
+			foreach (TreeNode node in treeView1.Nodes)  node.ExpandAll();
 		}
 		private void RemoveNodeItem ( Control ctl)
 		{
@@ -129,7 +129,6 @@ namespace nsAdjustmentManager
 				return;
 
 			TreeNodeCollection nodeCollection = treeView1.Nodes;
-			bool b = false;
 			foreach ( TreeNode node in nodeCollection)
 			{
 				 foreach (TreeNode sub_node in node.Nodes)
