@@ -74,23 +74,22 @@ namespace SCADATools {
         /// number of the last record decoded, or 0 if none was.
         /// </summary>
         public uint AddExternalMessages(byte[] msg_bytes,int ofs,int len) {
-            uint pLastMSG_Index = 0;
+            uint lastMsgOrder = 0;
 
             lock(_ExternalMessages) // synchronize
             {
                 try
                 {
-                    int i_ptr = ofs;
+                    int start = ofs;
                     // The loop ends once ofs reaches the original offset plus len; each decode
                     // call advances ofs past one whole record.
-                    while (ofs < len + i_ptr)
+                    while (ofs < len + start)
                     {
-                        EXTMSG_STRUCT msg = new EXTMSG_STRUCT();
                         // A record that fails to decode ends the loop; records already added are
                         // still forwarded below.
-                        msg = EXTMSG_STRUCT.ConvertByteArray2MSGSTRUCT(msg_bytes,ref  ofs);
+                        EXTMSG_STRUCT msg = EXTMSG_STRUCT.ConvertByteArray2MSGSTRUCT(msg_bytes,ref  ofs);
                         _ExternalMessages.Add(msg);
-                        pLastMSG_Index = msg.MSG_ORDER;
+                        lastMsgOrder = msg.MSG_ORDER;
                     }
  
                 }
@@ -105,7 +104,7 @@ namespace SCADATools {
                 // Add methods.
                 for(int z=0;z<_ExternalMessages.Count;z++)
                 {
-                    string msg_temp = "";
+                    string source = "";
                     bool exit = false;
                     int i = 0;
                     // Reads at most 32 characters and stops at the first zero char, so padding
@@ -114,7 +113,7 @@ namespace SCADATools {
                     {
                         if (_ExternalMessages[z].SOURCE[i] != 0)
                         {
-                            msg_temp += _ExternalMessages[z].SOURCE[i];
+                            source += _ExternalMessages[z].SOURCE[i];
                         }
                         else
                         {
@@ -123,7 +122,7 @@ namespace SCADATools {
                         i++;
                     }
 
-                    msg_temp = msg_temp.Trim();
+                    source = source.Trim();
                 
                     // The shared buffer is locked per message while the pending list lock is still
                     // held; other code taking both locks must use the same order.
@@ -131,7 +130,7 @@ namespace SCADATools {
                     {
                         // TIME is read back with DateTime.FromBinary, so senders must encode it
                         // with DateTime.ToBinary.
-                        SCADATools.CSCADAApp.App._MessageBufferList.Add(new CSCADAApp.INTERNAL_MSG_STRUCT(user, msg_temp, (int)(_ExternalMessages[z].MSG_CODE), DateTime.FromBinary(_ExternalMessages[z].TIME)));
+                        SCADATools.CSCADAApp.App._MessageBufferList.Add(new CSCADAApp.INTERNAL_MSG_STRUCT(user, source, (int)(_ExternalMessages[z].MSG_CODE), DateTime.FromBinary(_ExternalMessages[z].TIME)));
                     }
                 }
                 // Clearing inside the lock keeps messages added by other threads from being lost
@@ -139,7 +138,7 @@ namespace SCADATools {
                 _ExternalMessages.Clear();
                 
             }
-            return pLastMSG_Index;
+            return lastMsgOrder;
         }
     }
 }
