@@ -1,7 +1,7 @@
 /*
  * MemMap.c - the native section table of the SCADA memory map ("MemMap.wl").
  *
- * Written from its callers in SCADATools/src/FXMemoryMaps.cs (FXMemoryMap P/Invokes
+ * Called from SCADATools/src/FXMemoryMaps.cs (FXMemoryMap P/Invokes
  * DllImport("./MemMap.wl")); every export below has the name and a C signature matching one
  * declaration there (int = int32, uint = uint32, bool = 4-byte BOOL, Byte* = unsigned char*).
  * Build: gcc -shared -fPIC -O2 -o libMemMap.so MemMap/src/MemMap.c, then install it as
@@ -14,7 +14,7 @@
  * (CreateAndAddMemMapExemplar returns its index) holds its sections in AddSection order. A
  * section of S bytes and N buffers (N < 1 counts as 1) owns the ring of N buffers of S bytes at
  * [addr, addr + S*N); sections follow one another, so FullSize = sum of S*N and MomentarySize =
- * sum of S (the editor's "total" and "momentary" sizes, 007 MemMapEditForm).
+ * sum of S (the editor's "total" and "momentary" sizes, NormeVia MemMapEditForm).
  * ptr (0..N-1) is the write pointer: the "empty" buffer is the ring slot ptr (the one being
  * written), the "full" buffer is slot ptr-1 (the last one completed, i.e. the section's
  * momentary data, read by GetByte/TestResults at GetSectionFullBufferAddr). Writers fill the
