@@ -40,63 +40,63 @@ namespace SCADATools
             // Int32 (msg length in bytes) + UInt32 (code) + UInt32 (order) + Int64 (time) + UInt32 (source length) + source chars * 2
              
             int msg_len = 4 + 8 + 8 + msg.SOURCE.Length * 2 + 4;
-            // Each value goes through a shared conversion buffer from ByteConverson, so each step
+            // Each value goes through a shared conversion buffer from ByteConversion, so each step
             // locks that buffer for the convert and the copy together.
             byte []msg_bytes=new byte[msg_len];
 
             int bytes_ofs=0;           
 
             // MSG_LENGTH
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {
-                ByteConverson.ConvertUint2ByteArray((uint)msg_len);                
-                Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConverson.BytesOfUintConversion.Length);
+                ByteConversion.ConvertUint2ByteArray((uint)msg_len);                
+                Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConversion.BytesOfUintConversion.Length);
                 bytes_ofs+=4;
             }
 
             // MSG_CODE
 
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {
-                ByteConverson.ConvertUint2ByteArray(msg.MSG_CODE);                
-                Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConverson.BytesOfUintConversion.Length);
+                ByteConversion.ConvertUint2ByteArray(msg.MSG_CODE);                
+                Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConversion.BytesOfUintConversion.Length);
                 bytes_ofs+=4;
             }
             // MSG_ORDER
 
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {
-                ByteConverson.ConvertUint2ByteArray(msg.MSG_ORDER);                
-                Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConverson.BytesOfUintConversion.Length);
+                ByteConversion.ConvertUint2ByteArray(msg.MSG_ORDER);                
+                Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConversion.BytesOfUintConversion.Length);
                 bytes_ofs+=4;
             }
 
             // TIME
 
-            lock(ByteConverson.BytesOfUlongConversion)
+            lock(ByteConversion.BytesOfUlongConversion)
             {
-                ByteConverson.ConvertUlong2ByteArray((ulong)msg.TIME);
-                System.Buffer.BlockCopy(ByteConverson.BytesOfUlongConversion, 0, msg_bytes, bytes_ofs, ByteConverson.BytesOfUlongConversion.Length);
+                ByteConversion.ConvertUlong2ByteArray((ulong)msg.TIME);
+                System.Buffer.BlockCopy(ByteConversion.BytesOfUlongConversion, 0, msg_bytes, bytes_ofs, ByteConversion.BytesOfUlongConversion.Length);
                 bytes_ofs+=8;
             }
 
             // SOURCE'S UNICODE CHAR LENGTH
 
 
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {
-                ByteConverson.ConvertUint2ByteArray((uint)msg.SOURCE.Length);
-                System.Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConverson.BytesOfUintConversion.Length);
+                ByteConversion.ConvertUint2ByteArray((uint)msg.SOURCE.Length);
+                System.Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, msg_bytes, bytes_ofs, ByteConversion.BytesOfUintConversion.Length);
                 bytes_ofs+=4;
             }
 
             // SOURCE
-            lock(ByteConverson.BytesOfCharConversion)
+            lock(ByteConversion.BytesOfCharConversion)
             {
                 for (int i = 0; i < msg.SOURCE.Length; i++)
                 {
-                    ByteConverson.ConvertChar2ByteArray(msg.SOURCE[i]);
-                    System.Buffer.BlockCopy(ByteConverson.BytesOfCharConversion, 0, msg_bytes, bytes_ofs, ByteConverson.BytesOfCharConversion.Length);
+                    ByteConversion.ConvertChar2ByteArray(msg.SOURCE[i]);
+                    System.Buffer.BlockCopy(ByteConversion.BytesOfCharConversion, 0, msg_bytes, bytes_ofs, ByteConversion.BytesOfCharConversion.Length);
                     bytes_ofs+=2;
                 }
             }
@@ -122,37 +122,37 @@ namespace SCADATools
 
             // MSG_LENGTH (skipped)
 
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {
-                Buffer.BlockCopy(arr, ofs, ByteConverson.BytesOfUintConversion, 0, ByteConverson.BytesOfUintConversion.Length);
-                ByteConverson.ConvertByteArray2Uint();
+                Buffer.BlockCopy(arr, ofs, ByteConversion.BytesOfUintConversion, 0, ByteConversion.BytesOfUintConversion.Length);
+                ByteConversion.ConvertByteArray2Uint();
                 ofs += 4;
             }
 
            //  MSG_CODE
             
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {
-                Buffer.BlockCopy(arr, ofs, ByteConverson.BytesOfUintConversion, 0, ByteConverson.BytesOfUintConversion.Length);
-                msg.MSG_CODE = ByteConverson.ConvertByteArray2Uint();
+                Buffer.BlockCopy(arr, ofs, ByteConversion.BytesOfUintConversion, 0, ByteConversion.BytesOfUintConversion.Length);
+                msg.MSG_CODE = ByteConversion.ConvertByteArray2Uint();
                 ofs += 4;
             }
 
             // MSG_ORDER
 
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {        
-                Buffer.BlockCopy(arr, ofs, ByteConverson.BytesOfUintConversion, 0, ByteConverson.BytesOfUintConversion.Length);
-                msg.MSG_ORDER= ByteConverson.ConvertByteArray2Uint();
+                Buffer.BlockCopy(arr, ofs, ByteConversion.BytesOfUintConversion, 0, ByteConversion.BytesOfUintConversion.Length);
+                msg.MSG_ORDER= ByteConversion.ConvertByteArray2Uint();
                 ofs +=4;
             }
 
             // TIME
 
-            lock(ByteConverson.BytesOfUlongConversion)
+            lock(ByteConversion.BytesOfUlongConversion)
             {           
-                Buffer.BlockCopy(arr, ofs, ByteConverson.BytesOfUlongConversion, 0, ByteConverson.BytesOfUlongConversion.Length);
-                msg.TIME = (Int64)ByteConverson.ConvertByteArray2Ulong();
+                Buffer.BlockCopy(arr, ofs, ByteConversion.BytesOfUlongConversion, 0, ByteConversion.BytesOfUlongConversion.Length);
+                msg.TIME = (Int64)ByteConversion.ConvertByteArray2Ulong();
                 ofs+=8;
             }
 
@@ -162,10 +162,10 @@ namespace SCADATools
             source_char_len = 0;
 
             // The char count comes from untrusted input and sizes the allocation below.
-            lock(ByteConverson.BytesOfUintConversion)
+            lock(ByteConversion.BytesOfUintConversion)
             {           
-                Buffer.BlockCopy(arr, ofs, ByteConverson.BytesOfUintConversion, 0, ByteConverson.BytesOfUintConversion.Length);
-                source_char_len = (int)ByteConverson.ConvertByteArray2Uint();               
+                Buffer.BlockCopy(arr, ofs, ByteConversion.BytesOfUintConversion, 0, ByteConversion.BytesOfUintConversion.Length);
+                source_char_len = (int)ByteConversion.ConvertByteArray2Uint();               
                 ofs+=4;
       
             }
@@ -178,15 +178,15 @@ namespace SCADATools
                 throw new ArgumentException("Source length exceeds the remaining message data.", "arr");
             }
 
-            lock(ByteConverson.BytesOfCharConversion)
+            lock(ByteConversion.BytesOfCharConversion)
             {          
                 // SOURCE is sized to the decoded count rather than 32, so decoded messages can
                 // have any length the data allows.
                 msg.SOURCE = new char[source_char_len];
                 for (int i = 0; i < source_char_len; i++)
                 {
-                    Buffer.BlockCopy(arr, ofs, ByteConverson.BytesOfCharConversion, 0, ByteConverson.BytesOfCharConversion.Length);
-                    msg.SOURCE[i] = ByteConverson.ConvertByteArray2Char();
+                    Buffer.BlockCopy(arr, ofs, ByteConversion.BytesOfCharConversion, 0, ByteConversion.BytesOfCharConversion.Length);
+                    msg.SOURCE[i] = ByteConversion.ConvertByteArray2Char();
                     ofs+=2;
                 }
             }
@@ -209,40 +209,40 @@ namespace SCADATools
 
                 int msg_len = 4 + 8 + 8 + msg[i].SOURCE.Length * 2 + 4;
 
-                lock (ByteConverson.BytesOfUintConversion) {
-                    ByteConverson.ConvertUint2ByteArray((uint)msg_len);
-                    Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, arr, offset, ByteConverson.BytesOfUintConversion.Length);
+                lock (ByteConversion.BytesOfUintConversion) {
+                    ByteConversion.ConvertUint2ByteArray((uint)msg_len);
+                    Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, arr, offset, ByteConversion.BytesOfUintConversion.Length);
                     offset += 4;
                 }
 
                 // MSG_CODE
 
-                lock (ByteConverson.BytesOfUintConversion) {
-                    ByteConverson.ConvertUint2ByteArray(msg[i].MSG_CODE);
-                    Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, arr, offset, ByteConverson.BytesOfUintConversion.Length);
+                lock (ByteConversion.BytesOfUintConversion) {
+                    ByteConversion.ConvertUint2ByteArray(msg[i].MSG_CODE);
+                    Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, arr, offset, ByteConversion.BytesOfUintConversion.Length);
                     offset += 4;
                 }
                 // MSG_ORDER
 
-                lock (ByteConverson.BytesOfUintConversion) {
-                    ByteConverson.ConvertUint2ByteArray(msg[i].MSG_ORDER);
-                    Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, arr, offset, ByteConverson.BytesOfUintConversion.Length);
+                lock (ByteConversion.BytesOfUintConversion) {
+                    ByteConversion.ConvertUint2ByteArray(msg[i].MSG_ORDER);
+                    Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, arr, offset, ByteConversion.BytesOfUintConversion.Length);
                     offset += 4;
                 }
 
                 // TIME
 
-                lock (ByteConverson.BytesOfUlongConversion) {
-                    ByteConverson.ConvertUlong2ByteArray((ulong)msg[i].TIME);
-                    Buffer.BlockCopy(ByteConverson.BytesOfUlongConversion, 0, arr, offset, ByteConverson.BytesOfUlongConversion.Length);
+                lock (ByteConversion.BytesOfUlongConversion) {
+                    ByteConversion.ConvertUlong2ByteArray((ulong)msg[i].TIME);
+                    Buffer.BlockCopy(ByteConversion.BytesOfUlongConversion, 0, arr, offset, ByteConversion.BytesOfUlongConversion.Length);
                     offset += 8;
                 }
 
                 // SOURCE'S UNICODE CHAR LENGTH
 
-                lock (ByteConverson.BytesOfUintConversion) {
-                    ByteConverson.ConvertUint2ByteArray((uint)msg[i].SOURCE.Length);
-                    Buffer.BlockCopy(ByteConverson.BytesOfUintConversion, 0, arr, offset, ByteConverson.BytesOfUintConversion.Length);
+                lock (ByteConversion.BytesOfUintConversion) {
+                    ByteConversion.ConvertUint2ByteArray((uint)msg[i].SOURCE.Length);
+                    Buffer.BlockCopy(ByteConversion.BytesOfUintConversion, 0, arr, offset, ByteConversion.BytesOfUintConversion.Length);
                     offset += 4;
                 }
 
@@ -252,9 +252,9 @@ namespace SCADATools
                    
                     // The lock is taken per char here, where the single-message encoder holds it
                     // for the whole string; either way each convert/copy pair is atomic.
-                    lock (ByteConverson.BytesOfCharConversion) {
-                        ByteConverson.ConvertChar2ByteArray(msg[i].SOURCE[j]);
-                        Buffer.BlockCopy(ByteConverson.BytesOfCharConversion, 0, arr, offset, ByteConverson.BytesOfCharConversion.Length);
+                    lock (ByteConversion.BytesOfCharConversion) {
+                        ByteConversion.ConvertChar2ByteArray(msg[i].SOURCE[j]);
+                        Buffer.BlockCopy(ByteConversion.BytesOfCharConversion, 0, arr, offset, ByteConversion.BytesOfCharConversion.Length);
                         offset += 2;
                     }
                    

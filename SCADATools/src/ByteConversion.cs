@@ -7,7 +7,7 @@ namespace SCADATools
   /// result before the next call of the same type overwrites it, and concurrent callers share the
   /// same buffers.
   /// </summary>
-  public class ByteConverson
+  public class ByteConversion
   {
     /// <summary>
     /// One-element arrays give the fixed statements a pinned location whose bytes can be read or
@@ -29,7 +29,7 @@ namespace SCADATools
     public static byte[] BytesOfFloatConversion = new byte[4];
     public static byte[] BytesOfCharConversion = new byte[2];
 
-    public ByteConverson()
+    public ByteConversion()
     {
     }
 
