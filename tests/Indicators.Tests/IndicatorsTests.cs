@@ -418,7 +418,7 @@ namespace Indicators.Tests
             Application.DoEvents();
             try
             {
-                Assert.IsType<Mnemonic.MyClass>(f.View);
+                Assert.IsType<Mnemonic.MnemoSchemaView>(f.View);
                 Assert.Equal(DalreVia.CLanguageSupport._G("Mnemoschem"), f.Text);
                 CDoingDiscriber pump = CDoingDiscriber.GetDoingDiscriber("Pump 1");
                 CDoingDiscriber valve = CDoingDiscriber.GetDoingDiscriber("Valve 1");

@@ -35,7 +35,7 @@ namespace Mnemonic
 
         public override Type GetViewType()
         {
-            return typeof(MyClass);
+            return typeof(MnemoSchemaView);
         }
 
         public override string GetName()

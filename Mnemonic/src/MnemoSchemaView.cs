@@ -5,9 +5,9 @@ namespace Mnemonic
     using System.Drawing;
     using System.Windows.Forms;
 
-    public class MyClass : MnemonicView
+    public class MnemoSchemaView : MnemonicView
     {
-        public MyClass()
+        public MnemoSchemaView()
         {
             this.ClientSize = new Size(0x22e, 0x152);
             this.DoubleBuffered = true;
