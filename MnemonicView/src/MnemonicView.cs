@@ -167,7 +167,7 @@ namespace MnemonicView
         {
             if (disposing)
             {
-                (CWinApp.App as CSCADAApp).AlarmEvent -= new CSCADAApp.AlarmDelagate(CMyXView_AlarmEvent);
+                (CWinApp.App as CSCADAApp).AlarmEvent -= new CSCADAApp.AlarmDelagate(OnAlarmEvent);
                 SoundManager.Stop();
                 if (components != null)
                 {
@@ -295,10 +295,10 @@ namespace MnemonicView
             }
 
             // "подписываемся" на все изменения памяти
-            (CWinApp.App as CSCADAApp).AlarmEvent += new CSCADAApp.AlarmDelagate(CMyXView_AlarmEvent);
+            (CWinApp.App as CSCADAApp).AlarmEvent += new CSCADAApp.AlarmDelagate(OnAlarmEvent);
         }
 
-        private void CMyXView_AlarmEvent(bool phase)
+        private void OnAlarmEvent(bool phase)
         {
             // The first event only sets up state. If it comes with phase false it is skipped, so
             // no refresh happens until a true phase has been seen.
