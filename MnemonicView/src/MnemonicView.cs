@@ -46,8 +46,7 @@ namespace MnemonicView
         {
             get
             {
-                CSCADAApp app = CWinApp.App as CSCADAApp;
-                return app.SoundManager;
+                return (CWinApp.App as CSCADAApp).SoundManager;
             }
         }
         protected CDirectoryManager DirectoryManager
@@ -214,7 +213,7 @@ namespace MnemonicView
             // height ratio 0.6 is used instead.
             if (Rect.Width > SCR.Width)
             {
-                ascale = (float)SCR.Width / (float)Rect.Width;
+                ascale = (float)SCR.Width / Rect.Width;
                 float y = ascale * Rect.Height;
                 if (y > SCR.Height)
                     ascale = (float)SCR.Height / Rect.Height;
