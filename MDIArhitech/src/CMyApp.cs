@@ -456,9 +456,9 @@ namespace MDIArhitech
             PostInitializeDrivers();
             PostInitializeExternalObjects();
 
-			// Settings load after post-initialization, because LoadCofiguration writes
+			// Settings load after post-initialization, because LoadConfiguration writes
 			// UserViewName into the view manager created above.
-			LoadCofiguration();
+			LoadConfiguration();
 			SoundManager.PlaySync("Introduction");
 			// выводим окно приветствия. Здесь же авторизация
 			if (DBManager.ShowAuthorizationForm() == DialogResult.Cancel)
@@ -486,7 +486,7 @@ namespace MDIArhitech
 		{
 			// General.cfg (sound scheme, user view) is read at start, so it is written at exit.
 			if (_MDIUserViewManager != null)
-				SaveCofiguration();
+				SaveConfiguration();
 			return base.ExitInstance();
 		}
 
@@ -566,7 +566,7 @@ namespace MDIArhitech
 		/// <summary>
 		/// Читает конфигурационные файлы
 		/// </summary>
-		public void LoadCofiguration()
+		public void LoadConfiguration()
 		{
 			InitSound();
                 // открываем файл с настройками
@@ -591,7 +591,7 @@ namespace MDIArhitech
                 {
                     return;
                 }
-                // The first line holds the version, written by SaveCofiguration as
+                // The first line holds the version, written by SaveConfiguration as
                 // "#Version=0.22". The value is parsed only as a check and not kept; a value that
                 // fails to parse throws out of this method.
                 double.Parse(sound);
@@ -601,7 +601,7 @@ namespace MDIArhitech
                     return;
                 }
                 word = sr.ReadLine();
-                // Lines after the first are read in the fixed order written by SaveCofiguration:
+                // Lines after the first are read in the fixed order written by SaveConfiguration:
                 // sound schema, then user view. A file that ends early keeps the current values
                 // for the rest.
                 CSCADAApp.GetSParams(word, out param, out sound);
@@ -623,7 +623,7 @@ namespace MDIArhitech
 		/// <summary>
 		/// Сохраняет конфигурационные файлы
 		/// </summary>
-		public void SaveCofiguration()
+		public void SaveConfiguration()
 		{
             string cfgName = "General.cfg";
 				// открываем файл с настроками
@@ -631,7 +631,7 @@ namespace MDIArhitech
                 DirectoryManager.FilePath("GeneralConfigDir", cfgName)))
 			{
                 // The version is written with the current culture's number format, and
-                // LoadCofiguration parses it back with double.Parse under that same culture, so a
+                // LoadConfiguration parses it back with double.Parse under that same culture, so a
                 // file moved between cultures may fail to load.
                 sr.WriteLine("#Version=" + 0.22f.ToString());
                 sr.WriteLine("#SoundSchema=" + SoundManager.SoundSchema);

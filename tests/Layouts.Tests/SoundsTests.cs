@@ -24,7 +24,7 @@ namespace Layouts.Tests
                 File.Delete(file);
             File.WriteAllText(Path.Combine(F.App.DirectoryManager.Get("GeneralConfigDir"), "General.cfg"), "#Version=0.22\n#SoundSchema=\n#UserView=\n");
             Sounds.RemoveAll();
-            F.App.LoadCofiguration();    // InitSound: the shipped Sounds/*.wav
+            F.App.LoadConfiguration();   // InitSound: the shipped Sounds/*.wav
         }
 
         static T Control<T>(Form form, string name) where T : Control
@@ -73,10 +73,10 @@ namespace Layouts.Tests
             Assert.Contains("#Login=Logsnd.wav", scheme);
             Assert.Equal("Quiet", Sounds.SoundSchema);
 
-            F.App.SaveCofiguration();                // at exit
+            F.App.SaveConfiguration();               // at exit
             Sounds.RemoveAll();
             Sounds.SoundSchema = "";
-            F.App.LoadCofiguration();                // at the next start
+            F.App.LoadConfiguration();               // at the next start
 
             Assert.Equal("Quiet", Sounds.SoundSchema);
             Assert.Equal(Path.Combine(SoundsDir, "Click.wav"), Path.GetFullPath(((FXSoundPlayer.SoundPlayer)Sounds.SoundPlayers["Alert"]).SoundLocation));

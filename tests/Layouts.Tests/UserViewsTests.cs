@@ -56,7 +56,7 @@ namespace Layouts.Tests
             F.Open(C, new Rectangle(0, 0, 100, 100));
             File.WriteAllText(Path.Combine(F.App.DirectoryManager.Get("GeneralConfigDir"), "General.cfg"), "#Version=0.22\n#SoundSchema=\n#UserView=Shift A\n");
 
-            F.App.LoadCofiguration();             // at start: General.cfg's #UserView
+            F.App.LoadConfiguration();            // at start: General.cfg's #UserView
 
             Assert.Equal(2, F.App.MainWnd.GetMDIChilds().Length);
             Assert.Null(F.Frame(C));
