@@ -30,7 +30,7 @@ namespace MDIArhitech
 
 		#endregion
 
-		#region Read Assemblyes
+		#region Read Assemblies
 
 
 		/// <summary>
@@ -215,7 +215,7 @@ namespace MDIArhitech
 		/// Загружает библиотеки со всех поддиректорий
 		/// </summary>
 		/// <param name="Path">Путь к директории с начала которой происходит загрузка</param>
-		protected void ReadViewAssemblyes(string Path)
+		protected void ReadViewAssemblies(string Path)
 		{
 			try
 			{
@@ -237,7 +237,7 @@ namespace MDIArhitech
 					// Files are handled before subfolders, so the order in which objects are added
 					// follows the folder depth. Any error in a folder, such as missing access,
 					// silently skips the rest of that folder.
-					ReadViewAssemblyes(i);
+					ReadViewAssemblies(i);
 				}
 			}
 			catch
@@ -248,7 +248,7 @@ namespace MDIArhitech
 		/// Загружает библиотеки с внутренними приложениями со всех поддиректорий
 		/// </summary>
 		/// <param name="Path">Путь к директории с начала которой происходит загрузка</param>
-		protected void ReadCoreComponentsAssemblyes(string Path)
+		protected void ReadCoreComponentsAssemblies(string Path)
 		{
 			try
 			{
@@ -267,7 +267,7 @@ namespace MDIArhitech
 				// обрабатываем директории
 				foreach (string i in directories)
 				{
-					ReadCoreComponentsAssemblyes(i);
+					ReadCoreComponentsAssemblies(i);
 				}
 			}
 			catch
@@ -320,7 +320,7 @@ namespace MDIArhitech
 		#endregion
 
 		/// <summary>
-		/// Must run before ReadViewAssemblyes, because drivers are matched against this list while
+		/// Must run before ReadViewAssemblies, because drivers are matched against this list while
 		/// the views folder is scanned. Entries are appended, so calling it again duplicates them.
 		/// </summary>
 		protected bool ReadNeededDriversList()
@@ -375,15 +375,15 @@ namespace MDIArhitech
 			System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.Normal;
 
 			// инициализируются директории, к которым будем обращаться
-			InitDirectoryes();
+			InitDirectories();
 
 			// загружаются все внутренние объекты
-			ReadCoreComponentsAssemblyes(DirectoryManager.Get("CoreComponentsDir"));
+			ReadCoreComponentsAssemblies(DirectoryManager.Get("CoreComponentsDir"));
 
 			// то, какие драйверы входять в проект, указано в файле drivers.cfg
 			ReadNeededDriversList();
 			// загружаются все видовые объекты
-			ReadViewAssemblyes(DirectoryManager.Get("ViewsDir"));
+			ReadViewAssemblies(DirectoryManager.Get("ViewsDir"));
 
 			// DBManager is set only when the view scan finds a MainDataBase subclass; without one,
 			// startup stops before any window is created.
@@ -518,7 +518,7 @@ namespace MDIArhitech
 		/// <summary>
 		/// Инициализация Директорий
 		/// </summary>
-		protected void InitDirectoryes()
+		protected void InitDirectories()
 		{
 			string rootDir = CDirectoryManager.ApplicationRootDirectory;
 
