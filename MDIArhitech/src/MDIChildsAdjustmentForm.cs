@@ -885,7 +885,7 @@ namespace MDIArhitech
 		}
         protected void OnNavigateButtonClick(object sender, EventArgs e)
         {
-            ClientScrollPanel csp = new ClientScrollPanel(App.MainWnd);
+            new ClientScrollPanel(App.MainWnd);
         }
 	}
 }
