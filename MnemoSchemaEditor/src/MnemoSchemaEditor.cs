@@ -40,8 +40,8 @@ namespace MnemoSchemaEditor
         private System.Windows.Forms.MenuItem menuItem6;
         private System.Windows.Forms.MenuItem GridMoveItem;
         private System.Windows.Forms.MenuItem ObjectWorkItem;
-        private System.Windows.Forms.MenuItem TextProprtyItem;
-        private System.Windows.Forms.MenuItem LineProprtyItem;
+        private System.Windows.Forms.MenuItem TextPropertiesItem;
+        private System.Windows.Forms.MenuItem LinePropertiesItem;
         private System.Windows.Forms.MenuItem menuItem8;
         private System.Windows.Forms.MenuItem HideAllPointsItem;
         private System.Windows.Forms.MenuItem BringToBackItem;
@@ -895,8 +895,8 @@ namespace MnemoSchemaEditor
             this.AddTextMenu = new System.Windows.Forms.MenuItem();
             this.AddColorTableItem = new System.Windows.Forms.MenuItem();
             this.AddStringTableItem = new System.Windows.Forms.MenuItem();
-            this.TextProprtyItem = new System.Windows.Forms.MenuItem();
-            this.LineProprtyItem = new System.Windows.Forms.MenuItem();
+            this.TextPropertiesItem = new System.Windows.Forms.MenuItem();
+            this.LinePropertiesItem = new System.Windows.Forms.MenuItem();
             this.ColorItem = new System.Windows.Forms.MenuItem();
             this.menuItem9 = new System.Windows.Forms.MenuItem();
             this.GridAdjustItem = new System.Windows.Forms.MenuItem();
@@ -1003,7 +1003,7 @@ namespace MnemoSchemaEditor
             this.menuItem2,
             this.menuItem4,
             this.DeleteObjectItem,
-            this.TextProprtyItem});
+            this.TextPropertiesItem});
             this.EditMenu.Text = NormeVia.CLanguageSupport._G("Edit");
             // 
             // menuItem2
@@ -1022,11 +1022,11 @@ namespace MnemoSchemaEditor
             this.DeleteObjectItem.Text = NormeVia.CLanguageSupport._G("Remove");
             this.DeleteObjectItem.Click += new System.EventHandler(this.DeleteObjectItem_Click);
             // 
-            // TextProprtyItem
+            // TextPropertiesItem
             // 
-            this.TextProprtyItem.Index = 3;
-            this.TextProprtyItem.Text = NormeVia.CLanguageSupport._G("TextProperties");
-            this.TextProprtyItem.Click += new System.EventHandler(this.TextPropertyItem);
+            this.TextPropertiesItem.Index = 3;
+            this.TextPropertiesItem.Text = NormeVia.CLanguageSupport._G("TextProperties");
+            this.TextPropertiesItem.Click += new System.EventHandler(this.TextPropertyItem);
             // 
             // menuItem9
             // 
