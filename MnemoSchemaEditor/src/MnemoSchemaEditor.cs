@@ -230,13 +230,13 @@ namespace MnemoSchemaEditor
         /// <summary>
         /// Gets file index.
         /// </summary>
-        private static int GetFileIndex(string finded_file, string[] fnames)
+        private static int GetFileIndex(string sought_file, string[] fnames)
         {
             if (fnames != null)
             {
                 for (int i = 0; i < fnames.Length; i++)
                 {
-                    if (fnames[i].ToLower() == finded_file.ToLower())
+                    if (fnames[i].ToLower() == sought_file.ToLower())
                     {
                         return i;
                     }
@@ -249,13 +249,13 @@ namespace MnemoSchemaEditor
         /// <summary>
         /// Gets index of the directory.
         /// </summary>
-        private static int GetDirectoryIndex(string finded_Directory, string[] Dirs)
+        private static int GetDirectoryIndex(string sought_directory, string[] Dirs)
         {
             if (Dirs != null)
             {
                 for (int i = 0; i < Dirs.Length; i++)
                 {
-                    if (Dirs[i].ToLower() == finded_Directory.ToLower())
+                    if (Dirs[i].ToLower() == sought_directory.ToLower())
                     {
                         return i;
                     }
