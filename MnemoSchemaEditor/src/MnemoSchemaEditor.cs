@@ -95,8 +95,7 @@ namespace MnemoSchemaEditor
             string s = Application.ExecutablePath;
             int i = s.LastIndexOf(string.Format("{0}", System.IO.Path.DirectorySeparatorChar));
             s = s.Substring(0, i);
-            string str = s;
-            lngFrm.StartDirectory = string.Format(str + "{0}Language", System.IO.Path.DirectorySeparatorChar);
+            lngFrm.StartDirectory = string.Format(s + "{0}Language", System.IO.Path.DirectorySeparatorChar);
             if (lngFrm.ShowDialog() == DialogResult.Cancel)
             {
                 return;
@@ -347,7 +346,7 @@ namespace MnemoSchemaEditor
                     PointF point = new PointF(((realSizeWidth - origWidth) / 2) - rectOrig.Left, ((realSizeHeight - origHeight) / 2) - rectOrig.Top);
 
                     this.gManager.Scale = new PointF(scaleFactor, (scaleFactor));
-                    this.gManager.TranslatePoint = (PointF)new Point(((int)point.X), ((int)point.Y));
+                    this.gManager.TranslatePoint = new Point((int)point.X, (int)point.Y);
 
                     this.grEditor.Invalidate();
                 }
@@ -464,7 +463,7 @@ namespace MnemoSchemaEditor
                     PointF point = new PointF(((realSizeWidth - origWidth) / 2) - rectOrig.Left, ((realSizeHeight - origHeight) / 2) - rectOrig.Top);
 
                     this.gManager.Scale = new PointF(scaleFactor, (scaleFactor));
-                    this.gManager.TranslatePoint = (PointF)new Point(((int)point.X), ((int)point.Y));
+                    this.gManager.TranslatePoint = new Point((int)point.X, (int)point.Y);
 
                     this.grEditor.Invalidate();
                 }
@@ -533,7 +532,7 @@ namespace MnemoSchemaEditor
         /// </summary>
         private void AddRectangleMenu_Click(object sender, System.EventArgs e)
         {
-            NormeVia.CGraphicObject obj = new NormeVia.CRectangleObject(this.gManager, (RectangleF)new Rectangle(200, 200, 350, 350));
+            NormeVia.CGraphicObject obj = new NormeVia.CRectangleObject(this.gManager, new Rectangle(200, 200, 350, 350));
             this.gManager.AddObject(obj);
             this.gManager.SelectedObjects = null;
             ArrayList sel = new ArrayList();
@@ -547,7 +546,7 @@ namespace MnemoSchemaEditor
         /// </summary>
         private void AddEllipseMenu_Click(object sender, System.EventArgs e)
         {
-            NormeVia.CGraphicObject obj = new NormeVia.CEllipseObject(this.gManager, (RectangleF)new Rectangle(100, 100, 300, 300));
+            NormeVia.CGraphicObject obj = new NormeVia.CEllipseObject(this.gManager, new Rectangle(100, 100, 300, 300));
             this.gManager.AddObject(obj);
             this.gManager.SelectedObjects = null;
             ArrayList sel = new ArrayList();
@@ -585,7 +584,7 @@ namespace MnemoSchemaEditor
         /// </summary>
         private void AddTextMenu_Click(object sender, System.EventArgs e)
         {
-            NormeVia.CGraphicObject obj = new NormeVia.CTextObject(this.gManager, (RectangleF)new Rectangle(500, 500, 350, 350));
+            NormeVia.CGraphicObject obj = new NormeVia.CTextObject(this.gManager, new Rectangle(500, 500, 350, 350));
             this.gManager.AddObject(obj);
             this.gManager.SelectedObjects.Clear();
             this.gManager.SelectedObjects.Add(obj);
