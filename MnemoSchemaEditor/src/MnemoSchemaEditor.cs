@@ -10,7 +10,7 @@ namespace MnemoSchemaEditor
     using NormeVia.MemMapMaker;
 
     /// <summary>
-    /// Summary description for MnemoSchemaEditor.
+    /// The main window of the schema editor: the menu, the tool bars and the canvas.
     /// </summary>
     public class MnemoSchemaEditor : System.Windows.Forms.Form
     {
@@ -265,7 +265,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Called when [closed].
+        /// Raises the Closed event.
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
@@ -494,7 +494,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// News the file.
+        /// Starts a new, empty scheme.
         /// </summary>
         private void NewFile_Click(object sender, System.EventArgs e)
         {
@@ -506,7 +506,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Closes this instance.
+        /// Exits the application.
         /// </summary>
         private void AppExit_Click(object sender, System.EventArgs e)
         {
@@ -570,7 +570,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Grids the adjustment.
+        /// Opens the grid settings dialog.
         /// </summary>
         private void GridAdjustItem_Click(object sender, System.EventArgs e)
         {
@@ -580,7 +580,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Adds the text menu.
+        /// Adds a text object.
         /// </summary>
         private void AddTextMenu_Click(object sender, System.EventArgs e)
         {
@@ -592,7 +592,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Object work item.
+        /// Switches to selecting several objects at once.
         /// </summary>
         private void ObjectWorkItem_Click(object sender, System.EventArgs e)
         {
@@ -606,7 +606,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Grider the move item.
+        /// Switches to selecting one object at a time.
         /// </summary>
         private void GridMoveItem_Click(object sender, System.EventArgs e)
         {
@@ -620,7 +620,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Texts the property item.
+        /// Edits the properties of the selected text object.
         /// </summary>
         private void TextPropertyItem(object sender, System.EventArgs e)
         {
@@ -658,7 +658,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Lines the property item.
+        /// Edits the line and fill style of the first selected object.
         /// </summary>
         private void LinePropertyItem(object sender, System.EventArgs e)
         {
@@ -680,7 +680,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Bring to back item.
+        /// Sends the selected objects to the back.
         /// </summary>
         private void BringToBackItem_Click(object sender, System.EventArgs e)
         {
@@ -698,7 +698,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Bring to front item.
+        /// Brings the selected objects to the front.
         /// </summary>
         private void BringToFrontItem_Click(object sender, System.EventArgs e)
         {
@@ -716,7 +716,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Colors the item.
+        /// Sets the colours of the selected objects.
         /// </summary>
         private void ColorItem_Click(object sender, System.EventArgs e)
         {
@@ -750,7 +750,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Called when [key press].
+        /// Raises the KeyPress event.
         /// </summary>
         protected override void OnKeyPress(System.Windows.Forms.KeyPressEventArgs e)
         {
@@ -758,7 +758,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Abouts the program item.
+        /// Shows the about box.
         /// </summary>
         private void AboutProgramItem_Click(object sender, System.EventArgs e)
         {
@@ -814,7 +814,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Curves the item.
+        /// Handles the curve menu item; does nothing.
         /// </summary>
         private void CurveItem_Click(object sender, System.EventArgs e)
         {
@@ -1094,7 +1094,7 @@ namespace MnemoSchemaEditor
         #endregion
 
         /// <summary>
-        /// Mem maps the item_ click.
+        /// Opens the memory map editor, unless it is open already.
         /// </summary>
         private void MemMapItem_Click(object sender, System.EventArgs e)
         {
