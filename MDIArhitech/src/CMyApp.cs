@@ -30,7 +30,7 @@ namespace MDIArhitech
 
 		#endregion
 
-		#region Read Assemblyes
+		#region Read Assemblies
 
 
 		/// <summary>
@@ -215,7 +215,7 @@ namespace MDIArhitech
 		/// Загружает библиотеки со всех поддиректорий
 		/// </summary>
 		/// <param name="Path">Путь к директории с начала которой происходит загрузка</param>
-		protected void ReadViewAssemblyes(string Path)
+		protected void ReadViewAssemblies(string Path)
 		{
 			try
 			{
@@ -237,7 +237,7 @@ namespace MDIArhitech
 					// Files are handled before subfolders, so the order in which objects are added
 					// follows the folder depth. Any error in a folder, such as missing access,
 					// silently skips the rest of that folder.
-					ReadViewAssemblyes(i);
+					ReadViewAssemblies(i);
 				}
 			}
 			catch
@@ -248,7 +248,7 @@ namespace MDIArhitech
 		/// Загружает библиотеки с внутренними приложениями со всех поддиректорий
 		/// </summary>
 		/// <param name="Path">Путь к директории с начала которой происходит загрузка</param>
-		protected void ReadCoreComponentsAssemblyes(string Path)
+		protected void ReadCoreComponentsAssemblies(string Path)
 		{
 			try
 			{
@@ -267,7 +267,7 @@ namespace MDIArhitech
 				// обрабатываем директории
 				foreach (string i in directories)
 				{
-					ReadCoreComponentsAssemblyes(i);
+					ReadCoreComponentsAssemblies(i);
 				}
 			}
 			catch
@@ -320,7 +320,7 @@ namespace MDIArhitech
 		#endregion
 
 		/// <summary>
-		/// Must run before ReadViewAssemblyes, because drivers are matched against this list while
+		/// Must run before ReadViewAssemblies, because drivers are matched against this list while
 		/// the views folder is scanned. Entries are appended, so calling it again duplicates them.
 		/// </summary>
 		protected bool ReadNeededDriversList()
@@ -375,15 +375,15 @@ namespace MDIArhitech
 			System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.Normal;
 
 			// инициализируются директории, к которым будем обращаться
-			InitDirectoryes();
+			InitDirectories();
 
 			// загружаются все внутренние объекты
-			ReadCoreComponentsAssemblyes(DirectoryManager.Get("CoreComponentsDir"));
+			ReadCoreComponentsAssemblies(DirectoryManager.Get("CoreComponentsDir"));
 
 			// то, какие драйверы входять в проект, указано в файле drivers.cfg
 			ReadNeededDriversList();
 			// загружаются все видовые объекты
-			ReadViewAssemblyes(DirectoryManager.Get("ViewsDir"));
+			ReadViewAssemblies(DirectoryManager.Get("ViewsDir"));
 
 			// DBManager is set only when the view scan finds a MainDataBase subclass; without one,
 			// startup stops before any window is created.
@@ -456,9 +456,9 @@ namespace MDIArhitech
             PostInitializeDrivers();
             PostInitializeExternalObjects();
 
-			// Settings load after post-initialization, because LoadCofiguration writes
+			// Settings load after post-initialization, because LoadConfiguration writes
 			// UserViewName into the view manager created above.
-			LoadCofiguration();
+			LoadConfiguration();
 			SoundManager.PlaySync("Introduction");
 			// выводим окно приветствия. Здесь же авторизация
 			if (DBManager.ShowAuthorizationForm() == DialogResult.Cancel)
@@ -486,7 +486,7 @@ namespace MDIArhitech
 		{
 			// General.cfg (sound scheme, user view) is read at start, so it is written at exit.
 			if (_MDIUserViewManager != null)
-				SaveCofiguration();
+				SaveConfiguration();
 			return base.ExitInstance();
 		}
 
@@ -518,7 +518,7 @@ namespace MDIArhitech
 		/// <summary>
 		/// Инициализация Директорий
 		/// </summary>
-		protected void InitDirectoryes()
+		protected void InitDirectories()
 		{
 			string rootDir = CDirectoryManager.ApplicationRootDirectory;
 
@@ -566,7 +566,7 @@ namespace MDIArhitech
 		/// <summary>
 		/// Читает конфигурационные файлы
 		/// </summary>
-		public void LoadCofiguration()
+		public void LoadConfiguration()
 		{
 			InitSound();
                 // открываем файл с настройками
@@ -591,7 +591,7 @@ namespace MDIArhitech
                 {
                     return;
                 }
-                // The first line holds the version, written by SaveCofiguration as
+                // The first line holds the version, written by SaveConfiguration as
                 // "#Version=0.22". The value is parsed only as a check and not kept; a value that
                 // fails to parse throws out of this method.
                 double.Parse(sound);
@@ -601,7 +601,7 @@ namespace MDIArhitech
                     return;
                 }
                 word = sr.ReadLine();
-                // Lines after the first are read in the fixed order written by SaveCofiguration:
+                // Lines after the first are read in the fixed order written by SaveConfiguration:
                 // sound schema, then user view. A file that ends early keeps the current values
                 // for the rest.
                 CSCADAApp.GetSParams(word, out param, out sound);
@@ -623,7 +623,7 @@ namespace MDIArhitech
 		/// <summary>
 		/// Сохраняет конфигурационные файлы
 		/// </summary>
-		public void SaveCofiguration()
+		public void SaveConfiguration()
 		{
             string cfgName = "General.cfg";
 				// открываем файл с настроками
@@ -631,7 +631,7 @@ namespace MDIArhitech
                 DirectoryManager.FilePath("GeneralConfigDir", cfgName)))
 			{
                 // The version is written with the current culture's number format, and
-                // LoadCofiguration parses it back with double.Parse under that same culture, so a
+                // LoadConfiguration parses it back with double.Parse under that same culture, so a
                 // file moved between cultures may fail to load.
                 sr.WriteLine("#Version=" + 0.22f.ToString());
                 sr.WriteLine("#SoundSchema=" + SoundManager.SoundSchema);

@@ -46,8 +46,7 @@ namespace MnemonicView
         {
             get
             {
-                CSCADAApp app = CWinApp.App as CSCADAApp;
-                return app.SoundManager;
+                return (CWinApp.App as CSCADAApp).SoundManager;
             }
         }
         protected CDirectoryManager DirectoryManager
@@ -167,7 +166,7 @@ namespace MnemonicView
         {
             if (disposing)
             {
-                (CWinApp.App as CSCADAApp).AlarmEvent -= new CSCADAApp.AlarmDelagate(CMyXView_AlarmEvent);
+                (CWinApp.App as CSCADAApp).AlarmEvent -= new CSCADAApp.AlarmDelagate(OnAlarmEvent);
                 SoundManager.Stop();
                 if (components != null)
                 {
@@ -214,7 +213,7 @@ namespace MnemonicView
             // height ratio 0.6 is used instead.
             if (Rect.Width > SCR.Width)
             {
-                ascale = (float)SCR.Width / (float)Rect.Width;
+                ascale = (float)SCR.Width / Rect.Width;
                 float y = ascale * Rect.Height;
                 if (y > SCR.Height)
                     ascale = (float)SCR.Height / Rect.Height;
@@ -295,10 +294,10 @@ namespace MnemonicView
             }
 
             // "подписываемся" на все изменения памяти
-            (CWinApp.App as CSCADAApp).AlarmEvent += new CSCADAApp.AlarmDelagate(CMyXView_AlarmEvent);
+            (CWinApp.App as CSCADAApp).AlarmEvent += new CSCADAApp.AlarmDelagate(OnAlarmEvent);
         }
 
-        private void CMyXView_AlarmEvent(bool phase)
+        private void OnAlarmEvent(bool phase)
         {
             // The first event only sets up state. If it comes with phase false it is skipped, so
             // no refresh happens until a true phase has been seen.

@@ -10,7 +10,7 @@ namespace MnemoSchemaEditor
     using NormeVia.MemMapMaker;
 
     /// <summary>
-    /// Summary description for MnemoSchemaEditor.
+    /// The main window of the schema editor: the menu, the tool bars and the canvas.
     /// </summary>
     public class MnemoSchemaEditor : System.Windows.Forms.Form
     {
@@ -40,8 +40,8 @@ namespace MnemoSchemaEditor
         private System.Windows.Forms.MenuItem menuItem6;
         private System.Windows.Forms.MenuItem GridMoveItem;
         private System.Windows.Forms.MenuItem ObjectWorkItem;
-        private System.Windows.Forms.MenuItem TextProprtyItem;
-        private System.Windows.Forms.MenuItem LineProprtyItem;
+        private System.Windows.Forms.MenuItem TextPropertiesItem;
+        private System.Windows.Forms.MenuItem LinePropertiesItem;
         private System.Windows.Forms.MenuItem menuItem8;
         private System.Windows.Forms.MenuItem HideAllPointsItem;
         private System.Windows.Forms.MenuItem BringToBackItem;
@@ -95,8 +95,7 @@ namespace MnemoSchemaEditor
             string s = Application.ExecutablePath;
             int i = s.LastIndexOf(string.Format("{0}", System.IO.Path.DirectorySeparatorChar));
             s = s.Substring(0, i);
-            string str = s;
-            lngFrm.StartDirectory = string.Format(str + "{0}Language", System.IO.Path.DirectorySeparatorChar);
+            lngFrm.StartDirectory = string.Format(s + "{0}Language", System.IO.Path.DirectorySeparatorChar);
             if (lngFrm.ShowDialog() == DialogResult.Cancel)
             {
                 return;
@@ -230,13 +229,13 @@ namespace MnemoSchemaEditor
         /// <summary>
         /// Gets file index.
         /// </summary>
-        private static int GetFileIndex(string finded_file, string[] fnames)
+        private static int GetFileIndex(string sought_file, string[] fnames)
         {
             if (fnames != null)
             {
                 for (int i = 0; i < fnames.Length; i++)
                 {
-                    if (fnames[i].ToLower() == finded_file.ToLower())
+                    if (fnames[i].ToLower() == sought_file.ToLower())
                     {
                         return i;
                     }
@@ -249,13 +248,13 @@ namespace MnemoSchemaEditor
         /// <summary>
         /// Gets index of the directory.
         /// </summary>
-        private static int GetDirectoryIndex(string finded_Directory, string[] Dirs)
+        private static int GetDirectoryIndex(string sought_directory, string[] Dirs)
         {
             if (Dirs != null)
             {
                 for (int i = 0; i < Dirs.Length; i++)
                 {
-                    if (Dirs[i].ToLower() == finded_Directory.ToLower())
+                    if (Dirs[i].ToLower() == sought_directory.ToLower())
                     {
                         return i;
                     }
@@ -266,7 +265,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Called when [closed].
+        /// Raises the Closed event.
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
@@ -347,7 +346,7 @@ namespace MnemoSchemaEditor
                     PointF point = new PointF(((realSizeWidth - origWidth) / 2) - rectOrig.Left, ((realSizeHeight - origHeight) / 2) - rectOrig.Top);
 
                     this.gManager.Scale = new PointF(scaleFactor, (scaleFactor));
-                    this.gManager.TranslatePoint = (PointF)new Point(((int)point.X), ((int)point.Y));
+                    this.gManager.TranslatePoint = new Point((int)point.X, (int)point.Y);
 
                     this.grEditor.Invalidate();
                 }
@@ -464,7 +463,7 @@ namespace MnemoSchemaEditor
                     PointF point = new PointF(((realSizeWidth - origWidth) / 2) - rectOrig.Left, ((realSizeHeight - origHeight) / 2) - rectOrig.Top);
 
                     this.gManager.Scale = new PointF(scaleFactor, (scaleFactor));
-                    this.gManager.TranslatePoint = (PointF)new Point(((int)point.X), ((int)point.Y));
+                    this.gManager.TranslatePoint = new Point((int)point.X, (int)point.Y);
 
                     this.grEditor.Invalidate();
                 }
@@ -495,7 +494,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// News the file.
+        /// Starts a new, empty scheme.
         /// </summary>
         private void NewFile_Click(object sender, System.EventArgs e)
         {
@@ -507,7 +506,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Closes this instance.
+        /// Exits the application.
         /// </summary>
         private void AppExit_Click(object sender, System.EventArgs e)
         {
@@ -533,7 +532,7 @@ namespace MnemoSchemaEditor
         /// </summary>
         private void AddRectangleMenu_Click(object sender, System.EventArgs e)
         {
-            NormeVia.CGraphicObject obj = new NormeVia.CRectangleObject(this.gManager, (RectangleF)new Rectangle(200, 200, 350, 350));
+            NormeVia.CGraphicObject obj = new NormeVia.CRectangleObject(this.gManager, new Rectangle(200, 200, 350, 350));
             this.gManager.AddObject(obj);
             this.gManager.SelectedObjects = null;
             ArrayList sel = new ArrayList();
@@ -547,7 +546,7 @@ namespace MnemoSchemaEditor
         /// </summary>
         private void AddEllipseMenu_Click(object sender, System.EventArgs e)
         {
-            NormeVia.CGraphicObject obj = new NormeVia.CEllipseObject(this.gManager, (RectangleF)new Rectangle(100, 100, 300, 300));
+            NormeVia.CGraphicObject obj = new NormeVia.CEllipseObject(this.gManager, new Rectangle(100, 100, 300, 300));
             this.gManager.AddObject(obj);
             this.gManager.SelectedObjects = null;
             ArrayList sel = new ArrayList();
@@ -571,7 +570,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Grids the adjustment.
+        /// Opens the grid settings dialog.
         /// </summary>
         private void GridAdjustItem_Click(object sender, System.EventArgs e)
         {
@@ -581,11 +580,11 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Adds the text menu.
+        /// Adds a text object.
         /// </summary>
         private void AddTextMenu_Click(object sender, System.EventArgs e)
         {
-            NormeVia.CGraphicObject obj = new NormeVia.CTextObject(this.gManager, (RectangleF)new Rectangle(500, 500, 350, 350));
+            NormeVia.CGraphicObject obj = new NormeVia.CTextObject(this.gManager, new Rectangle(500, 500, 350, 350));
             this.gManager.AddObject(obj);
             this.gManager.SelectedObjects.Clear();
             this.gManager.SelectedObjects.Add(obj);
@@ -593,7 +592,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Object work item.
+        /// Switches to selecting several objects at once.
         /// </summary>
         private void ObjectWorkItem_Click(object sender, System.EventArgs e)
         {
@@ -607,7 +606,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Grider the move item.
+        /// Switches to selecting one object at a time.
         /// </summary>
         private void GridMoveItem_Click(object sender, System.EventArgs e)
         {
@@ -621,7 +620,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Texts the property item.
+        /// Edits the properties of the selected text object.
         /// </summary>
         private void TextPropertyItem(object sender, System.EventArgs e)
         {
@@ -659,7 +658,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Lines the property item.
+        /// Edits the line and fill style of the first selected object.
         /// </summary>
         private void LinePropertyItem(object sender, System.EventArgs e)
         {
@@ -681,7 +680,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Bring to back item.
+        /// Sends the selected objects to the back.
         /// </summary>
         private void BringToBackItem_Click(object sender, System.EventArgs e)
         {
@@ -699,7 +698,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Bring to front item.
+        /// Brings the selected objects to the front.
         /// </summary>
         private void BringToFrontItem_Click(object sender, System.EventArgs e)
         {
@@ -717,7 +716,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Colors the item.
+        /// Sets the colours of the selected objects.
         /// </summary>
         private void ColorItem_Click(object sender, System.EventArgs e)
         {
@@ -751,7 +750,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Called when [key press].
+        /// Raises the KeyPress event.
         /// </summary>
         protected override void OnKeyPress(System.Windows.Forms.KeyPressEventArgs e)
         {
@@ -759,7 +758,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Abouts the program item.
+        /// Shows the about box.
         /// </summary>
         private void AboutProgramItem_Click(object sender, System.EventArgs e)
         {
@@ -815,7 +814,7 @@ namespace MnemoSchemaEditor
         }
 
         /// <summary>
-        /// Curves the item.
+        /// Handles the curve menu item; does nothing.
         /// </summary>
         private void CurveItem_Click(object sender, System.EventArgs e)
         {
@@ -895,8 +894,8 @@ namespace MnemoSchemaEditor
             this.AddTextMenu = new System.Windows.Forms.MenuItem();
             this.AddColorTableItem = new System.Windows.Forms.MenuItem();
             this.AddStringTableItem = new System.Windows.Forms.MenuItem();
-            this.TextProprtyItem = new System.Windows.Forms.MenuItem();
-            this.LineProprtyItem = new System.Windows.Forms.MenuItem();
+            this.TextPropertiesItem = new System.Windows.Forms.MenuItem();
+            this.LinePropertiesItem = new System.Windows.Forms.MenuItem();
             this.ColorItem = new System.Windows.Forms.MenuItem();
             this.menuItem9 = new System.Windows.Forms.MenuItem();
             this.GridAdjustItem = new System.Windows.Forms.MenuItem();
@@ -1003,7 +1002,7 @@ namespace MnemoSchemaEditor
             this.menuItem2,
             this.menuItem4,
             this.DeleteObjectItem,
-            this.TextProprtyItem});
+            this.TextPropertiesItem});
             this.EditMenu.Text = NormeVia.CLanguageSupport._G("Edit");
             // 
             // menuItem2
@@ -1022,11 +1021,11 @@ namespace MnemoSchemaEditor
             this.DeleteObjectItem.Text = NormeVia.CLanguageSupport._G("Remove");
             this.DeleteObjectItem.Click += new System.EventHandler(this.DeleteObjectItem_Click);
             // 
-            // TextProprtyItem
+            // TextPropertiesItem
             // 
-            this.TextProprtyItem.Index = 3;
-            this.TextProprtyItem.Text = NormeVia.CLanguageSupport._G("TextProperties");
-            this.TextProprtyItem.Click += new System.EventHandler(this.TextPropertyItem);
+            this.TextPropertiesItem.Index = 3;
+            this.TextPropertiesItem.Text = NormeVia.CLanguageSupport._G("TextProperties");
+            this.TextPropertiesItem.Click += new System.EventHandler(this.TextPropertyItem);
             // 
             // menuItem9
             // 
@@ -1095,7 +1094,7 @@ namespace MnemoSchemaEditor
         #endregion
 
         /// <summary>
-        /// Mem maps the item_ click.
+        /// Opens the memory map editor, unless it is open already.
         /// </summary>
         private void MemMapItem_Click(object sender, System.EventArgs e)
         {
