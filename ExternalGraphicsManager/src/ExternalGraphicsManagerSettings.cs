@@ -46,7 +46,7 @@ namespace ExternalGraphicsManager
                 components.Dispose();
             }
             if (disposing)
-                App.AlarmEvent -= new CSCADAApp.AlarmDelagate(App_AlarmEvent);
+                App.AlarmEvent -= new CSCADAApp.AlarmDelegate(App_AlarmEvent);
             base.Dispose(disposing);
         }
 
@@ -278,7 +278,7 @@ namespace ExternalGraphicsManager
             SectionsGraphicsNamesList.Font = new Font("Arial Cyr", 10.0f, FontStyle.Regular);
             // This runs after the columns exist, because loading adds rows with five subitems.
             LoadSettings();
-            App.AlarmEvent += new CSCADAApp.AlarmDelagate(App_AlarmEvent);
+            App.AlarmEvent += new CSCADAApp.AlarmDelegate(App_AlarmEvent);
         }
 
         /// <summary>

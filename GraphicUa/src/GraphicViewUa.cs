@@ -146,7 +146,7 @@ namespace GraphicUa
 
             //Function called on window closing
             Disposed += new EventHandler(OnDisposed);
-            App.AlarmEvent += new CSCADAApp.AlarmDelagate(App_AlarmEvent);
+            App.AlarmEvent += new CSCADAApp.AlarmDelegate(App_AlarmEvent);
 
             // These defaults are set before the file is read, so AXIS_TEXT_X, AXIS_TEXT_Y and
             // TITLE from the file override them.
@@ -397,7 +397,7 @@ namespace GraphicUa
         {
             // _Settings is assigned in OnCreateControl, after this handler is attached. This
             // handler relies on that method having run to the end.
-            App.AlarmEvent -= new CSCADAApp.AlarmDelagate(App_AlarmEvent);
+            App.AlarmEvent -= new CSCADAApp.AlarmDelegate(App_AlarmEvent);
             SoundManager.Play("CloseWindow");
             _Settings.Dispose();
         }

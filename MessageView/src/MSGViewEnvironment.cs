@@ -87,7 +87,7 @@ namespace MessageView
             MainWnd.Dock_Manager.ClientControl.Controls.Add(msgview);
 
 
-            App.AlarmEvent += new SCADATools.CSCADAApp.AlarmDelagate(App_AlarmEvent);
+            App.AlarmEvent += new SCADATools.CSCADAApp.AlarmDelegate(App_AlarmEvent);
 
 
             return true;

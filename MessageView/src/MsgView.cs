@@ -241,7 +241,7 @@ namespace MessageView
             // Subscribing here is paired with the unsubscribe in the Disposed handler. A new
             // delegate with the same target and method compares equal, so the removal matches this
             // handler.
-            App.AlarmEvent += new CSCADAApp.AlarmDelagate(App_AlarmEvent);
+            App.AlarmEvent += new CSCADAApp.AlarmDelegate(App_AlarmEvent);
             this.Disposed += new EventHandler(MsgView_Disposed);
 
             base.OnCreateControl();
@@ -250,7 +250,7 @@ namespace MessageView
 
         void MsgView_Disposed(object sender, EventArgs e)
         {
-            App.AlarmEvent -= new CSCADAApp.AlarmDelagate(App_AlarmEvent);
+            App.AlarmEvent -= new CSCADAApp.AlarmDelegate(App_AlarmEvent);
             // The height is written on dispose, so the size the user last dragged to is kept for
             // the next session.
             SaveToFile();

@@ -166,7 +166,7 @@ namespace MnemonicView
         {
             if (disposing)
             {
-                (CWinApp.App as CSCADAApp).AlarmEvent -= new CSCADAApp.AlarmDelagate(OnAlarmEvent);
+                (CWinApp.App as CSCADAApp).AlarmEvent -= new CSCADAApp.AlarmDelegate(OnAlarmEvent);
                 SoundManager.Stop();
                 if (components != null)
                 {
@@ -294,7 +294,7 @@ namespace MnemonicView
             }
 
             // "подписываемся" на все изменения памяти
-            (CWinApp.App as CSCADAApp).AlarmEvent += new CSCADAApp.AlarmDelagate(OnAlarmEvent);
+            (CWinApp.App as CSCADAApp).AlarmEvent += new CSCADAApp.AlarmDelegate(OnAlarmEvent);
         }
 
         private void OnAlarmEvent(bool phase)

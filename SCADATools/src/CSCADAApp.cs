@@ -52,7 +52,7 @@ namespace SCADATools
       public byte[] DataBuf;
     }
 
-    public delegate void AlarmDelagate(bool phase);
+    public delegate void AlarmDelegate(bool phase);
     public delegate void MessageFlushDelegate(ArrayList MessagesList);
 
     protected double Value2 = 2;
@@ -73,7 +73,7 @@ namespace SCADATools
 
     private FXMemoryMap _WorkMemoryMap;
     private bool _AlarmPhase = false;
-    private AlarmDelagate _AlarmDelagate = null;
+    private AlarmDelegate _AlarmDelegate = null;
     private ScadaSoundManager _SoundManager = null;
     protected MainDataBase _DatabaseManager;
     private ArrayList _ExternalDrivers = new System.Collections.ArrayList();
@@ -108,10 +108,10 @@ namespace SCADATools
     /// <summary>
     /// Definition of alarm event
     /// </summary>
-    public event AlarmDelagate AlarmEvent
+    public event AlarmDelegate AlarmEvent
     {
-      add { _AlarmDelagate += value; }
-      remove { _AlarmDelagate -= value; }
+      add { _AlarmDelegate += value; }
+      remove { _AlarmDelegate -= value; }
     }
 
     /// <summary>
@@ -120,8 +120,8 @@ namespace SCADATools
     /// <param name="phase"></param>
     internal void FireAlarmEvent(bool phase)
     {
-      if (_AlarmDelagate != null)
-        _AlarmDelagate(phase);
+      if (_AlarmDelegate != null)
+        _AlarmDelegate(phase);
     }
     /// <summary>
     /// The memory map instance

@@ -57,7 +57,7 @@ namespace nsMainGraph
             SetConvertX(base.TimeFormat);
             // This subscribes even when loading failed. Every alarm event redraws, whichever phase
             // is passed.
-            App.AlarmEvent += new CSCADAApp.AlarmDelagate( App_AlarmEvent );
+            App.AlarmEvent += new CSCADAApp.AlarmDelegate( App_AlarmEvent );
         }
 
         private void App_AlarmEvent( bool phase )
