@@ -204,38 +204,38 @@ namespace GraphicUa
             {
                 try
                 {
-                    using (StreamWriter line = System.IO.File.CreateText(path))
+                    using (StreamWriter sw = System.IO.File.CreateText(path))
                     {
-                        line.WriteLine("AXIS_FONT_NAME=" + AxisFont.Name.ToString());
+                        sw.WriteLine("AXIS_FONT_NAME=" + AxisFont.Name.ToString());
                         // Both ToString here and float.Parse below use the current culture. A file
                         // written under one decimal separator may not parse under another.
-                        line.WriteLine("AXIS_FONT_SIZE=" + AxisFont.Size.ToString());
+                        sw.WriteLine("AXIS_FONT_SIZE=" + AxisFont.Size.ToString());
                         // Style 2 is Regular under the reader's mapping. The written style is
                         // always Regular, whatever the current font style is.
-                        line.WriteLine("AXIS_FONT_STYLE=2");
+                        sw.WriteLine("AXIS_FONT_STYLE=2");
                         // The colour is stored as a signed ARGB integer and read back with
                         // Color.FromArgb(int). For example, opaque white is stored as -1.
-                        line.WriteLine("AXIS_LINE_COLOR=" + AxisLineColor.ToArgb().ToString());
+                        sw.WriteLine("AXIS_LINE_COLOR=" + AxisLineColor.ToArgb().ToString());
                         // Widths are truncated to int when written but parsed as float when read,
                         // so a width of 1.5 comes back as 1.
-                        line.WriteLine("AXIS_WIDTH=" + ((int)AxisWidth).ToString());
-                        line.WriteLine("AXIS_TEXT_X=t,с");
-                        line.WriteLine("AXIS_TEXT_Y=U,В");
-                        line.WriteLine("TITLE=" + CLanguageSupport._G("Trend№7"));
-                        line.WriteLine("TITLE_FONT_NAME=" + TitleFont.Name.ToString());
-                        line.WriteLine("TITLE_FONT_SIZE=" + TitleFont.Size.ToString());
-                        line.WriteLine("TITLE_FONT_STYLE=2");
-                        line.WriteLine("BACKGROUND_COLOR=" + BackGroundColor.ToArgb().ToString());
-                        line.WriteLine("BORDER_COLOR=" + BorderColor.ToArgb().ToString());
-                        line.WriteLine("BORDER_WIDTH=" + ((int)BorderWidth).ToString());
-                        line.WriteLine("GRID_COLOR=" + GridColor.ToArgb().ToString());
-                        line.WriteLine("GRID_WIDTH=" + ((int)GridWidth).ToString());
-                        line.WriteLine("TEXT_FONT_NAME=" + TextFont.Name.ToString());
-                        line.WriteLine("TEXT_FONT_SIZE=" + TextFont.Size.ToString());
-                        line.WriteLine("TEXT_FONT_STYLE=2");
-                        line.WriteLine("TEXT_COLOR=" + TextColor.ToArgb().ToString());
-                        line.WriteLine("SCALEVALUE=1");
-                        line.Close();
+                        sw.WriteLine("AXIS_WIDTH=" + ((int)AxisWidth).ToString());
+                        sw.WriteLine("AXIS_TEXT_X=t,с");
+                        sw.WriteLine("AXIS_TEXT_Y=U,В");
+                        sw.WriteLine("TITLE=" + CLanguageSupport._G("Trend№7"));
+                        sw.WriteLine("TITLE_FONT_NAME=" + TitleFont.Name.ToString());
+                        sw.WriteLine("TITLE_FONT_SIZE=" + TitleFont.Size.ToString());
+                        sw.WriteLine("TITLE_FONT_STYLE=2");
+                        sw.WriteLine("BACKGROUND_COLOR=" + BackGroundColor.ToArgb().ToString());
+                        sw.WriteLine("BORDER_COLOR=" + BorderColor.ToArgb().ToString());
+                        sw.WriteLine("BORDER_WIDTH=" + ((int)BorderWidth).ToString());
+                        sw.WriteLine("GRID_COLOR=" + GridColor.ToArgb().ToString());
+                        sw.WriteLine("GRID_WIDTH=" + ((int)GridWidth).ToString());
+                        sw.WriteLine("TEXT_FONT_NAME=" + TextFont.Name.ToString());
+                        sw.WriteLine("TEXT_FONT_SIZE=" + TextFont.Size.ToString());
+                        sw.WriteLine("TEXT_FONT_STYLE=2");
+                        sw.WriteLine("TEXT_COLOR=" + TextColor.ToArgb().ToString());
+                        sw.WriteLine("SCALEVALUE=1");
+                        sw.Close();
                     }
                 }
                 catch { }
@@ -246,7 +246,7 @@ namespace GraphicUa
                 // point stay applied, but the three fonts below are never rebuilt.
                 try
                 {
-                    using (StreamReader line = new StreamReader(path))
+                    using (StreamReader sr = new StreamReader(path))
                     {
                         String sRead;
                         String Left, Right;
@@ -254,7 +254,7 @@ namespace GraphicUa
 
                         Left = "";
                         val = "";
-                        while ((sRead = line.ReadLine()) != null)
+                        while ((sRead = sr.ReadLine()) != null)
                         {
                             // A line without '=' leaves Left null, so it matches no key and is
                             // skipped. A key that appears twice takes its last value.
@@ -368,7 +368,7 @@ namespace GraphicUa
                         TextFont = new Font(FamText, TextSize, TextStyle, GraphicsUnit.Pixel);
                         AxisFont = new Font(FamNum, NumSize, NumStyle, GraphicsUnit.Pixel);
                         TitleFont = new Font(FamName, NameSize, NameStyle, GraphicsUnit.Pixel);
-                        line.Close();
+                        sr.Close();
                     }
                 }
                 catch { }
